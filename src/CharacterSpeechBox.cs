@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CharacterSpeechBox : MonoBehaviour
+{
+	public Text SpeechText;
+	public Image Character;
+	private Animation Anims;
+
+	/// <summary>
+	/// Anims is set in Start, so SetText must not be called before then.
+	/// </summary>
+	public void SetText(string text)
+	{
+		SpeechText.text = text;
+		Anims.Play("SpeechBoxOpen");
+	}
+
+	public void SetCharacter(Sprite image)
+	{
+		// A null sprite keeps the previous portrait.
+		if(image != null)
+		{
+			Character.sprite = image;
+		}
+	}
+	void Start ()
+	{
+		Anims = GetComponent<Animation>();	
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+}
