@@ -66,7 +66,10 @@ public class WaveManager : MonoBehaviour {
         Debris,
         Energy,
         Pickup,
-        Health
+        Health,
+        // The gunner's asteroids are spawned as Hazard (from AsteroidPrefabs), so GunnerObject's
+        // Asteroid is the same value.
+        Asteroid = Hazard
     }
 
     private SlipStream SlipStreamGameLogic;

@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine's stand-in is one static world, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from an empty engine with its own PlayerPrefs file.</summary>
+public abstract class EngineTest : IDisposable
+{
+	protected EngineTest()
+	{
+		EngineHost.Reset();
+		Debug.Quiet = true;
+		Debug.Lines.Clear();
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+	}
+
+	public void Dispose()
+	{
+		File.Delete(PlayerPrefs.FilePath);
+	}
+
+	/// <summary>A new object with one component, as a scene would hold it.</summary>
+	protected static T Make<T>(string name = null, Transform parent = null) where T : Component
+	{
+		var go = new GameObject(name ?? typeof(T).Name);
+		if (parent != null)
+			go.transform.SetParent(parent, false);
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+}
