@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// What the game's first scene holds, and the data assets its objects point at, in their plainest working form:
+/// one episode with a cutscene and a subgame. No art: textures, sprites and clips are blank placeholders.
+/// </summary>
+public static class FirstScene
+{
+	/// <summary>Makes the first scene's objects (run inside EngineHost.BuildScene, so they all exist before Awake).</summary>
+	public static void Build()
+	{
+		ThemeDefinitions themes = Themes();
+		RegisterScenes(themes);
+
+		// Everything lives under the GameMaster, which keeps its whole hierarchy across scene loads.
+		var master = new GameObject("GameMaster").AddComponent<GameMaster>();
+		master.TabScreenPrefab = Prefab<TabScreen>("TabScreen");
+		master.TutorialBoxPrefab = Prefab<TutorialBox>("TutorialBox");
+		master.ResultsPrefab = Prefab<ResultsScreenLogic>("Results");
+		master.FailedPrefab = Prefab<FailedScreenLogic>("Failed");
+		master.UpgradeScreenPrefab = Prefab<UpgradeScreenLogic>("UpgradeScreen");
+		master.MessageScreenPrefab = Prefab<MessageScreenLogic>("MessageScreen");
+		Transform root = master.transform;
+
+		Child<ScreenFader>(root).FadeTexture = new Texture2D(1, 1);
+		var episodes = Child<EpisodeManager>(root);
+		episodes.Episodes = Episodes();
+		episodes.Characters = ScriptableObject.CreateInstance<CharacterDefinitions>();
+		episodes.Characters.Characters = new CharacterDefinitions.CharacterDefinition[0];
+		episodes.Games = Games();
+		episodes.ThemeDefs = themes;
+		Child<ScoreManager>(root).GameDefs = episodes.Games;
+		Child<DatabaseInterface>(root);
+		Child<SocialHandler>(root);
+		Child<Leaderboards>(root);
+		Child<Purchaser>(root);
+		var audio = Child<UIAudioManager>(root);
+		audio.SFXSoft = new AudioClip("Soft", 0.2f);
+		audio.SFXHard = new AudioClip("Hard", 0.2f);
+		audio.SFXBack = new AudioClip("Back", 0.2f);
+		audio.SFXExpand = new AudioClip("Expand", 0.3f);
+		audio.SFXFoldOut = new AudioClip("FoldOut", 0.3f);
+		audio.SFXFoldIn = new AudioClip("FoldIn", 0.3f);
+	}
+
+	/// <summary>The scenes the first jobs load, each with the objects its buttons call.</summary>
+	static void RegisterScenes(ThemeDefinitions themes)
+	{
+		EngineHost.RegisterScene("StartupLogos", () => new GameObject("StartupLogos").AddComponent<StartupLogosLogic>());
+		EngineHost.RegisterScene("Spoilers", () => new GameObject("Spoilers").AddComponent<StartupLogosLogic>());
+		EngineHost.RegisterScene("StartScreen", () => new GameObject("StartMenu").AddComponent<UIStartMenu>().ThemeDefs = themes);
+	}
+
+	static T Child<T>(Transform parent) where T : Component
+	{
+		var go = new GameObject(typeof(T).Name);
+		go.transform.SetParent(parent);
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>An inactive prefab: the root with the overlay's logic, kept out of the scene.</summary>
+	static Transform Prefab<T>(string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.AddComponent<T>();
+		return EngineHost.MakePrefab(go).transform;
+	}
+
+	public static EpisodeDefs Episodes()
+	{
+		var defs = ScriptableObject.CreateInstance<EpisodeDefs>();
+		var cutscene = new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.Cutscene, DialogueSeq = new EpisodeDefs.DialogueSequence { Background = CommonDefs.Location.Starbug } };
+		cutscene.DialogueSeq.TextSequence.Add(new EpisodeDefs.DialogueText { Text = "Where are we?", Character = CommonDefs.CharacterName.Lister });
+		cutscene.DialogueSeq.TextSequence.Add(new EpisodeDefs.DialogueText { Text = "Deep space, sir.", Character = CommonDefs.CharacterName.Kryten });
+		var subgame = new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.SubGame, SubGame = CommonDefs.EpisodeSubGame.Gunner, Content = CommonDefs.EpisodeGameContent.ExponoidScout };
+		defs.Episodes.Add(new EpisodeDefs.EpisodeDefinition { EpisodeName = "EPISODE ONE", Sequences = new List<EpisodeDefs.EpisodeSequence> { cutscene, subgame } });
+		return defs;
+	}
+
+	public static GameDefinitions Games()
+	{
+		var games = ScriptableObject.CreateInstance<GameDefinitions>();
+		games.EpisodeGames = new[]
+		{
+			new GameDefinitions.EpisodeGameDefinition { SubGameType = CommonDefs.EpisodeSubGame.Gunner, SubGameContent = CommonDefs.EpisodeGameContent.ExponoidScout, GameTitle = "SCOUT", SceneName = "Gunner", NumStages = 2 },
+		};
+		games.EpisodeGameStartIndex = new[] { 0 };
+		games.Games = new GameDefinitions.GameDefinition[0];
+		return games;
+	}
+
+	public static ThemeDefinitions Themes()
+	{
+		var themes = ScriptableObject.CreateInstance<ThemeDefinitions>();
+		themes.SpaceBoxMaterial = new Material();
+		themes.SpaceBoxes = new[] { new ThemeDefinitions.SpaceBoxDefinition { SpaceBoxColour = Color.black }, new ThemeDefinitions.SpaceBoxDefinition { SpaceBoxColour = Color.white } };
+		themes.Backgrounds = new[] { new ThemeDefinitions.BackgroundDefinition { Name = CommonDefs.Location.Starbug, Texture = new Texture2D(1, 1) } };
+		return themes;
+	}
+}
