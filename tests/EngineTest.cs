@@ -14,6 +14,11 @@ public abstract class EngineTest : IDisposable
 		EngineHost.Reset();
 		Debug.Quiet = true;
 		Debug.Lines.Clear();
+		GameServerStandIn.Reset();
+		Facebook.Unity.FB.Reset();
+		UnityEngine.Social.Reset();
+		SmartLocalization.LanguageManager.Reset();
+		UnityEngine.Purchasing.StandInStore.PayNextPurchase = false;
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
 	}
 
