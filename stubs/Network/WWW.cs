@@ -1,7 +1,6 @@
 // Stand-in for Unity's WWW (engine API): no request leaves the machine. The game server's URLs are answered
 // at once by GameServerStandIn; any other URL fails with "no network". isDone is true right after construction.
 using System;
-using System.Net;
 
 namespace UnityEngine
 {
@@ -35,7 +34,7 @@ namespace UnityEngine
 
 		public static string EscapeURL(string s)
 		{
-			return WebUtility.UrlEncode(s);
+			return Uri.EscapeDataString(s).Replace("%20", "+");
 		}
 
 		public void Dispose()
