@@ -31,9 +31,6 @@ public class AnimSequenceLogic : MonoBehaviour
 		}
     }
 
-	/// <summary>
-	/// The delay argument is passed on, but StartNextSequence always uses a fixed one-second delay.
-	/// </summary>
 	public void TriggerNextCharacterNextSpeechBox(float delay)
 	{
 		CharacterTextBox.instance.StartNextSequence(delay);

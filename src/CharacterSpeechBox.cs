@@ -7,9 +7,6 @@ public class CharacterSpeechBox : MonoBehaviour
 	public Image Character;
 	private Animation Anims;
 
-	/// <summary>
-	/// Anims is set in Start, so SetText must not be called before then.
-	/// </summary>
 	public void SetText(string text)
 	{
 		SpeechText.text = text;
@@ -24,7 +21,7 @@ public class CharacterSpeechBox : MonoBehaviour
 			Character.sprite = image;
 		}
 	}
-	void Start ()
+	void Awake ()
 	{
 		Anims = GetComponent<Animation>();	
 	}

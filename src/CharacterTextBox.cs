@@ -167,7 +167,7 @@ public class CharacterTextBox : MonoBehaviour
 	/// </summary>
 	public void StartNextSequence(float startDelay)
     {
-        StartSequence(CurrentSequenceIndex + 1, 1f, Type.Blocking);
+        StartSequence(CurrentSequenceIndex + 1, startDelay, Type.Blocking);
     }
 
     public void StartNonBlockingSequence(string tag, float startDelay)
