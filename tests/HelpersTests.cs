@@ -197,4 +197,97 @@ public class HelpersTests : EngineTest
 		Assert.Equal(1, PlayerPrefs.GetInt("CompletedTutorial"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// The tutorial box prefab: inactive, kept out of the scene.
+	static Transform BoxPrefab()
+	{
+		var go = new GameObject("TutorialBox");
+		go.SetActive(false);
+		go.AddComponent<TutorialBox>().TutorialText = Make<Text>("Text", go.transform);
+		return EngineHost.MakePrefab(go).transform;
+	}
+
+	[Fact]
+	public void TutorialLogicShowsItsBoxAfterTheDelayOrOnEntryAndTheBoxClosesWhenItsTimeRunsOut()
+	{
+		TutorialLogic fromStart = null, triggered = null;
+		Collider player = null;
+		EngineHost.BuildScene("Level", () =>
+		{
+			fromStart = Make<TutorialLogic>("FromStart");
+			fromStart.TutorialBoxPrefab = BoxPrefab();
+			fromStart.TutorialText = "Tap to fire";
+			fromStart.TutorialTime = 2f;
+			triggered = Make<BoxCollider>("Zone").gameObject.AddComponent<TutorialLogic>();
+			triggered.Type = TutorialLogic.TutType.Triggered;
+			triggered.TutorialBoxPrefab = fromStart.TutorialBoxPrefab;
+			triggered.TutorialText = "Duck";
+			player = Make<BoxCollider>("Player");
+			triggered.TriggerObject = player.transform;
+		});
+		EngineHost.RunSeconds(0.9f);
+		Assert.Null(Object.FindObjectOfType<TutorialBox>());
+		EngineHost.RunSeconds(0.2f);
+		Assert.Equal("Tap to fire", Object.FindObjectOfType<TutorialBox>().TutorialText.text);
+		EngineHost.RunSeconds(2f);
+		Assert.Null(Object.FindObjectOfType<TutorialBox>());
+		EngineHost.Trigger(triggered.GetComponent<Collider>(), Make<BoxCollider>("Rock"));
+		Assert.Null(Object.FindObjectOfType<TutorialBox>());
+		EngineHost.Trigger(triggered.GetComponent<Collider>(), player);
+		Assert.Equal("Duck", Object.FindObjectOfType<TutorialBox>().TutorialText.text);
+		EngineHost.RunSeconds(5f);
+		Assert.Null(Object.FindObjectOfType<TutorialBox>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void GameMasterShowsOneTutorialBoxAtATime()
+	{
+		EngineHost.BuildScene("Main", FirstScene.Build);
+		EngineHost.RunFrame();
+		GameMaster.instance.TutorialBoxPrefab = BoxPrefab();
+		GameMaster.instance.ShowTutorialBox("Swipe to steer", 1f);
+		GameMaster.instance.ShowTutorialBox("Ignored", 1f);
+		Assert.Single(Object.FindObjectsOfType<TutorialBox>());
+		Assert.Equal("Swipe to steer", Object.FindObjectOfType<TutorialBox>().TutorialText.text);
+		EngineHost.RunSeconds(1.1f);
+		Assert.Null(Object.FindObjectOfType<TutorialBox>());
+		GameMaster.instance.ShowTutorialBox("Again", 1f);
+		Assert.Equal("Again", Object.FindObjectOfType<TutorialBox>().TutorialText.text);
+	}
+
+	[Fact]
+	public void TutorialHUDShowsItsHintAfterStartTimeAndHidesAfterATapAndShowTime()
+	{
+		TutorialHUD hud = null;
+		var clips = new[] { new AnimationClip("TapFire", 1f), new AnimationClip("MoveTurn", 1f) };
+		EngineHost.BuildScene("Level", () =>
+		{
+			Make<CommonGameLogic>();
+			hud = Make<TutorialHUD>("HUD");
+			hud.gameObject.AddComponent<Animation>();
+			hud.Type = TutorialHUD.TutType.MoveTurn;
+			hud.Clips = clips;
+			hud.TutGroups = new[] { Make<CanvasGroup>("TapFire", hud.transform), Make<CanvasGroup>("MoveTurn", hud.transform) };
+			hud.LockControlsUntilDone = true;
+		});
+		CanvasGroup group = hud.TutGroups[1];
+		EngineHost.RunSeconds(1.9f);
+		Assert.False(group.gameObject.activeSelf);
+		Assert.False(CommonGameLogic.instance.CanUpdate());
+		EngineHost.RunSeconds(0.2f);
+		Assert.True(group.gameObject.activeSelf);
+		Assert.Same(clips[1], hud.GetComponent<Animation>().LastPlayed);
+		Assert.InRange(group.alpha, 0.05f, 0.5f);
+		Input.SetMouseButton(0, true);
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal(1f, group.alpha);
+		EngineHost.RunSeconds(2f);
+		Assert.True(group.gameObject.activeSelf);
+		Assert.False(CommonGameLogic.instance.CanUpdate());
+		EngineHost.RunSeconds(1f);
+		Assert.False(group.gameObject.activeSelf);
+		Assert.True(CommonGameLogic.instance.CanUpdate());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

@@ -85,7 +85,12 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToList())
+			{
 				go.destroyed = true;
+				// Scripts' static instances from the last run compare as null, as after a new start.
+				foreach (Component c in go.components)
+					c.destroyed = true;
+			}
 			objects.Clear();
 			sceneBuilders.Clear();
 			coroutines.Clear();
