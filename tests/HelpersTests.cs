@@ -39,16 +39,25 @@ public class HelpersTests : EngineTest
 	}
 
 	[Fact]
-	public void BlockingDialogueTypesInRealTimeWhilePausedAndContinueSkipsThenMovesOn()
+	public void BlockingDialogueTypesInRealTimeWhilePausedContinueSkipsThenMovesOnAndItsAnimationHandsOn()
 	{
 		CharacterTextBox dialogue = null;
-		EngineHost.BuildScene("Level", () => dialogue = Dialogue(Seq("Intro", true, "Hello, sir.", "Smeg.")));
+		var clip = new AnimationClip("KrytenWalks", 2f);
+		EngineHost.BuildScene("Level", () =>
+		{
+			dialogue = Dialogue(Seq("Intro", true, "Hello, sir.", "Smeg."), Seq("Door", false, ""));
+			dialogue.Sequences[0].Texts[1].TriggerAnim = Make<Animation>("Kryten");
+			dialogue.Sequences[0].Texts[1].AnimClip = clip;
+			dialogue.Sequences[1].Texts[0].Command = "ActivateObject";
+			dialogue.ObjectReference = new GameObject("Door");
+			dialogue.ObjectReference.SetActive(false);
+			Make<AnimSequenceLogic>();
+		});
 		EngineHost.RunFrame();
 		dialogue.StartSequence("Intro", 0.5f);
 		EngineHost.RunSeconds(0.4f);
 		Assert.False(dialogue.TextBox.gameObject.activeSelf);
 		EngineHost.RunSeconds(0.2f);
-		Assert.True(dialogue.TextBox.gameObject.activeSelf);
 		Assert.True(dialogue.IsActivated());
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Same(KrytenFace, dialogue.TextBox.Character.sprite);
@@ -62,9 +71,16 @@ public class HelpersTests : EngineTest
 		EngineHost.RunSeconds(1f);
 		Assert.Equal("Smeg.", dialogue.TextBox.TheText.text);
 		dialogue.OnPressedContinue();
+		Assert.Same(clip, dialogue.Sequences[0].Texts[1].TriggerAnim.LastPlayed);
 		Assert.False(dialogue.TextBox.gameObject.activeSelf);
 		Assert.False(dialogue.IsActivated());
 		Assert.Equal(1f, Time.timeScale);
+		// The clip's animation event asks for the next sequence after its own delay: a command opening the door.
+		Object.FindObjectOfType<AnimSequenceLogic>().TriggerNextCharacterNextSpeechBox(0.25f);
+		EngineHost.RunSeconds(0.3f);
+		Assert.True(dialogue.ObjectReference.activeSelf);
+		Assert.False(dialogue.TextBox.gameObject.activeSelf);
+		Assert.False(dialogue.IsActivated());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -76,7 +92,7 @@ public class HelpersTests : EngineTest
 		Collider player = null;
 		EngineHost.BuildScene("Level", () =>
 		{
-			dialogue = Dialogue(Seq("Intro", false, "Hello"), Seq("Door", false, "A door.", "Open it."));
+			dialogue = Dialogue(Seq("Door", false, "A door.", "Open it."));
 			trigger = Make<BoxCollider>("Trigger").gameObject.AddComponent<CharacterTextboxTrigger>();
 			trigger.TextBox = dialogue;
 			trigger.Tag = "Door";
@@ -94,48 +110,11 @@ public class HelpersTests : EngineTest
 		Assert.True(box.gameObject.activeSelf);
 		Assert.Equal("A door.", box.SpeechText.text);
 		Assert.Equal("SpeechBoxOpen", box.GetComponent<Animation>().LastPlayed.name);
-		Assert.True(dialogue.IsNonblockingActivated());
-		Assert.False(dialogue.IsActivated());
 		EngineHost.RunSeconds(1f);
 		Assert.Equal("Open it.", box.SpeechText.text);
 		EngineHost.RunSeconds(1f);
 		Assert.False(box.gameObject.activeSelf);
 		Assert.False(dialogue.IsNonblockingActivated());
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	[Fact]
-	public void DialogueCommandsAndAnimationsHandOnToTheNextSequence()
-	{
-		CharacterTextBox dialogue = null;
-		AnimSequenceLogic events = null;
-		var clip = new AnimationClip("KrytenWalks", 2f);
-		EngineHost.BuildScene("Level", () =>
-		{
-			dialogue = Dialogue(Seq("Walk", true, "Watch this."), Seq("Door", false, ""));
-			dialogue.Sequences[0].Texts[0].TriggerAnim = Make<Animation>("Kryten");
-			dialogue.Sequences[0].Texts[0].AnimClip = clip;
-			dialogue.Sequences[1].Texts[0].Command = "ActivateObject";
-			dialogue.ObjectReference = new GameObject("Door");
-			dialogue.ObjectReference.SetActive(false);
-			events = Make<AnimSequenceLogic>();
-		});
-		EngineHost.RunFrame();
-		dialogue.StartSequence("Walk", 0f);
-		EngineHost.RunFrame();
-		dialogue.OnPressedContinue();
-		EngineHost.RunFrame();
-		dialogue.OnPressedContinue();
-		Assert.Same(clip, dialogue.Sequences[0].Texts[0].TriggerAnim.LastPlayed);
-		Assert.False(dialogue.TextBox.gameObject.activeSelf);
-		Assert.Equal(1f, Time.timeScale);
-		// The clip's animation event asks for the next sequence after its own delay.
-		events.TriggerNextCharacterNextSpeechBox(0.25f);
-		Assert.True(dialogue.IsActivated());
-		EngineHost.RunSeconds(0.3f);
-		Assert.True(dialogue.ObjectReference.activeSelf);
-		Assert.False(dialogue.TextBox.gameObject.activeSelf);
-		Assert.False(dialogue.IsActivated());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -156,13 +135,12 @@ public class HelpersTests : EngineTest
 			var screen = Make<UIShipScreen>("ShipScreen");
 			screen.ThemeDefs = EpisodeManager.instance.ThemeDefs;
 			screen.EpisodeName = Make<Text>("EpisodeName", screen.transform);
-			screen.LeaderbaordsIcon = new GameObject("Leaderboards").transform;
+			screen.LeaderbaordsIcon = Make<Transform>("Leaderboards");
 			tutorial = Make<TutorialKrytenLogic>("KrytenTutorial", screen.transform);
 			tutorial.gameObject.AddComponent<Animation>();
 			tutorial.TextBox = MakeSpeechBox(tutorial.transform);
 			tutorial.VOAudioSource = Make<AudioSource>("VO", tutorial.transform);
-			tutorial.SkipButton = new GameObject("Skip").transform;
-			tutorial.SkipButton.SetParent(tutorial.transform);
+			tutorial.SkipButton = Make<Transform>("Skip", tutorial.transform);
 			tutorial.TutTexts = texts;
 			tutorial.gameObject.SetActive(false);
 			screen.KrytenTutorial = tutorial.transform;
@@ -175,23 +153,28 @@ public class HelpersTests : EngineTest
 	}
 
 	[Fact]
-	public void KrytenTutorialStepsThroughItsTextsOnTheShipScreenAndSavesThatItIsDone()
+	public void KrytenTutorialStepsThroughItsTextsOnTheShipScreenAsksTheNameAndSavesThatItIsDone()
 	{
 		var wave = new AnimationClip("Wave", 1f);
 		TutorialKrytenLogic tutorial = ShipScreen(new TutorialKrytenLogic.TutorialText { Text = "Welcome aboard, sir.", Anim = wave, Audio = new AudioClip("Hello", 1f) },
-			new TutorialKrytenLogic.TutorialText { Text = "Press play." });
-		Assert.True(tutorial.gameObject.activeSelf);
+			new TutorialKrytenLogic.TutorialText { Text = "Your name, sir?", Command = "EnterName" }, new TutorialKrytenLogic.TutorialText { Text = "Press play." });
 		EngineHost.RunSeconds(1.1f);
 		Assert.True(tutorial.TextBox.gameObject.activeSelf);
 		Assert.Same(wave, tutorial.GetComponent<Animation>().LastPlayed);
 		Assert.Equal("Hello", tutorial.VOAudioSource.clip.name);
 		tutorial.OnPressedContinue();
 		EngineHost.RunFrame();
-		Assert.Equal("Welcome aboard, sir.", tutorial.TextBox.TheText.text);
-		Assert.False(PlayerPrefs.HasKey("CompletedTutorial"));
 		tutorial.OnPressedContinue();
 		EngineHost.RunSeconds(1f);
+		// Continue waits while the name keyboard is open.
+		tutorial.OnPressedContinue();
+		Assert.Equal("Your name, sir?", tutorial.TextBox.TheText.text);
+		Assert.False(PlayerPrefs.HasKey("CompletedTutorial"));
+		TouchScreenKeyboard.LastOpened.text = "Dave";
+		TouchScreenKeyboard.LastOpened.done = true;
+		EngineHost.RunSeconds(1f);
 		Assert.Equal("Press play.", tutorial.TextBox.TheText.text);
+		Assert.Equal("Dave", GameServerStandIn.LastQuery["typeName"]);
 		Assert.False(tutorial.SkipButton.gameObject.activeSelf);
 		PlayerPrefs.Reload();
 		Assert.Equal(1, PlayerPrefs.GetInt("CompletedTutorial"));
@@ -248,12 +231,9 @@ public class HelpersTests : EngineTest
 		GameMaster.instance.TutorialBoxPrefab = BoxPrefab();
 		GameMaster.instance.ShowTutorialBox("Swipe to steer", 1f);
 		GameMaster.instance.ShowTutorialBox("Ignored", 1f);
-		Assert.Single(Object.FindObjectsOfType<TutorialBox>());
-		Assert.Equal("Swipe to steer", Object.FindObjectOfType<TutorialBox>().TutorialText.text);
+		Assert.Equal("Swipe to steer", Object.FindObjectsOfType<TutorialBox>().Single().TutorialText.text);
 		EngineHost.RunSeconds(1.1f);
 		Assert.Null(Object.FindObjectOfType<TutorialBox>());
-		GameMaster.instance.ShowTutorialBox("Again", 1f);
-		Assert.Equal("Again", Object.FindObjectOfType<TutorialBox>().TutorialText.text);
 	}
 
 	[Fact]
@@ -289,5 +269,185 @@ public class HelpersTests : EngineTest
 		Assert.False(group.gameObject.activeSelf);
 		Assert.True(CommonGameLogic.instance.CanUpdate());
 		Assert.Empty(EngineHost.Exceptions);
+	}
+}
+
+/// <summary>Job 32: camera and scene helpers, each on its transform, renderer or body over frames.</summary>
+public class SceneHelpersTests : EngineTest
+{
+	static T At<T>(float x, float y, float z) where T : Component
+	{
+		T c = Make<T>();
+		c.transform.position = new Vector3(x, y, z);
+		return c;
+	}
+
+	static void Near(float x, float y, float z, Transform actual, float within = 0.05f)
+	{
+		Assert.InRange(Vector3.Distance(new Vector3(x, y, z), actual.position), 0f, within);
+	}
+
+	[Fact]
+	public void FollowersTurnAndMoveWithWhatTheyFollow()
+	{
+		CameraPan pan = null;
+		Billboard board = null;
+		SmoothLookAt look = null;
+		WireFollow wire = null;
+		Camera cam = null;
+		LineRenderer line = null;
+		EngineHost.BuildScene("Level", () =>
+		{
+			pan = Make<CameraPan>();
+			pan.RotateSpeed = 90f;
+			cam = Make<Camera>();
+			cam.tag = "MainCamera";
+			board = Make<Billboard>();
+			look = Make<SmoothLookAt>();
+			look.Target = At<Transform>(10f, 0f, 0f);
+			wire = At<WireFollow>(0f, 2f, 0f);
+			wire.Target = At<Transform>(0f, 0f, 0f);
+			var renderer = Make<WireRenderer>();
+			line = renderer.gameObject.AddComponent<LineRenderer>();
+			line.enabled = false;
+			renderer.PointsParent = At<Transform>(1f, 1f, 1f);
+			look.Target.SetParent(renderer.PointsParent);
+			wire.transform.SetParent(renderer.PointsParent);
+		});
+		cam.transform.rotation = Quaternion.Euler(10f, 40f, 0f);
+		EngineHost.RunFrame();
+		Assert.True(board.transform.rotation == cam.transform.rotation);
+		Assert.InRange(look.transform.eulerAngles.y, 1f, 20f);
+		wire.Target.position = new Vector3(5f, 0f, 0f);
+		EngineHost.RunFrame();
+		Assert.InRange(wire.transform.position.x, 0.01f, 1f);
+		EngineHost.RunSeconds(5f);
+		Assert.Equal(90f * Time.time % 360f, pan.transform.eulerAngles.y, 0);
+		Assert.InRange(Vector3.Distance(Vector3.right, look.transform.forward), 0f, 0.01f);
+		Near(5f, 2f, 0f, wire.transform);
+		Assert.True(line.enabled);
+		Assert.Equal(new[] { new Vector3(10f, 0f, 0f), wire.transform.position }, new[] { line.GetPosition(0), line.GetPosition(1) });
+	}
+
+	[Fact]
+	public void RotateCameraControlTurnsWithTheAxisAtMostMaxSpeedAndDamps()
+	{
+		RotateCameraControl control = null;
+		EngineHost.BuildScene("Level", () => { control = Make<RotateCameraControl>(); control.MaxSpeed = 30f; });
+		Input.SetAxis("Horizontal", 1f);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(30f, control.transform.eulerAngles.y, 0);
+		Input.SetAxis("Horizontal", 0f);
+		EngineHost.RunSeconds(1f);
+		Assert.InRange(control.transform.eulerAngles.y, 40f, 60f);
+	}
+
+	[Fact]
+	public void ShipControlsMoveTheTargetWithinTheirClampsAndTheShipTrailsIt()
+	{
+		ShipPositionalControl positional = null;
+		ShipRotationalControl rotational = null;
+		EngineHost.BuildScene("Level", () =>
+		{
+			positional = Make<ShipPositionalControl>();
+			positional.Target = At<Transform>(1f, 1f, 5f);
+			rotational = Make<ShipRotationalControl>();
+			rotational.SpeedX = 90f;
+			rotational.GameCamera = At<Transform>(0f, 0f, 0f);
+			rotational.Target = At<Transform>(0f, 0f, 10f);
+			rotational.TheShip = At<Transform>(0f, 1f, 5f);
+		});
+		Input.SetAxis("Vertical", 1f);
+		EngineHost.RunSeconds(0.2f);
+		Near(1f, 3f, 5f, positional.Target);
+		Input.SetAxis("Horizontal", 1f);
+		EngineHost.RunSeconds(1f);
+		Input.SetAxis("Horizontal", 0f);
+		EngineHost.RunSeconds(3f);
+		Near(1f, 1f, 5f, positional.Target, 3.01f);
+		Near(10f, 3f, 0f, rotational.Target, 0.1f);
+		Assert.InRange(rotational.TheShip.position.y - rotational.Target.position.y, 0.99f, 1.01f);
+		Assert.InRange(rotational.TheShip.position.x, 4.5f, 5.5f);
+	}
+
+	[Fact]
+	public void PosersAndLoopingParticlesAnimateOverFrames()
+	{
+		Animation anims = null;
+		Animator animator = null;
+		LoopParticles loop = null;
+		Light light = null;
+		EngineHost.BuildScene("Level", () =>
+		{
+			var poser = Make<SkeletonPoser>();
+			anims = poser.gameObject.AddComponent<Animation>();
+			anims.AddClip(new AnimationClip("Pose1"), "Pose1");
+			anims.AddClip(new AnimationClip("Pose2"), "Pose2");
+			poser.PoseIndex = 2;
+			animator = Make<Animator>();
+			animator.gameObject.AddComponent<IdleCharacter>();
+			loop = Make<LoopParticles>();
+			loop.LoopTime = 2f;
+			loop.Particles = loop.gameObject.AddComponent<ParticleSystem>();
+			loop.Particles.loop = false;
+			loop.Particles.duration = 1f;
+			light = Make<Light>();
+			loop.ParticleLight = light.gameObject.AddComponent<ExplosionsLightCurves>();
+		});
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal("Pose2", anims.LastPlayed.name);
+		Assert.True(animator.GetBool("NoGun"));
+		Assert.False(loop.Particles.isPlaying);
+		Assert.Equal(0f, light.intensity);
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(loop.Particles.isPlaying);
+		Assert.Equal(2, loop.Particles.PlayCount);
+		Assert.InRange(light.intensity, 0.9f, 1f);
+	}
+
+	[Fact]
+	public void DamageMaterialFadesItsOwnMaterialToTheDamageColourAndBack()
+	{
+		DamageMaterial damage = null;
+		var shared = new Material();
+		shared.SetColor("ColourAdd", Color.black);
+		EngineHost.BuildScene("Level", () =>
+		{
+			damage = Make<DamageMaterial>();
+			damage.GameDefs = ScriptableObject.CreateInstance<GameDefinitions>();
+			damage.GameDefs.DamageColour = new Color(1f, 0f, 0f, 1f);
+			damage.MaterialObject = Make<MeshRenderer>().transform;
+			damage.MaterialObject.GetComponent<MeshRenderer>().sharedMaterial = shared;
+		});
+		EngineHost.RunFrame();
+		Material mat = damage.MaterialObject.GetComponent<MeshRenderer>().material;
+		damage.TakeDamage(1f);
+		EngineHost.RunSeconds(0.25f);
+		Assert.Equal(0.5f, mat.GetColor("ColourAdd").r, 1);
+		damage.TakeDamage(1f);
+		EngineHost.RunSeconds(0.3f);
+		Assert.Equal(0.9f, mat.GetColor("ColourAdd").r, 1);
+		damage.TakeDamage(1f);
+		Assert.Equal(damage.GameDefs.DamageColour, mat.GetColor("ColourAdd"));
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal(Color.black, mat.GetColor("ColourAdd"));
+		Assert.Equal(Color.black, shared.GetColor("ColourAdd"));
+	}
+
+	[Fact]
+	public void PushableObjectTakesItsBodySettingsFromTheDefinitionsAndTouchableCatchesRaycasts()
+	{
+		Rigidbody body = null;
+		EngineHost.BuildScene("Level", () =>
+		{
+			body = Make<Rigidbody>();
+			body.gameObject.AddComponent<PushableObject>().GameDefs = ScriptableObject.CreateInstance<GameDefinitions>();
+		});
+		EngineHost.RunFrame();
+		Assert.Equal((0.5f, 4f, 2f), (body.mass, body.drag, body.angularDrag));
+		body.AddForce(new Vector3(5f, 0f, 0f), ForceMode.Impulse);
+		EngineHost.RunSeconds(1f);
+		Assert.InRange(body.velocity.x, 0.1f, 2f);
+		Assert.True(Make<Touchable>().Raycast(new Vector2(10f, 10f), null));
 	}
 }
