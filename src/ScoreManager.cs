@@ -236,10 +236,6 @@ public class ScoreManager : MonoBehaviour
         episodes.SequenceIndex = EpisodeSequenceIndices[episodes.EpisodeIndex];
     }
 
-    /// <summary>
-    /// Does not call PlayerPrefs.Save itself; SetGameScores calls SaveScores first, and that call
-    /// saves.
-    /// </summary>
     public void SaveGameData()
     {
         EpisodeManager episodes = EpisodeManager.instance;
@@ -258,6 +254,12 @@ public class ScoreManager : MonoBehaviour
 
         keyName = "CollectedItems";
         PlayerPrefs.SetInt(keyName, CollectedItems);
+
+        keyName = "TotalEnergyScore";
+        PlayerPrefs.SetInt(keyName, TotalEnergy);
+
+        keyName = "AdditionalScore";
+        PlayerPrefs.SetInt(keyName, AdditionalScore);
 
 
         for (int i = 0; i < episodes.Episodes.Episodes.Count; ++i)
@@ -286,6 +288,7 @@ public class ScoreManager : MonoBehaviour
             keyName = "FinishedEpisode" + (i + 1);
             PlayerPrefs.SetInt(keyName, HasFinishedEpisode[i]);
         }
+        PlayerPrefs.Save();
     }
 
     /// <summary>
