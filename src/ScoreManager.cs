@@ -337,8 +337,10 @@ public class ScoreManager : MonoBehaviour
         LoadGameData();
         
 
-        // Counts this launch. The count is persisted only on the next SaveGameData.
+        // Counts this launch. The count is written to file only on the next SaveGameData, but is set
+        // at once so the ship screen's LoadGameData does not take it back.
         NumPlays++;
+        PlayerPrefs.SetInt("NumPlays", NumPlays);
     }
 
     private GameStageScore GetGameStageScore(GameDefinitions.EpisodeGameDefinition game, int stage)
