@@ -134,6 +134,9 @@ public class ShellTests : EngineTest
 	}
 
 	static MessageScreenLogic Message() { return Object.FindObjectOfType<MessageScreenLogic>(); }
+	static UIShipScreen Ship() { return Object.FindObjectOfType<UIShipScreen>(); }
+	static TabScreen Tab() { return GameMaster.instance.GetTabScreen(); }
+	static string[] Scores(int episode) { return Tab().EpisodeChapterButtons[episode].GetComponentsInChildren<Text>().Where(t => t.name == "Score").Select(t => t.text).ToArray(); }
 
 	[Fact]
 	public void LogOnSendsStateAndAppliesEachReplyKey()
@@ -144,9 +147,8 @@ public class ShellTests : EngineTest
 		SocialHandler.instance.FacebookLogin();
 		LogOn("playerID=7,message=Hello,predac=100,bartle=60,wrent1=2,wrent2=1");
 		var q = GameServerStandIn.LastQuery;
-		Assert.Equal(("0", "Dave", "G42", "fb9", "dave@example.com", "1"), (q["playerID"], q["userName"], q["GCID"], q["fbID"], q["email"], q["numPlays"]));
-		Assert.Equal(DatabaseInterface.instance.UniqueID, q["uniqueID"]);
 		var db = DatabaseInterface.instance;
+		Assert.Equal(("0", db.UniqueID, "Dave", "G42", "fb9", "dave@example.com", "1"), (q["playerID"], q["uniqueID"], q["userName"], q["GCID"], q["fbID"], q["email"], q["numPlays"]));
 		Assert.Equal((7, "Hello", true, true), (db.PlayerID, db.DBMessage, db.PendingMessage, db.PendingChange));
 		Assert.Equal((100f, 60, 1), (SM.TotalScore, SM.TotalEnergy, SM.ShipLevel));
 		Assert.Equal(new[] { 2, 1 }, EM.EpisodeGamesUnlockedOverride);
@@ -183,24 +185,21 @@ public class ShellTests : EngineTest
 		Boot();
 		LogOn("message=Update");
 		Load("ShipScreen");
-		var tutorial = Object.FindObjectOfType<UIShipScreen>().KrytenTutorial.GetComponent<TutorialKrytenLogic>();
-		Assert.True(tutorial.gameObject.activeSelf);
-		Assert.Null(Message());
-		Assert.Equal("EPISODE ONE", Object.FindObjectOfType<UIShipScreen>().EpisodeName.text);
+		var tutorial = Ship().KrytenTutorial.GetComponent<TutorialKrytenLogic>();
+		Assert.True(tutorial.gameObject.activeSelf && Message() == null);
+		Assert.Equal("EPISODE ONE", Ship().EpisodeName.text);
 		Until(() => PlayerPrefs.GetInt("CompletedTutorial") == 1);
 		Assert.Equal("Hello.", tutorial.TextBox.SpeechText);
 
 		GameMaster.instance.StartGame();
 		Until(() => Message() != null);
-		Assert.False(Object.FindObjectOfType<UIShipScreen>().KrytenTutorial.gameObject.activeSelf);
-		Assert.False(DatabaseInterface.instance.PendingMessage);
+		Assert.False(Ship().KrytenTutorial.gameObject.activeSelf || DatabaseInterface.instance.PendingMessage);
 		Assert.Equal("GREAT NEWS! THERE'S A NEW UPDATE AVAILABLE TO DOWNLOAD.", Message().Message.text);
 		Message().OnPressedOK();
 		Assert.Equal("market://details?id=uk.co.fenromex.rdxi", Application.OpenedURLs.Last());
-		var ship = Object.FindObjectOfType<UIShipScreen>();
-		ship.OnPressedLeadboards();
+		Ship().OnPressedLeadboards();
 		Assert.Equal(1, Social.LeaderboardUIShown);
-		ship.OnPressedPlay();
+		Ship().OnPressedPlay();
 		Until(() => Scene() == "BasicCutscene");
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -217,15 +216,13 @@ public class ShellTests : EngineTest
 		Boot();
 		LogOn("message=Hello Dave");
 		Load("ShipScreen");
-		Assert.Equal("EPISODE TWO", Object.FindObjectOfType<UIShipScreen>().EpisodeName.text);
+		Assert.Equal("EPISODE TWO", Ship().EpisodeName.text);
 		Assert.Equal("Hello Dave", Message().Message.text);
 		Assert.Equal(4, SM.NumPlays);
-		Object.FindObjectOfType<UIShipScreen>().OnPressedPlay();
+		Ship().OnPressedPlay();
 		Until(() => Scene() == "RimmerHostage");
 		Assert.Empty(EngineHost.Exceptions);
 	}
-
-	static TabScreen Tab() { return GameMaster.instance.GetTabScreen(); }
 
 	[Fact]
 	public void TabScreenPausesAndEachPanelAndButtonActs()
@@ -242,8 +239,7 @@ public class ShellTests : EngineTest
 		EngineHost.RunFrame();
 		TabScreen tab = Tab();
 		Assert.True(tab.Episodes.activeSelf && !tab.Profile.activeSelf && !tab.Collections.activeSelf);
-		Text[] scores = tab.EpisodeChapterButtons[0].GetComponentsInChildren<Text>().Where(t => t.name == "Score").ToArray();
-		Assert.Equal(new[] { "1250" }, scores.Select(t => t.text));
+		Assert.Equal(new[] { "1250" }, Scores(0));
 		Assert.Equal(("7", "COLLECTIONS 1/3", "FACEBOOK LOGIN"), (tab.PlayerID.text, tab.CollectedText.text, tab.FacebookText.text));
 
 		tab.OnSelectEpisode(1);
@@ -293,7 +289,7 @@ public class ShellTests : EngineTest
 		Tab().OnUnlockEpisode();
 		Assert.Equal("EPISODE 2 UNLOCKED.\nWOULD YOU LIKE TO PLAY IT NOW?", Message().Message.text);
 		Assert.False(Tab().UnlockEpisode.activeSelf);
-		Assert.Equal(new[] { "0", "LOCKED" }, Tab().EpisodeChapterButtons[1].GetComponentsInChildren<Text>().Where(t => t.name == "Score").Select(t => t.text));
+		Assert.Equal(new[] { "0", "LOCKED" }, Scores(1));
 		Message().OnPressedCancel();
 		EngineHost.RunFrame();
 		Tab().OnSelectEpisode(0);
