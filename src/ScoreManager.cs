@@ -236,6 +236,10 @@ public class ScoreManager : MonoBehaviour
         episodes.SequenceIndex = EpisodeSequenceIndices[episodes.EpisodeIndex];
     }
 
+    /// <summary>
+    /// Does not call PlayerPrefs.Save itself; SetGameScores calls SaveScores first, and that call
+    /// saves.
+    /// </summary>
     public void SaveGameData()
     {
         EpisodeManager episodes = EpisodeManager.instance;
@@ -288,7 +292,6 @@ public class ScoreManager : MonoBehaviour
             keyName = "FinishedEpisode" + (i + 1);
             PlayerPrefs.SetInt(keyName, HasFinishedEpisode[i]);
         }
-        PlayerPrefs.Save();
     }
 
     /// <summary>

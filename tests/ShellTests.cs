@@ -159,6 +159,7 @@ public class ShellTests : EngineTest
 		Assert.Empty(EngineHost.Exceptions);
 
 		// A new run reads back what the replies changed.
+		PlayerPrefs.Reload();
 		EngineHost.Reset();
 		Boot();
 		Assert.Equal((7, 100, 2, 1), (SM.TotalEnergy, SM.AdditionalScore, EM.EpisodeGamesUnlockedOverride[0], EM.EpisodeGamesUnlockedOverride[1]));

@@ -144,13 +144,19 @@ namespace UnityEngine
 			File.WriteAllLines(FilePath, lines);
 		}
 
-		/// <summary>Forgets what is in memory, so the next read comes from the saved file, as in a new run.</summary>
+		/// <summary>The app quits (the engine then writes the prefs, as Save does) and a new run reads them back.</summary>
 		public static void Reload()
+		{
+			if (loaded)
+				Save();
+			values.Clear();
+			loaded = false;
+		}
+		internal static void Reset()
 		{
 			values.Clear();
 			loaded = false;
 		}
-		internal static void Reset() { Reload(); }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
