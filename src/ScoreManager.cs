@@ -328,6 +328,8 @@ public class ScoreManager : MonoBehaviour
             }
         }
 
+        TotalScore += AdditionalScore;
+
         // Must run after LoadScores has restored TotalEnergy, or the level would come from 0.
         ShipLevel = CalcShipLevel(TotalEnergy);
 
@@ -559,8 +561,8 @@ public class ScoreManager : MonoBehaviour
 
     /// <summary>
     /// Each level's threshold is the previous one times NextLevelFactor, rounded up to a multiple
-    /// of 100. With the defaults: 50, then 75 rounds to 100, 150 stays 150, 225 rounds to 300. So
-    /// 160 energy is level 3.
+    /// of 100. With the defaults: 50, then 75 rounds to 100, 150 rounds to 200, 300 stays 300. So
+    /// 160 energy is level 2.
     /// </summary>
     public int CalcShipLevel(int energy)
     {

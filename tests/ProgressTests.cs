@@ -159,4 +159,90 @@ public class ProgressTests : EngineTest
 		Assert.Equal(2, EpisodeManager.instance.SequenceIndex);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	static ScoreHUD Hud()
+	{
+		var hud = Make<ScoreHUD>();
+		hud.MainScoreText = Make<Text>("Score", hud.transform);
+		hud.EnergyScoreText = Make<Text>("Energy", hud.transform);
+		hud.ShipLevelText = Make<Text>("Level", hud.transform);
+		hud.ProfilePic = Make<Image>("Pic", hud.transform);
+		hud.EnergyFill = Make<Image>("Fill", hud.transform);
+		EngineHost.RunFrame();
+		return hud;
+	}
+
+	[Fact]
+	public void ScoresCountAndSaveAndANewScoreManagerReadsThemBack()
+	{
+		Boot();
+		ScoreManager scores = ScoreManager.instance;
+		EpisodeManager.instance.SequenceIndex = 1;
+		EpisodeManager.instance.ContinueGame();
+		GameDefinitions.EpisodeGameDefinition game = EpisodeManager.instance.GetCurrentSubGame();
+		Until(() => Scene() == "Gunner1");
+		ScoreHUD hud = Hud();
+		scores.SetGameScores(game, 0, 0.8f, 30);
+		Assert.Equal(0, scores.TotalEnergy); // totals wait for the last stage
+		scores.AddPoints(100);
+		scores.SetGameScores(game, 1, 0.6f, 40);
+		scores.CollectItem(3);
+		ScoreManager.GameStageScore all = scores.AllStagesScore();
+		Assert.Equal((3500, 3850, 70, 3850, 0), (all.PerformanceScore, all.CurrentScore, all.EnergyCollected, all.BestScore, all.PreviousBestScore));
+		Assert.Equal((70, 1, 3950f), (scores.TotalEnergy, scores.ShipLevel, scores.TotalScore));
+		scores.AddEnergy(0);
+		Assert.Equal(("3950", "70", "2", 0.4f), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text, hud.EnergyFill.fillAmount));
+
+		PlayerPrefs.Save();
+		EngineHost.Reset();
+		PlayerPrefs.Reload();
+		Boot();
+		scores = ScoreManager.instance;
+		EpisodeManager.instance.ContinueGame(); // the saved story goes on at the subgame
+		Until(() => Scene() == "Gunner1");
+		Assert.Equal(2, scores.NumGames);
+		all = scores.AllStagesScore();
+		Assert.Equal((3500, 70, 3850), (all.PerformanceScore, all.EnergyCollected, all.BestScore));
+		Assert.Equal((70, 1, 3950f, 2), (scores.TotalEnergy, scores.ShipLevel, scores.TotalScore, scores.NumPlays));
+		Assert.True(scores.HasCollectedItem(3));
+		Assert.False(scores.HasCollectedItem(2));
+		hud = Hud();
+		Assert.Equal(("3950", "70", "2"), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(0, 0)]
+	[InlineData(49, 0)]
+	[InlineData(50, 1)]
+	[InlineData(99, 1)]
+	[InlineData(100, 2)]
+	[InlineData(199, 2)]
+	[InlineData(200, 3)]
+	[InlineData(299, 3)]
+	[InlineData(300, 4)]
+	public void ShipLevelThresholdsRiseByHalfRoundedUpToHundreds(int energy, int level)
+	{
+		Boot();
+		ScoreManager.instance.AddEnergy(energy);
+		Assert.Equal(level, ScoreManager.instance.ShipLevel);
+		Assert.Equal(level * 0.1f, ScoreManager.instance.GetShipLevelBonus(), 4);
+	}
+
+	[Fact]
+	public void AWorseReplayKeepsTheBestScoreAndAddsItsEnergyAgain()
+	{
+		Boot();
+		ScoreManager scores = ScoreManager.instance;
+		EpisodeManager.instance.SequenceIndex = 1;
+		EpisodeManager.instance.ContinueGame();
+		GameDefinitions.EpisodeGameDefinition game = EpisodeManager.instance.GetCurrentSubGame();
+		scores.SetGameScores(game, 0, 0.8f, 30);
+		scores.SetGameScores(game, 1, 0.6f, 40);
+		scores.SetGameScores(game, 0, 0.2f, 5);
+		scores.SetGameScores(game, 1, 0.2f, 5);
+		ScoreManager.GameStageScore all = scores.AllStagesScore();
+		Assert.Equal((1000, 1100, 3850, 3850), (all.PerformanceScore, all.CurrentScore, all.BestScore, all.PreviousBestScore));
+		Assert.Equal((80, 3850f, 1000), (scores.TotalEnergy, scores.TotalScore, scores.GetGameScore(0, 0)));
+	}
 }
