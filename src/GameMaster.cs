@@ -293,7 +293,7 @@ public class GameMaster : MonoBehaviour
 		if (Tutorial == null)
 		{
 			Tutorial = Instantiate(TutorialBoxPrefab) as Transform;
-			TutorialBoxPrefab.gameObject.SetActive(true);
+			Tutorial.gameObject.SetActive(true);
 			TutorialBox tut = Tutorial.GetComponent<TutorialBox>();
 			if (tut)
 			{

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Who = CommonDefs.CharacterName;
 
 /// <summary>Jobs 8 to 11: cutscene, scores and save, overlay screens, episode purchase.</summary>
 public class ProgressTests : EngineTest
@@ -9,29 +10,74 @@ public class ProgressTests : EngineTest
 	static readonly Sprite ListerFace = Sprite.Create(new Texture2D(200, 400), new Rect(0, 0, 200, 400), Vector2.zero);
 	static readonly Sprite KrytenFace = Sprite.Create(new Texture2D(300, 200), new Rect(0, 0, 300, 200), Vector2.zero);
 
-	// The first scene with two episodes (so the store sells one) and portraits for the cutscene's speakers; the
-	// cutscene and the subgame are registered. Returns once the startup logos have loaded.
-	static void Boot(System.Action more = null)
+	// The first scene with two episodes (so the store sells one), portraits, overlays and tab screen with their
+	// parts, and the scenes the story loads. Returns once the startup logos have loaded.
+	static void Boot(System.Action<List<EpisodeDefs.EpisodeSequence>> more = null)
 	{
 		EngineHost.BuildScene("Main", () =>
 		{
 			FirstScene.Build();
 			var episodes = Object.FindObjectOfType<EpisodeManager>();
-			EpisodeDefs.EpisodeDefinition one = episodes.Episodes.Episodes[0];
-			one.Sequences[1].DialogueSeq = new EpisodeDefs.DialogueSequence(); // as the engine deserialises every sequence
-			episodes.Episodes.Episodes.Add(new EpisodeDefs.EpisodeDefinition { EpisodeName = "EPISODE TWO", Sequences = one.Sequences });
+			List<EpisodeDefs.EpisodeSequence> story = episodes.Episodes.Episodes[0].Sequences;
+			story[1].DialogueSeq = new EpisodeDefs.DialogueSequence(); // as the engine deserialises every sequence
+			episodes.Episodes.Episodes.Add(new EpisodeDefs.EpisodeDefinition { EpisodeName = "Episode Two", Sequences = story });
 			episodes.Games.EpisodeGameStartIndex = new[] { 0, 0 };
+			episodes.Games.GameIntroTextPrefab = Overlay<IntroTextLogic>();
 			episodes.Characters.CharacterImages = new[]
 			{
-				new CharacterDefinitions.CharacterImage { Character = CommonDefs.CharacterName.Lister, ImageSources = new[] { ListerFace } },
-				new CharacterDefinitions.CharacterImage { Character = CommonDefs.CharacterName.Kryten, ImageSources = new[] { KrytenFace } },
-				new CharacterDefinitions.CharacterImage { Character = CommonDefs.CharacterName.Jim, ImageSources = new[] { KrytenFace } },
+				new CharacterDefinitions.CharacterImage { Character = Who.Lister, ImageSources = new[] { ListerFace } },
+				new CharacterDefinitions.CharacterImage { Character = Who.Kryten, ImageSources = new[] { KrytenFace } },
+				new CharacterDefinitions.CharacterImage { Character = Who.Jim, ImageSources = new[] { KrytenFace } },
 			};
+			var master = Object.FindObjectOfType<GameMaster>();
+			master.ResultsPrefab = Overlay<ResultsScreenLogic>();
+			master.FailedPrefab = Overlay<FailedScreenLogic>();
+			master.UpgradeScreenPrefab = Overlay<UpgradeScreenLogic>();
+			master.MessageScreenPrefab = Overlay<MessageScreenLogic>();
+			AudioSource voice = master.MessageScreenPrefab.GetComponent<MessageScreenLogic>().UpdateVO;
+			(voice.clip, voice.playOnAwake) = (new AudioClip("Update", 3f), false);
+			master.TutorialBoxPrefab = Overlay<TutorialBox>();
+			master.TabScreenPrefab = Overlay<TabScreen>();
+			master.TabScreenPrefab.GetComponent<TabScreen>().Games = episodes.Games;
 			EngineHost.RegisterScene("BasicCutscene", () => CutsceneScene(episodes.ThemeDefs));
-			EngineHost.RegisterScene("Gunner1", null);
-			more?.Invoke();
+			foreach (string game in new[] { "Gunner", "Gunner1", "Gunner2" })
+				EngineHost.RegisterScene(game, () => Make<CommonGameLogic>().HUDCanvas = new GameObject("HUD").transform);
+			EngineHost.RegisterScene("ShipScreen", null);
+			more?.Invoke(story);
 		});
 		Until(() => Scene() == "StartupLogos");
+	}
+
+	// Gives each empty public field of engine type its own child object (arrays get four), as the prefab holds them.
+	static T Fill<T>(T c) where T : Component
+	{
+		foreach (var f in c.GetType().GetFields())
+		{
+			System.Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			if (f.GetValue(c) != null || t.Namespace == null || !t.Namespace.StartsWith("UnityEngine") || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+				continue;
+			var parts = System.Array.CreateInstance(t, f.FieldType.IsArray ? 4 : 1);
+			for (int i = 0; i < parts.Length; i++)
+			{
+				var go = new GameObject(f.Name + i);
+				go.transform.SetParent(c.transform, false);
+				if (t == typeof(Button))
+					go.AddComponent<Image>();
+				parts.SetValue(t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.AddComponent(t), i);
+			}
+			f.SetValue(c, f.FieldType.IsArray ? parts : parts.GetValue(0));
+		}
+		return c;
+	}
+
+	static Transform Overlay<T>() where T : Component
+	{
+		var go = new GameObject(typeof(T).Name);
+		go.AddComponent<RectTransform>();
+		go.AddComponent<AudioSource>();
+		go.SetActive(false);
+		Fill(go.AddComponent<T>());
+		return EngineHost.MakePrefab(go).transform;
 	}
 
 	static void CutsceneScene(ThemeDefinitions themes)
@@ -41,21 +87,11 @@ public class ProgressTests : EngineTest
 		face.gameObject.AddComponent<RectTransform>();
 		face.sprite = Sprite.Create(new Texture2D(100, 400), new Rect(0, 0, 100, 400), Vector2.zero);
 		cut.Character = face.gameObject.AddComponent<CutSceneCharacter>();
-		cut.TheSpeechBox = Make<SpeechBox>("SpeechBox", cut.transform);
-		cut.TheSpeechBox.TheText = Make<Text>("Text", cut.TheSpeechBox.transform);
-		cut.TheSpeechBox.TextTyping = Make<AudioSource>("Typing", cut.TheSpeechBox.transform);
-		cut.TheSpeechBox.TextSkipped = Make<AudioSource>("Skipped", cut.TheSpeechBox.transform);
-		cut.Background = Make<RawImage>("Background", cut.transform);
+		cut.TheSpeechBox = Fill(Make<SpeechBox>("SpeechBox", cut.transform));
 		cut.ThemeDefs = themes;
-		cut.SpeechBoxNodes = new Transform[4];
+		Fill(cut).CutsceneAnims.AddClip(new AnimationClip("Intro", 2f), "Intro");
 		for (int i = 0; i < 4; i++)
-		{
-			cut.SpeechBoxNodes[i] = new GameObject("Node" + i).transform;
 			cut.SpeechBoxNodes[i].position = new Vector3(i * 100f, 0f, 0f);
-		}
-		cut.CutsceneAnims = cut.gameObject.AddComponent<Animation>();
-		cut.CutsceneAnims.AddClip(new AnimationClip("Intro", 2f), "Intro");
-		cut.HideWhenSpeechBoxIsVisible = new GameObject[0];
 	}
 
 	static string Scene()
@@ -70,6 +106,20 @@ public class ProgressTests : EngineTest
 		Assert.True(done());
 	}
 
+	static T Find<T>() where T : Object
+	{
+		return Object.FindObjectOfType<T>();
+	}
+
+	// Plays on from the saved story to the subgame's first stage scene.
+	static GameDefinitions.EpisodeGameDefinition StartSubgame()
+	{
+		EpisodeManager.instance.SequenceIndex = 1;
+		EpisodeManager.instance.ContinueGame();
+		Until(() => Scene() == "Gunner1");
+		return EpisodeManager.instance.GetCurrentSubGame();
+	}
+
 	[Fact]
 	public void CutsceneShowsEachLineWithPortraitAndContinueMovesTheStoryOn()
 	{
@@ -77,7 +127,7 @@ public class ProgressTests : EngineTest
 		EpisodeManager.instance.ContinueGame();
 		Until(() => Scene() == "BasicCutscene");
 		EngineHost.RunSeconds(1.5f);
-		var cut = Object.FindObjectOfType<UICutscene>();
+		var cut = Find<UICutscene>();
 		Assert.Same(EpisodeManager.instance.ThemeDefs.Backgrounds[0].Texture, cut.Background.texture);
 		Assert.Equal("Where are we?", cut.TheSpeechBox.TheText.text);
 		Assert.Same(ListerFace, cut.Character.ImageComp.sprite);
@@ -95,33 +145,25 @@ public class ProgressTests : EngineTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	static EpisodeDefs.EpisodeSequence Cutscene(CommonDefs.Location where, params (CommonDefs.CharacterName who, string text)[] lines)
-	{
-		var seq = new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.Cutscene, DialogueSeq = new EpisodeDefs.DialogueSequence { Background = where } };
-		foreach (var line in lines)
-			seq.DialogueSeq.TextSequence.Add(new EpisodeDefs.DialogueText { Character = line.who, Text = line.text });
-		return seq;
-	}
-
 	[Fact]
 	public void CutsceneSwapsBackgroundsForSpecialSpeakersPlaysAnimationsAndSkips()
 	{
 		var bg = new Dictionary<CommonDefs.Location, Texture>();
-		Boot(() =>
+		Boot(story =>
 		{
-			var themes = Object.FindObjectOfType<EpisodeManager>().ThemeDefs;
 			var list = new List<ThemeDefinitions.BackgroundDefinition>();
 			foreach (var place in new[] { CommonDefs.Location.Starbug, CommonDefs.Location.Exponoids, CommonDefs.Location.TaldaRia })
 				list.Add(new ThemeDefinitions.BackgroundDefinition { Name = place, Texture = bg[place] = new Texture2D(1, 1) });
-			themes.Backgrounds = list.ToArray();
-			Object.FindObjectOfType<EpisodeManager>().Episodes.Episodes[0].Sequences.Insert(0, Cutscene(CommonDefs.Location.TaldaRia,
-				(CommonDefs.CharacterName.Exponoid, "We come."), (CommonDefs.CharacterName.Lister, "Smeg."),
-				(CommonDefs.CharacterName.Lister, "<PlayAnim>Intro"), (CommonDefs.CharacterName.Jim, "Hi.")));
+			Find<EpisodeManager>().ThemeDefs.Backgrounds = list.ToArray();
+			var seq = new EpisodeDefs.EpisodeSequence { DialogueSeq = new EpisodeDefs.DialogueSequence { Background = CommonDefs.Location.TaldaRia } };
+			foreach (var (who, text) in new[] { (Who.Exponoid, "We come."), (Who.Lister, "Smeg."), (Who.Lister, "<PlayAnim>Intro"), (Who.Jim, "Hi.") })
+				seq.DialogueSeq.TextSequence.Add(new EpisodeDefs.DialogueText { Character = who, Text = text });
+			story.Insert(0, seq);
 		});
 		EpisodeManager.instance.ContinueGame();
 		Until(() => Scene() == "BasicCutscene");
 		EngineHost.RunFrame();
-		var cut = Object.FindObjectOfType<UICutscene>();
+		var cut = Find<UICutscene>();
 		Assert.Same(bg[CommonDefs.Location.Exponoids], cut.Background.texture);
 		Assert.False(cut.Character.gameObject.activeSelf);
 		Assert.Equal(cut.SpeechBoxNodes[1].position, cut.TheSpeechBox.transform.position);
@@ -129,7 +171,6 @@ public class ProgressTests : EngineTest
 		Assert.Equal(1, EpisodeManager.instance.DialogIndex);
 
 		EngineHost.RunSeconds(1.5f);
-
 		cut.OnPressedContinue();
 		Assert.Same(bg[CommonDefs.Location.TaldaRia], cut.Background.texture);
 		Assert.True(cut.Character.gameObject.activeSelf);
@@ -160,28 +201,14 @@ public class ProgressTests : EngineTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	static ScoreHUD Hud()
-	{
-		var hud = Make<ScoreHUD>();
-		hud.MainScoreText = Make<Text>("Score", hud.transform);
-		hud.EnergyScoreText = Make<Text>("Energy", hud.transform);
-		hud.ShipLevelText = Make<Text>("Level", hud.transform);
-		hud.ProfilePic = Make<Image>("Pic", hud.transform);
-		hud.EnergyFill = Make<Image>("Fill", hud.transform);
-		EngineHost.RunFrame();
-		return hud;
-	}
-
 	[Fact]
 	public void ScoresCountAndSaveAndANewScoreManagerReadsThemBack()
 	{
 		Boot();
 		ScoreManager scores = ScoreManager.instance;
-		EpisodeManager.instance.SequenceIndex = 1;
-		EpisodeManager.instance.ContinueGame();
-		GameDefinitions.EpisodeGameDefinition game = EpisodeManager.instance.GetCurrentSubGame();
-		Until(() => Scene() == "Gunner1");
-		ScoreHUD hud = Hud();
+		GameDefinitions.EpisodeGameDefinition game = StartSubgame();
+		ScoreHUD hud = Fill(Make<ScoreHUD>());
+		EngineHost.RunFrame();
 		scores.SetGameScores(game, 0, 0.8f, 30);
 		Assert.Equal(0, scores.TotalEnergy); // totals wait for the last stage
 		scores.AddPoints(100);
@@ -200,13 +227,13 @@ public class ProgressTests : EngineTest
 		scores = ScoreManager.instance;
 		EpisodeManager.instance.ContinueGame(); // the saved story goes on at the subgame
 		Until(() => Scene() == "Gunner1");
-		Assert.Equal(2, scores.NumGames);
 		all = scores.AllStagesScore();
 		Assert.Equal((3500, 70, 3850), (all.PerformanceScore, all.EnergyCollected, all.BestScore));
-		Assert.Equal((70, 1, 3950f, 2), (scores.TotalEnergy, scores.ShipLevel, scores.TotalScore, scores.NumPlays));
+		Assert.Equal((70, 1, 3950f, 2, 2), (scores.TotalEnergy, scores.ShipLevel, scores.TotalScore, scores.NumPlays, scores.NumGames));
 		Assert.True(scores.HasCollectedItem(3));
 		Assert.False(scores.HasCollectedItem(2));
-		hud = Hud();
+		hud = Fill(Make<ScoreHUD>());
+		EngineHost.RunFrame();
 		Assert.Equal(("3950", "70", "2"), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text));
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -234,9 +261,7 @@ public class ProgressTests : EngineTest
 	{
 		Boot();
 		ScoreManager scores = ScoreManager.instance;
-		EpisodeManager.instance.SequenceIndex = 1;
-		EpisodeManager.instance.ContinueGame();
-		GameDefinitions.EpisodeGameDefinition game = EpisodeManager.instance.GetCurrentSubGame();
+		GameDefinitions.EpisodeGameDefinition game = StartSubgame();
 		scores.SetGameScores(game, 0, 0.8f, 30);
 		scores.SetGameScores(game, 1, 0.6f, 40);
 		scores.SetGameScores(game, 0, 0.2f, 5);
@@ -244,5 +269,121 @@ public class ProgressTests : EngineTest
 		ScoreManager.GameStageScore all = scores.AllStagesScore();
 		Assert.Equal((1000, 1100, 3850, 3850), (all.PerformanceScore, all.CurrentScore, all.BestScore, all.PreviousBestScore));
 		Assert.Equal((80, 3850f, 1000), (scores.TotalEnergy, scores.TotalScore, scores.GetGameScore(0, 0)));
+	}
+
+	[Fact]
+	public void ResultsCountUpShowTheUpgradeWhenTheLevelRisesAndExitGoesOn()
+	{
+		Boot();
+		GameDefinitions.EpisodeGameDefinition game = StartSubgame();
+		EngineHost.RunFrame();
+		Assert.Equal(("SCOUT", "Stage 1 of 2"), (Find<IntroTextLogic>().TitleText.text, Find<IntroTextLogic>().StageText.text));
+		ScoreManager.instance.SetGameScores(game, 0, 0.8f, 30);
+		GameMaster.instance.ShowResultsScreen(); // not the last stage: straight on to the next
+		Until(() => Scene() == "Gunner2");
+		EngineHost.RunFrame();
+		Assert.Equal("Stage 2 of 2", Find<IntroTextLogic>().StageText.text);
+		ScoreManager.instance.SetGameScores(game, 1, 0.6f, 40);
+		GameMaster.instance.ShowResultsScreen();
+		Assert.True(GameMaster.instance.IsPaused());
+		EngineHost.RunFrame();
+		var results = Find<ResultsScreenLogic>();
+		Assert.Equal(("3500", "+10%", "3850", "0", "0", "0"), (results.Performance.text, results.ShipLevelBonus.text, results.TotalScore.text, results.BestScore.text, results.TotalSmegPoints.text, results.TotalEnergy.text));
+		EngineHost.RunSeconds(4f);
+		Assert.Equal(("3850", "+3850"), (results.TotalSmegPoints.text, results.SmegPoints.text));
+		Assert.Null(Find<UpgradeScreenLogic>());
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal(("70", "+70"), (results.TotalEnergy.text, results.EnergyCollected.text));
+		var upgrade = Find<UpgradeScreenLogic>();
+		Assert.Equal(("2", "10%"), (upgrade.ShipsLevel.text, upgrade.ScorePercentage.text));
+		upgrade.OnPressedExit();
+		results.OnPressedExit();
+		results.OnPressedExit(); // a second tap does nothing
+		EngineHost.RunFrame();
+		Assert.Null(Find<UpgradeScreenLogic>());
+		Assert.Null(Find<ResultsScreenLogic>());
+		Assert.False(GameMaster.instance.IsPaused());
+		Until(() => Scene() == "BasicCutscene"); // the episode is over: the next one begins
+		Assert.Equal((1, 0), (EpisodeManager.instance.EpisodeIndex, EpisodeManager.instance.SequenceIndex));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void FailedTriesTheSameGameAgainOrExitsToTheShip()
+	{
+		Boot();
+		StartSubgame();
+		GameMaster.instance.ShowFailedScreen();
+		EngineHost.RunFrame();
+		Find<FailedScreenLogic>().OnTryAgain();
+		Assert.False(GameMaster.instance.IsPaused());
+		Until(() => EngineHost.ScenesLoaded.FindAll(s => s == "Gunner1").Count == 2);
+		GameMaster.instance.ShowFailedScreen();
+		EngineHost.RunFrame();
+		Find<FailedScreenLogic>().OnExit();
+		Until(() => Scene() == "ShipScreen");
+		Assert.False(GameMaster.instance.IsPaused());
+		Assert.Null(Find<FailedScreenLogic>());
+	}
+
+	[Theory]
+	[InlineData(MessageScreenLogic.Type.Normal, "")]
+	[InlineData(MessageScreenLogic.Type.AppUpdate, "rate")]
+	[InlineData(MessageScreenLogic.Type.ExitGame, "quit")]
+	[InlineData(MessageScreenLogic.Type.MainMenu, "ShipScreen")]
+	[InlineData(MessageScreenLogic.Type.FailedPurchase, "")]
+	public void MessageOkDoesWhatItsTypeSaysAndCancelOnlyCloses(MessageScreenLogic.Type type, string ok)
+	{
+		Boot();
+		foreach (bool pressOk in new[] { false, true })
+		{
+			GameMaster.instance.ShowMessageScreen("HELLO", type);
+			EngineHost.RunFrame();
+			var message = Find<MessageScreenLogic>();
+			Assert.Equal(type == MessageScreenLogic.Type.AppUpdate ? "GREAT NEWS! THERE'S A NEW UPDATE AVAILABLE TO DOWNLOAD." : "HELLO", message.Message.text);
+			Assert.Equal(type == MessageScreenLogic.Type.AppUpdate, message.UpdateVO.isPlaying);
+			if (pressOk)
+				message.OnPressedOK();
+			else
+				message.OnPressedCancel();
+			EngineHost.RunSeconds(4f);
+			Assert.Null(Find<MessageScreenLogic>());
+			string done = (Application.OpenedURLs.Count > 0 ? "rate" : "") + (Application.QuitRequested ? "quit" : "") + (Scene() == "ShipScreen" ? "ShipScreen" : "");
+			Assert.Equal(pressOk || ok == "rate" ? ok : "", done);
+		}
+	}
+
+	[Fact]
+	public void TutorialBoxShowsItsTextUntilItsTimeIsUp()
+	{
+		Boot();
+		GameMaster.instance.ShowTutorialBox("TAP TO FIRE", 2f);
+		EngineHost.RunFrame();
+		Assert.Equal("TAP TO FIRE", Find<TutorialBox>().TutorialText.text);
+		EngineHost.RunSeconds(2f);
+		Assert.Null(Find<TutorialBox>());
+		GameMaster.instance.ShowTutorialBox("AGAIN", 1f);
+		EngineHost.RunFrame();
+		Assert.Equal("AGAIN", Find<TutorialBox>().TutorialText.text);
+	}
+
+	[Fact]
+	public void ToBeContinuedMovesTheStoryOnAndAGameWithoutStagesHidesTheStageText()
+	{
+		Boot(story =>
+		{
+			story.Insert(0, new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.AnimatedSequence, AnimatedSequenceSceneName = "ToBeContinued" });
+			EngineHost.RegisterScene("ToBeContinued", () => Make<ToBeContinuedLogic>());
+		});
+		EpisodeManager.instance.ContinueGame();
+		Until(() => Scene() == "ToBeContinued");
+		Find<ToBeContinuedLogic>().OnPressedScreen();
+		Until(() => Scene() == "BasicCutscene");
+		EpisodeManager.instance.Games.EpisodeGames[0].NumStages = 0;
+		EpisodeManager.instance.ProgressMission();
+		Until(() => Scene() == "Gunner");
+		EngineHost.RunFrame();
+		Assert.Equal("SCOUT", Find<IntroTextLogic>().TitleText.text);
+		Assert.False(Find<IntroTextLogic>().StageText.gameObject.activeSelf);
 	}
 }
