@@ -259,6 +259,12 @@ public class ScoreManager : MonoBehaviour
         keyName = "CollectedItems";
         PlayerPrefs.SetInt(keyName, CollectedItems);
 
+        keyName = "TotalEnergyScore";
+        PlayerPrefs.SetInt(keyName, TotalEnergy);
+
+        keyName = "AdditionalScore";
+        PlayerPrefs.SetInt(keyName, AdditionalScore);
+
 
         for (int i = 0; i < episodes.Episodes.Episodes.Count; ++i)
         {

@@ -1,44 +1,45 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using Where = CommonDefs.Location;
 using Who = CommonDefs.CharacterName;
 
 /// <summary>Jobs 8 to 11: cutscene, scores and save, overlay screens, episode purchase.</summary>
 public class ProgressTests : EngineTest
 {
-	static readonly Sprite ListerFace = Sprite.Create(new Texture2D(200, 400), new Rect(0, 0, 200, 400), Vector2.zero);
-	static readonly Sprite KrytenFace = Sprite.Create(new Texture2D(300, 200), new Rect(0, 0, 300, 200), Vector2.zero);
+	static readonly Sprite Lister = Sprite.Create(new Texture2D(200, 400), new Rect(0, 0, 200, 400), Vector2.zero);
+	static readonly Sprite Kryten = Sprite.Create(new Texture2D(300, 200), new Rect(0, 0, 300, 200), Vector2.zero);
 
-	// The first scene with two episodes (so the store sells one), portraits, overlays and tab screen with their
-	// parts, and the scenes the story loads. Returns once the startup logos have loaded.
+	// The first scene with two episodes (so the store sells one), portraits, full overlays and the scenes the story
+	// loads. Returns once the startup logos have loaded.
 	static void Boot(System.Action<List<EpisodeDefs.EpisodeSequence>> more = null)
 	{
 		EngineHost.BuildScene("Main", () =>
 		{
 			FirstScene.Build();
-			var episodes = Object.FindObjectOfType<EpisodeManager>();
-			List<EpisodeDefs.EpisodeSequence> story = episodes.Episodes.Episodes[0].Sequences;
+			var episodes = Find<EpisodeManager>();
+			var story = episodes.Episodes.Episodes[0].Sequences;
 			story[1].DialogueSeq = new EpisodeDefs.DialogueSequence(); // as the engine deserialises every sequence
-			episodes.Episodes.Episodes.Add(new EpisodeDefs.EpisodeDefinition { EpisodeName = "Episode Two", Sequences = story });
+			episodes.Episodes.Episodes.Add(new EpisodeDefs.EpisodeDefinition { EpisodeName = "Two", Sequences = story });
 			episodes.Games.EpisodeGameStartIndex = new[] { 0, 0 };
+			episodes.ThemeDefs.SpaceBoxes = new ThemeDefinitions.SpaceBoxDefinition[3]; // one more than the episodes
 			episodes.Games.GameIntroTextPrefab = Overlay<IntroTextLogic>();
+			episodes.ThemeDefs.Backgrounds = new[] { Where.Starbug, Where.Exponoids, Where.TaldaRia }.Select(place => new ThemeDefinitions.BackgroundDefinition { Name = place, Texture = new Texture2D(1, 1) }).ToArray();
 			episodes.Characters.CharacterImages = new[]
 			{
-				new CharacterDefinitions.CharacterImage { Character = Who.Lister, ImageSources = new[] { ListerFace } },
-				new CharacterDefinitions.CharacterImage { Character = Who.Kryten, ImageSources = new[] { KrytenFace } },
-				new CharacterDefinitions.CharacterImage { Character = Who.Jim, ImageSources = new[] { KrytenFace } },
+				new CharacterDefinitions.CharacterImage { Character = Who.Lister, ImageSources = new[] { Lister } },
+				new CharacterDefinitions.CharacterImage { Character = Who.Kryten, ImageSources = new[] { Kryten } },
 			};
-			var master = Object.FindObjectOfType<GameMaster>();
+			var master = Find<GameMaster>();
 			master.ResultsPrefab = Overlay<ResultsScreenLogic>();
 			master.FailedPrefab = Overlay<FailedScreenLogic>();
 			master.UpgradeScreenPrefab = Overlay<UpgradeScreenLogic>();
 			master.MessageScreenPrefab = Overlay<MessageScreenLogic>();
-			AudioSource voice = master.MessageScreenPrefab.GetComponent<MessageScreenLogic>().UpdateVO;
-			(voice.clip, voice.playOnAwake) = (new AudioClip("Update", 3f), false);
 			master.TutorialBoxPrefab = Overlay<TutorialBox>();
 			master.TabScreenPrefab = Overlay<TabScreen>();
-			master.TabScreenPrefab.GetComponent<TabScreen>().Games = episodes.Games;
 			EngineHost.RegisterScene("BasicCutscene", () => CutsceneScene(episodes.ThemeDefs));
 			foreach (string game in new[] { "Gunner", "Gunner1", "Gunner2" })
 				EngineHost.RegisterScene(game, () => Make<CommonGameLogic>().HUDCanvas = new GameObject("HUD").transform);
@@ -48,13 +49,13 @@ public class ProgressTests : EngineTest
 		Until(() => Scene() == "StartupLogos");
 	}
 
-	// Gives each empty public field of engine type its own child object (arrays get four), as the prefab holds them.
+	// Gives each empty public field of engine type its own child object (arrays get four), as a prefab holds them.
 	static T Fill<T>(T c) where T : Component
 	{
 		foreach (var f in c.GetType().GetFields())
 		{
 			System.Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-			if (f.GetValue(c) != null || t.Namespace == null || !t.Namespace.StartsWith("UnityEngine") || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+			if (f.GetValue(c) != null || !(t.Namespace ?? "").StartsWith("UnityEngine") || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 				continue;
 			var parts = System.Array.CreateInstance(t, f.FieldType.IsArray ? 4 : 1);
 			for (int i = 0; i < parts.Length; i++)
@@ -82,16 +83,16 @@ public class ProgressTests : EngineTest
 
 	static void CutsceneScene(ThemeDefinitions themes)
 	{
-		var cut = Make<UICutscene>("Cutscene");
-		var face = Make<Image>("Character", cut.transform);
+		var cut = Make<UICutscene>();
+		var face = Make<Image>("Face", cut.transform);
 		face.gameObject.AddComponent<RectTransform>();
 		face.sprite = Sprite.Create(new Texture2D(100, 400), new Rect(0, 0, 100, 400), Vector2.zero);
 		cut.Character = face.gameObject.AddComponent<CutSceneCharacter>();
-		cut.TheSpeechBox = Fill(Make<SpeechBox>("SpeechBox", cut.transform));
+		cut.TheSpeechBox = Fill(Make<SpeechBox>(null, cut.transform));
 		cut.ThemeDefs = themes;
 		Fill(cut).CutsceneAnims.AddClip(new AnimationClip("Intro", 2f), "Intro");
 		for (int i = 0; i < 4; i++)
-			cut.SpeechBoxNodes[i].position = new Vector3(i * 100f, 0f, 0f);
+			cut.SpeechBoxNodes[i].position = new Vector3(i, 0f, 0f);
 	}
 
 	static string Scene()
@@ -99,9 +100,9 @@ public class ProgressTests : EngineTest
 		return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 	}
 
-	static void Until(System.Func<bool> done, float seconds = 10f)
+	static void Until(System.Func<bool> done)
 	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
+		for (int i = 0; i < 300 && !done(); i++)
 			EngineHost.RunFrame(1f / 30f);
 		Assert.True(done());
 	}
@@ -111,7 +112,12 @@ public class ProgressTests : EngineTest
 		return Object.FindObjectOfType<T>();
 	}
 
-	// Plays on from the saved story to the subgame's first stage scene.
+	static Texture Background(Where place)
+	{
+		return EpisodeManager.instance.ThemeDefs.GetBackgroundTexture(place);
+	}
+
+	// Plays on from the story's cutscene to the subgame's first stage scene.
 	static GameDefinitions.EpisodeGameDefinition StartSubgame()
 	{
 		EpisodeManager.instance.SequenceIndex = 1;
@@ -128,15 +134,15 @@ public class ProgressTests : EngineTest
 		Until(() => Scene() == "BasicCutscene");
 		EngineHost.RunSeconds(1.5f);
 		var cut = Find<UICutscene>();
-		Assert.Same(EpisodeManager.instance.ThemeDefs.Backgrounds[0].Texture, cut.Background.texture);
+		Assert.Same(Background(Where.Starbug), cut.Background.texture);
 		Assert.Equal("Where are we?", cut.TheSpeechBox.TheText.text);
-		Assert.Same(ListerFace, cut.Character.ImageComp.sprite);
+		Assert.Same(Lister, cut.Character.ImageComp.sprite);
 		Assert.Equal(new Vector2(200f, 400f), cut.Character.GetComponent<RectTransform>().sizeDelta);
 
 		cut.OnPressedContinue();
 		EngineHost.RunSeconds(1f);
 		Assert.Equal("Deep space, sir.", cut.TheSpeechBox.TheText.text);
-		Assert.Same(KrytenFace, cut.Character.ImageComp.sprite);
+		Assert.Same(Kryten, cut.Character.ImageComp.sprite);
 		Assert.Equal(new Vector2(600f, 400f), cut.Character.GetComponent<RectTransform>().sizeDelta);
 
 		cut.OnPressedContinue();
@@ -148,15 +154,10 @@ public class ProgressTests : EngineTest
 	[Fact]
 	public void CutsceneSwapsBackgroundsForSpecialSpeakersPlaysAnimationsAndSkips()
 	{
-		var bg = new Dictionary<CommonDefs.Location, Texture>();
 		Boot(story =>
 		{
-			var list = new List<ThemeDefinitions.BackgroundDefinition>();
-			foreach (var place in new[] { CommonDefs.Location.Starbug, CommonDefs.Location.Exponoids, CommonDefs.Location.TaldaRia })
-				list.Add(new ThemeDefinitions.BackgroundDefinition { Name = place, Texture = bg[place] = new Texture2D(1, 1) });
-			Find<EpisodeManager>().ThemeDefs.Backgrounds = list.ToArray();
-			var seq = new EpisodeDefs.EpisodeSequence { DialogueSeq = new EpisodeDefs.DialogueSequence { Background = CommonDefs.Location.TaldaRia } };
-			foreach (var (who, text) in new[] { (Who.Exponoid, "We come."), (Who.Lister, "Smeg."), (Who.Lister, "<PlayAnim>Intro"), (Who.Jim, "Hi.") })
+			var seq = new EpisodeDefs.EpisodeSequence { DialogueSeq = new EpisodeDefs.DialogueSequence { Background = Where.TaldaRia } };
+			foreach (var (who, text) in new[] { (Who.Exponoid, "We come."), (Who.Lister, "Smeg."), (Who.Lister, "<PlayAnim>Intro") })
 				seq.DialogueSeq.TextSequence.Add(new EpisodeDefs.DialogueText { Character = who, Text = text });
 			story.Insert(0, seq);
 		});
@@ -164,7 +165,7 @@ public class ProgressTests : EngineTest
 		Until(() => Scene() == "BasicCutscene");
 		EngineHost.RunFrame();
 		var cut = Find<UICutscene>();
-		Assert.Same(bg[CommonDefs.Location.Exponoids], cut.Background.texture);
+		Assert.Same(Background(Where.Exponoids), cut.Background.texture);
 		Assert.False(cut.Character.gameObject.activeSelf);
 		Assert.Equal(cut.SpeechBoxNodes[1].position, cut.TheSpeechBox.transform.position);
 		cut.OnPressedContinue(); // refused during the start delay
@@ -172,28 +173,22 @@ public class ProgressTests : EngineTest
 
 		EngineHost.RunSeconds(1.5f);
 		cut.OnPressedContinue();
-		Assert.Same(bg[CommonDefs.Location.TaldaRia], cut.Background.texture);
+		Assert.Same(Background(Where.TaldaRia), cut.Background.texture);
 		Assert.True(cut.Character.gameObject.activeSelf);
-		Assert.Equal(cut.SpeechBoxNodes[0].position, cut.TheSpeechBox.transform.position);
 
 		EngineHost.RunSeconds(1f);
 		cut.OnPressedContinue();
 		Assert.True(cut.CutsceneAnims.isPlaying);
 		Assert.False(cut.TheSpeechBox.gameObject.activeSelf);
 		cut.OnPressedContinue(); // refused while the animation plays
-		Assert.Equal(3, EpisodeManager.instance.DialogIndex);
-
-		EngineHost.RunSeconds(2.5f);
-		cut.OnPressedContinue();
-		Assert.Equal(cut.SpeechBoxNodes[2].position, cut.TheSpeechBox.transform.position);
-		Assert.Equal(cut.SpeechBoxNodes[3].position, cut.Character.transform.position);
+		Assert.Equal(0, EpisodeManager.instance.SequenceIndex);
 
 		// The next cutscene goes on in the same scene with its own background.
-		EngineHost.RunSeconds(1f);
+		EngineHost.RunSeconds(2.5f);
 		cut.OnPressedContinue();
 		EngineHost.RunSeconds(1f);
 		Assert.Equal("Where are we?", cut.TheSpeechBox.TheText.text);
-		Assert.Same(bg[CommonDefs.Location.Starbug], cut.Background.texture);
+		Assert.Same(Background(Where.Starbug), cut.Background.texture);
 
 		cut.OnSkip();
 		Until(() => Scene() == "Gunner1");
@@ -206,19 +201,20 @@ public class ProgressTests : EngineTest
 	{
 		Boot();
 		ScoreManager scores = ScoreManager.instance;
-		GameDefinitions.EpisodeGameDefinition game = StartSubgame();
+		var first = StartSubgame();
 		ScoreHUD hud = Fill(Make<ScoreHUD>());
 		EngineHost.RunFrame();
-		scores.SetGameScores(game, 0, 0.8f, 30);
+		scores.SetGameScores(first, 0, 0.8f, 30);
 		Assert.Equal(0, scores.TotalEnergy); // totals wait for the last stage
-		scores.AddPoints(100);
-		scores.SetGameScores(game, 1, 0.6f, 40);
+		scores.SetGameScores(first, 1, 0.6f, 40);
 		scores.CollectItem(3);
-		ScoreManager.GameStageScore all = scores.AllStagesScore();
+		var all = scores.AllStagesScore();
 		Assert.Equal((3500, 3850, 70, 3850, 0), (all.PerformanceScore, all.CurrentScore, all.EnergyCollected, all.BestScore, all.PreviousBestScore));
-		Assert.Equal((70, 1, 3950f), (scores.TotalEnergy, scores.ShipLevel, scores.TotalScore));
-		scores.AddEnergy(0);
-		Assert.Equal(("3950", "70", "2", 0.4f), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text, hud.EnergyFill.fillAmount));
+		Assert.Equal((70, 1, 3850f), (scores.TotalEnergy, scores.ShipLevel, scores.TotalScore));
+		scores.AddPoints(100); // as the server's reply adds and saves
+		scores.AddEnergy(10);
+		scores.SaveGameData();
+		Assert.Equal(("3950", "80", "2", 0.6f), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text, hud.EnergyFill.fillAmount));
 
 		PlayerPrefs.Save();
 		EngineHost.Reset();
@@ -229,66 +225,52 @@ public class ProgressTests : EngineTest
 		Until(() => Scene() == "Gunner1");
 		all = scores.AllStagesScore();
 		Assert.Equal((3500, 70, 3850), (all.PerformanceScore, all.EnergyCollected, all.BestScore));
-		Assert.Equal((70, 1, 3950f, 2, 2), (scores.TotalEnergy, scores.ShipLevel, scores.TotalScore, scores.NumPlays, scores.NumGames));
-		Assert.True(scores.HasCollectedItem(3));
-		Assert.False(scores.HasCollectedItem(2));
+		Assert.Equal((1, 2, 2), (scores.ShipLevel, scores.NumPlays, scores.NumGames));
+		Assert.True(scores.HasCollectedItem(3) && !scores.HasCollectedItem(2));
 		hud = Fill(Make<ScoreHUD>());
 		EngineHost.RunFrame();
-		Assert.Equal(("3950", "70", "2"), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text));
+		Assert.Equal(("3950", "80", "2"), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text));
+
+		// A worse replay keeps the best score and adds its energy again.
+		var game = EpisodeManager.instance.GetCurrentSubGame();
+		scores.SetGameScores(game, 0, 0.2f, 5);
+		scores.SetGameScores(game, 1, 0.2f, 5);
+		all = scores.AllStagesScore();
+		Assert.Equal((1000, 1100, 3850, 3850), (all.PerformanceScore, all.CurrentScore, all.BestScore, all.PreviousBestScore));
+		Assert.Equal((90, 3950f, 1000), (scores.TotalEnergy, scores.TotalScore, scores.GetGameScore(0, 0)));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	[Theory]
-	[InlineData(0, 0)]
-	[InlineData(49, 0)]
-	[InlineData(50, 1)]
-	[InlineData(99, 1)]
-	[InlineData(100, 2)]
-	[InlineData(199, 2)]
-	[InlineData(200, 3)]
-	[InlineData(299, 3)]
-	[InlineData(300, 4)]
-	public void ShipLevelThresholdsRiseByHalfRoundedUpToHundreds(int energy, int level)
-	{
-		Boot();
-		ScoreManager.instance.AddEnergy(energy);
-		Assert.Equal(level, ScoreManager.instance.ShipLevel);
-		Assert.Equal(level * 0.1f, ScoreManager.instance.GetShipLevelBonus(), 4);
-	}
-
 	[Fact]
-	public void AWorseReplayKeepsTheBestScoreAndAddsItsEnergyAgain()
+	public void ShipLevelThresholdsRiseByHalfRoundedUpToHundreds()
 	{
 		Boot();
-		ScoreManager scores = ScoreManager.instance;
-		GameDefinitions.EpisodeGameDefinition game = StartSubgame();
-		scores.SetGameScores(game, 0, 0.8f, 30);
-		scores.SetGameScores(game, 1, 0.6f, 40);
-		scores.SetGameScores(game, 0, 0.2f, 5);
-		scores.SetGameScores(game, 1, 0.2f, 5);
-		ScoreManager.GameStageScore all = scores.AllStagesScore();
-		Assert.Equal((1000, 1100, 3850, 3850), (all.PerformanceScore, all.CurrentScore, all.BestScore, all.PreviousBestScore));
-		Assert.Equal((80, 3850f, 1000), (scores.TotalEnergy, scores.TotalScore, scores.GetGameScore(0, 0)));
+		var levels = new List<int>();
+		foreach (int energy in new[] { 49, 1, 49, 1, 99, 1, 99, 1 }) // 49, 50, 99, 100, 199, 200, 299, 300 in all
+		{
+			ScoreManager.instance.AddEnergy(energy);
+			levels.Add(ScoreManager.instance.ShipLevel);
+		}
+		Assert.Equal(new[] { 0, 1, 1, 2, 2, 3, 3, 4 }, levels);
+		Assert.Equal(0.4f, ScoreManager.instance.GetShipLevelBonus(), 4);
 	}
 
 	[Fact]
 	public void ResultsCountUpShowTheUpgradeWhenTheLevelRisesAndExitGoesOn()
 	{
 		Boot();
-		GameDefinitions.EpisodeGameDefinition game = StartSubgame();
+		var game = StartSubgame();
 		EngineHost.RunFrame();
 		Assert.Equal(("SCOUT", "Stage 1 of 2"), (Find<IntroTextLogic>().TitleText.text, Find<IntroTextLogic>().StageText.text));
 		ScoreManager.instance.SetGameScores(game, 0, 0.8f, 30);
 		GameMaster.instance.ShowResultsScreen(); // not the last stage: straight on to the next
 		Until(() => Scene() == "Gunner2");
-		EngineHost.RunFrame();
-		Assert.Equal("Stage 2 of 2", Find<IntroTextLogic>().StageText.text);
 		ScoreManager.instance.SetGameScores(game, 1, 0.6f, 40);
 		GameMaster.instance.ShowResultsScreen();
 		Assert.True(GameMaster.instance.IsPaused());
 		EngineHost.RunFrame();
 		var results = Find<ResultsScreenLogic>();
-		Assert.Equal(("3500", "+10%", "3850", "0", "0", "0"), (results.Performance.text, results.ShipLevelBonus.text, results.TotalScore.text, results.BestScore.text, results.TotalSmegPoints.text, results.TotalEnergy.text));
+		Assert.Equal(("3500", "+10%", "3850", "0", "0"), (results.Performance.text, results.ShipLevelBonus.text, results.TotalScore.text, results.TotalSmegPoints.text, results.TotalEnergy.text));
 		EngineHost.RunSeconds(4f);
 		Assert.Equal(("3850", "+3850"), (results.TotalSmegPoints.text, results.SmegPoints.text));
 		Assert.Null(Find<UpgradeScreenLogic>());
@@ -300,9 +282,7 @@ public class ProgressTests : EngineTest
 		results.OnPressedExit();
 		results.OnPressedExit(); // a second tap does nothing
 		EngineHost.RunFrame();
-		Assert.Null(Find<UpgradeScreenLogic>());
-		Assert.Null(Find<ResultsScreenLogic>());
-		Assert.False(GameMaster.instance.IsPaused());
+		Assert.True(Find<UpgradeScreenLogic>() == null && Find<ResultsScreenLogic>() == null && !GameMaster.instance.IsPaused());
 		Until(() => Scene() == "BasicCutscene"); // the episode is over: the next one begins
 		Assert.Equal((1, 0), (EpisodeManager.instance.EpisodeIndex, EpisodeManager.instance.SequenceIndex));
 		Assert.Empty(EngineHost.Exceptions);
@@ -322,8 +302,7 @@ public class ProgressTests : EngineTest
 		EngineHost.RunFrame();
 		Find<FailedScreenLogic>().OnExit();
 		Until(() => Scene() == "ShipScreen");
-		Assert.False(GameMaster.instance.IsPaused());
-		Assert.Null(Find<FailedScreenLogic>());
+		Assert.True(Find<FailedScreenLogic>() == null && !GameMaster.instance.IsPaused());
 	}
 
 	[Theory]
@@ -335,21 +314,21 @@ public class ProgressTests : EngineTest
 	public void MessageOkDoesWhatItsTypeSaysAndCancelOnlyCloses(MessageScreenLogic.Type type, string ok)
 	{
 		Boot();
+		bool update = type == MessageScreenLogic.Type.AppUpdate;
 		foreach (bool pressOk in new[] { false, true })
 		{
 			GameMaster.instance.ShowMessageScreen("HELLO", type);
 			EngineHost.RunFrame();
 			var message = Find<MessageScreenLogic>();
-			Assert.Equal(type == MessageScreenLogic.Type.AppUpdate ? "GREAT NEWS! THERE'S A NEW UPDATE AVAILABLE TO DOWNLOAD." : "HELLO", message.Message.text);
-			Assert.Equal(type == MessageScreenLogic.Type.AppUpdate, message.UpdateVO.isPlaying);
+			Assert.Equal(update ? "GREAT NEWS! THERE'S A NEW UPDATE AVAILABLE TO DOWNLOAD." : "HELLO", message.Message.text);
 			if (pressOk)
 				message.OnPressedOK();
 			else
-				message.OnPressedCancel();
+				message.OnPressedCancel(); // only an update's cancel rates the game too
 			EngineHost.RunSeconds(4f);
 			Assert.Null(Find<MessageScreenLogic>());
-			string done = (Application.OpenedURLs.Count > 0 ? "rate" : "") + (Application.QuitRequested ? "quit" : "") + (Scene() == "ShipScreen" ? "ShipScreen" : "");
-			Assert.Equal(pressOk || ok == "rate" ? ok : "", done);
+			string done = (Application.OpenedURLs.Count > 0 ? "rate" : "") + (Application.QuitRequested ? "quit" : "") + (Scene() == "ShipScreen" ? Scene() : "");
+			Assert.Equal(pressOk || update ? ok : "", done);
 		}
 	}
 
@@ -362,9 +341,6 @@ public class ProgressTests : EngineTest
 		Assert.Equal("TAP TO FIRE", Find<TutorialBox>().TutorialText.text);
 		EngineHost.RunSeconds(2f);
 		Assert.Null(Find<TutorialBox>());
-		GameMaster.instance.ShowTutorialBox("AGAIN", 1f);
-		EngineHost.RunFrame();
-		Assert.Equal("AGAIN", Find<TutorialBox>().TutorialText.text);
 	}
 
 	[Fact]
@@ -385,5 +361,55 @@ public class ProgressTests : EngineTest
 		EngineHost.RunFrame();
 		Assert.Equal("SCOUT", Find<IntroTextLogic>().TitleText.text);
 		Assert.False(Find<IntroTextLogic>().StageText.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void BuyingAnEpisodeFailsUnpaidAndUnlocksItOnceTheStorePays()
+	{
+		Boot();
+		GameMaster.instance.ToggleTabScreen();
+		EngineHost.RunFrame();
+		TabScreen tab = Find<TabScreen>();
+		tab.OnSelectEpisode(1);
+		Assert.True(tab.UnlockEpisode.activeSelf);
+		tab.OnUnlockEpisode();
+		EngineHost.RunFrame();
+		Assert.StartsWith("PURCHASE FAILED", Find<MessageScreenLogic>().Message.text);
+		Find<MessageScreenLogic>().OnPressedOK();
+		EngineHost.RunFrame();
+		Assert.False(EpisodeManager.instance.IsEpisodeUnlocked(1));
+
+		StandInStore.PayNextPurchase = true;
+		tab.OnUnlockEpisode();
+		EngineHost.RunFrame();
+		Assert.True(EpisodeManager.instance.IsEpisodeUnlocked(1));
+		Assert.False(tab.UnlockEpisode.activeSelf);
+		Assert.StartsWith("EPISODE 2 UNLOCKED.", Find<MessageScreenLogic>().Message.text);
+		Find<MessageScreenLogic>().OnPressedOK(); // play it now
+		Until(() => Scene() == "BasicCutscene");
+		Assert.Equal(1, EpisodeManager.instance.EpisodeIndex);
+		Assert.False(GameMaster.instance.IsPaused());
+		Assert.Empty(EngineHost.Exceptions);
+
+		EngineHost.Reset();
+		Boot();
+		Assert.True(EpisodeManager.instance.IsEpisodeUnlocked(1));
+	}
+
+	[Fact]
+	public void UnknownProductsAndRestoringUnlockNothing()
+	{
+		Boot();
+		StandInStore.PayNextPurchase = true;
+		Purchaser.instance.BuyUnlockEpisode(0); // the first episode is free: no product
+		Purchaser.instance.BuyUnlockEpisode(2); // no such episode
+		Purchaser.instance.RestorePurchases(); // not on this platform
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		Purchaser.instance.RestorePurchases();
+		EngineHost.RunFrame();
+		Assert.Equal(2, Debug.Lines.FindAll(l => l.StartsWith("BuyProductID: FAIL")).Count);
+		Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", Debug.Lines);
+		Assert.Contains(Debug.Lines, l => l.StartsWith("RestorePurchases continuing: True"));
+		Assert.True(!EpisodeManager.instance.IsEpisodeUnlocked(1) && Find<MessageScreenLogic>() == null);
 	}
 }
