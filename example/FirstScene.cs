@@ -29,6 +29,7 @@ public static class FirstScene
 		episodes.Episodes = Episodes();
 		episodes.Characters = ScriptableObject.CreateInstance<CharacterDefinitions>();
 		episodes.Characters.Characters = new CharacterDefinitions.CharacterDefinition[0];
+		episodes.Characters.CharacterImages = episodes.Characters.SpeechBoxImages = new CharacterDefinitions.CharacterImage[0];
 		episodes.Games = Games();
 		episodes.ThemeDefs = themes;
 		Child<ScoreManager>(root).GameDefs = episodes.Games;
@@ -75,7 +76,7 @@ public static class FirstScene
 		var cutscene = new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.Cutscene, DialogueSeq = new EpisodeDefs.DialogueSequence { Background = CommonDefs.Location.Starbug } };
 		cutscene.DialogueSeq.TextSequence.Add(new EpisodeDefs.DialogueText { Text = "Where are we?", Character = CommonDefs.CharacterName.Lister });
 		cutscene.DialogueSeq.TextSequence.Add(new EpisodeDefs.DialogueText { Text = "Deep space, sir.", Character = CommonDefs.CharacterName.Kryten });
-		var subgame = new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.SubGame, SubGame = CommonDefs.EpisodeSubGame.Gunner, Content = CommonDefs.EpisodeGameContent.ExponoidScout };
+		var subgame = new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.SubGame, SubGame = CommonDefs.EpisodeSubGame.Gunner, Content = CommonDefs.EpisodeGameContent.ExponoidScout, DialogueSeq = new EpisodeDefs.DialogueSequence() };
 		defs.Episodes.Add(new EpisodeDefs.EpisodeDefinition { EpisodeName = "EPISODE ONE", Sequences = new List<EpisodeDefs.EpisodeSequence> { cutscene, subgame } });
 		return defs;
 	}
