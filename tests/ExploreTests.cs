@@ -1,0 +1,209 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Logic = ShipEnvironmentLogicObject.Type;
+using Object = UnityEngine.Object;
+
+/// <summary>Jobs 20 to 23: explore ship, level puzzles, endless environment, planet.</summary>
+public class ExploreTests : EngineTest
+{
+	static T At<T>(string name, Transform parent, float z) where T : Component
+	{
+		T c = Make<T>(name, parent);
+		c.transform.localPosition = new Vector3(0f, 0f, z);
+		return c;
+	}
+
+	static void Touch(Component trigger, Component other)
+	{
+		EngineHost.Trigger(trigger.GetComponent<Collider>() ?? trigger.gameObject.AddComponent<BoxCollider>(), other.GetComponent<Collider>());
+	}
+
+	static void Until(Func<bool> done, float seconds = 20f)
+	{
+		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
+			EngineHost.RunFrame(1f / 30f);
+		Assert.True(done());
+	}
+
+	static void Press(int finger = 0)
+	{
+		Input.SetTouches(Input.MakeTouch(finger, new Vector2(640f, 200f), TouchPhase.Began));
+	}
+
+	/// <summary>A character as the game's prefabs hold it: body, model and gun with its shot.</summary>
+	static TaldaRiaThirdPersonController Character(string name, string tag, CharacterDefinitions defs)
+	{
+		var body = Make<TaldaRiaThirdPersonController>(name);
+		body.tag = tag;
+		body.gameObject.AddComponent<BoxCollider>().center = Vector3.up;
+		var logic = body.gameObject.AddComponent<TaldaRiaCharacterLogic>();
+		logic.CharacterDefs = defs;
+		logic.CurrentCharacter = Make<Transform>("Model", body.transform);
+		body.gameObject.AddComponent<AudioSource>();
+		var gun = body.gameObject.AddComponent<GunProjectiles>();
+		gun.SourceObj = At<Transform>("Muzzle", body.transform, 0.5f);
+		gun.ShootSFX = new[] { new AudioClip("Shot", 0.1f) };
+		var shot = Make<GunProjectile>("Shot");
+		shot.gameObject.AddComponent<Rigidbody>();
+		gun.ProjectilePrefab = EngineHost.MakePrefab(shot.gameObject).transform;
+		return body;
+	}
+
+	static CharacterDefinitions Defs()
+	{
+		var defs = ScriptableObject.CreateInstance<CharacterDefinitions>();
+		defs.Characters = new CharacterDefinitions.CharacterDefinition[0];
+		defs.GeneralEnemyPrefab = EngineHost.MakePrefab(Character("Enemy", "Enemy", defs).gameObject).transform;
+		return defs;
+	}
+
+	/// <summary>Boots the first scene and plays its subgame as the given type, in the scene "Level".</summary>
+	static void StartSubGame(CommonDefs.EpisodeSubGame type, Action level)
+	{
+		EngineHost.BuildScene("Main", () =>
+		{
+			FirstScene.Build();
+			EpisodeManager episodes = Object.FindObjectOfType<EpisodeManager>();
+			episodes.Episodes.Episodes[0].Sequences[1].SubGame = type;
+			GameDefinitions.EpisodeGameDefinition game = episodes.Games.EpisodeGames[0];
+			game.SubGameType = type;
+			game.SceneName = "Level";
+			game.NumStages = 1;
+			game.StagesAreDifferentScenes = false;
+			episodes.Games.GameIntroTextPrefab = EngineHost.MakePrefab(new GameObject("Intro", typeof(RectTransform))).transform;
+		});
+		EngineHost.RegisterScene("Level", level);
+		EngineHost.RegisterScene("ExploreShipCommon", ExploreShipCommon);
+		Until(() => EngineHost.ScenesLoaded.Contains("StartupLogos"));
+		EpisodeManager.instance.SequenceIndex = 1;
+		EpisodeManager.instance.ContinueGame();
+		Until(() => EngineHost.ScenesLoaded.Contains("Level"));
+	}
+
+	/// <summary>The explore levels' shared scene: the level logic with the player, camera and HUD.</summary>
+	static void ExploreShipCommon()
+	{
+		var logic = Make<ExploreShipLogic>();
+		logic.ThemeDefs = EpisodeManager.instance.ThemeDefs;
+		logic.HUDHealth = Make<HealthHUD>("HUD");
+		logic.HUDHealth.HealthText = Make<Text>("Health", logic.HUDHealth.transform);
+		logic.HUDHealth.EnergyText = Make<Text>("Energy", logic.HUDHealth.transform);
+		logic.HUDHealth.CrossFill = Make<Image>("Fill", logic.HUDHealth.transform);
+		logic.Player = Character("Player", "Player", Defs());
+		var runner = logic.Player.gameObject.AddComponent<PlayerRunnerController>();
+		runner.SpineRotate = Make<Transform>("Spine", logic.Player.transform);
+		runner.EnemyHUDInteraction = Make<RectTransform>("Crosshair", logic.HUDHealth.transform);
+		logic.CameraPivot = Make<Transform>("Pivot", logic.Player.transform);
+		logic.CameraPivot.localPosition = new Vector3(0f, 2f, -4f);
+		var cam = Make<Camera>("Camera");
+		cam.tag = "MainCamera";
+		logic.CameraLogic = cam.gameObject.AddComponent<SimpleCam>();
+		logic.CameraLogic.Target = logic.CameraPivot;
+		logic.DistanceHUD = Make<DistanceMeter>("Meter");
+		logic.DistanceHUD.Dot = Make<Transform>("Dot", logic.DistanceHUD.transform);
+		logic.DistanceHUD.Destination = At<Transform>("Goal", logic.DistanceHUD.transform, 10f);
+		var common = Make<CommonGameLogic>();
+		common.GameDefs = EpisodeManager.instance.Games;
+		common.HUDCanvas = logic.HUDHealth.transform;
+	}
+
+	/// <summary>A level of sections 8 long along z; the next joins 4 past an end.</summary>
+	static ShipEnvironmentCreator Level(int count)
+	{
+		var creator = Make<ShipEnvironmentCreator>("Level");
+		creator.CharacterDefs = Defs();
+		creator.NextSectionDistance = 4f;
+		creator.CorridorSections = Make<Transform>("Corridors");
+		creator.JunctionSections = Make<Transform>("Junctions");
+		creator.LevelMap = Enumerable.Range(0, count).Select(i => new ShipEnvironmentCreator.EnvSection { Section = Section(i, creator.CorridorSections, 8f), SectionLogicObjects = new ShipEnvironmentLogicObject[0] }).ToArray();
+		return creator;
+	}
+
+	static ShipEnvironmentObject Section(int i, Transform parent, float length)
+	{
+		var section = Make<ShipEnvironmentObject>("Section" + i, parent);
+		section.StartConnection = Make<Transform>("Start", section.transform);
+		section.EndConnection = At<Transform>("End", section.transform, length);
+		section.LogicSections = Make<Transform>("Logic", section.transform);
+		return section;
+	}
+
+	/// <summary>A logic group of the level map's section, holding one T at z in the section.</summary>
+	static T Add<T>(ShipEnvironmentCreator creator, int section, Logic type, float z) where T : Component
+	{
+		ShipEnvironmentCreator.EnvSection entry = creator.LevelMap[section];
+		var group = Make<ShipEnvironmentLogicObject>(type.ToString(), entry.Section.LogicSections);
+		group.LogicType = type;
+		entry.SectionLogicObjects = entry.SectionLogicObjects.Append(group).ToArray();
+		return At<T>(typeof(T).Name, group.transform, z);
+	}
+
+	static float Z(Component c) { return c.transform.position.z; }
+
+	[Fact]
+	public void ExploreShipChainsSectionsFightsCollectsAndExitsWithAScore()
+	{
+		ShipEnvironmentCreator level = null;
+		EnemySpawnPoint spawn = null;
+		ShipHealthPickup health = null;
+		ShipEnergyPickup energy = null;
+		GameExitPoint exit = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			level = Level(3);
+			spawn = Add<EnemySpawnPoint>(level, 1, Logic.Spawners, 6f);
+			spawn.WayPoints = new EnemySpawnPoint.WayPoint[0];
+			health = Add<ShipHealthPickup>(level, 1, Logic.Health, 0f);
+			energy = Add<ShipEnergyPickup>(level, 1, Logic.Energy, 1f);
+			exit = Add<GameExitPoint>(level, 2, Logic.ExitPoint, 4f);
+		});
+		EngineHost.RunFrame();
+		Assert.Contains("ExploreShipCommon", EngineHost.ScenesLoaded);
+		TaldaRiaThirdPersonController player = ExploreShipLogic.instance.Player;
+		Assert.True(level.LevelMap[1].Section.gameObject.activeSelf);
+		Assert.Equal(8f, Z(level.LevelMap[1].Section), 3);
+		var enemy = GameObject.FindGameObjectsWithTag("Enemy").Single().GetComponent<TaldaRiaThirdPersonController>();
+
+		// Walking on, the player meets the enemy, which shoots once its alert time is up.
+		Press();
+		var crosshair = player.GetComponent<PlayerRunnerController>().EnemyHUDInteraction;
+		Until(() => crosshair.gameObject.activeSelf);
+		Assert.True(Z(player) > 5f);
+		Until(() => Object.FindObjectsOfType<GunProjectile>().Any());
+		Touch(Object.FindObjectOfType<GunProjectile>(), player);
+		Assert.Equal(50f, player.m_Health);
+
+		// Two taps fire two shots that kill it.
+		for (int i = 1; i <= 2; i++)
+		{
+			EngineHost.RunSeconds(0.5f);
+			Press(i);
+			EngineHost.RunFrames(2);
+			Touch(Object.FindObjectsOfType<GunProjectile>().Last(), enemy);
+		}
+		Assert.Equal(0f, enemy.m_Health);
+		EngineHost.RunFrame();
+		Assert.False(crosshair.gameObject.activeSelf);
+
+		Touch(health, player);
+		Touch(energy, player);
+		Assert.Equal(55f, player.m_Health);
+		Assert.Equal("1", ExploreShipLogic.instance.HUDHealth.EnergyText.text);
+
+		// Past the second section's join the first goes and the third joins on.
+		Press(3);
+		Until(() => !level.LevelMap[0].Section.gameObject.activeSelf);
+		Assert.True(level.LevelMap[2].Section.gameObject.activeSelf);
+		Assert.Equal(16f, Z(level.LevelMap[2].Section), 3);
+		Until(() => Z(player) >= Z(exit));
+		Touch(exit, player);
+		Assert.Empty(EngineHost.Exceptions);
+		ScoreManager.GameStageScore score = ScoreManager.instance.AllStagesScore();
+		Assert.Equal((int)((0.1f + 0.55f * 0.6f + 0.3f) * 5000f), score.PerformanceScore);
+		Assert.Equal(1, score.EnergyCollected);
+		Assert.NotNull(Object.FindObjectOfType<ResultsScreenLogic>());
+	}
+}
