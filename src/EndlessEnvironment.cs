@@ -116,7 +116,7 @@ public class EndlessEnvironment : MonoBehaviour {
 	/// </summary>
 	void ApplyNextSection()
 	{
-		if (LevelMapIndex < LevelMap.Length)
+		if (LevelMapIndex < LevelMap.Length - 1)
 		{
 			EnvSection oldSection = LevelMap[LevelMapIndex];
 
@@ -176,8 +176,8 @@ public class EndlessEnvironment : MonoBehaviour {
 			DistanceHUD.SetProgress(progress);
 		}
 
-		// Advances once the player passes the current section's end; on the last section
-		// LevelMapIndex reaches LevelMap.Length and the next Update indexing throws.
+		// Advances once the player passes the current section's end; the last section stays
+		// current past the end of the map.
 		if (playerPos.z <= currentSection.Section.EndConnection.position.z) 
 		{
 			ApplyNextSection();
