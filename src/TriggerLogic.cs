@@ -41,7 +41,7 @@ public class TriggerLogic : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Triggered && Timer > 0f)
+        if (Triggered != Inverted && Timer > 0f)
         {
             // The x scale grows from 0 back to full over TriggerTime. For example, with
             // TriggerTime 1 and 0.25s left, the width is 75%.
