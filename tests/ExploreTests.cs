@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,15 +17,16 @@ public class ExploreTests : EngineTest
 		return c;
 	}
 
-	static void Touch(Component trigger, Component other)
+	static void Touch(Component trigger, Component other, string message = "OnTriggerEnter")
 	{
-		EngineHost.Trigger(trigger.GetComponent<Collider>() ?? trigger.gameObject.AddComponent<BoxCollider>(), other.GetComponent<Collider>());
+		EngineHost.Trigger(trigger.GetComponent<Collider>() ?? trigger.gameObject.AddComponent<BoxCollider>(), other.GetComponent<Collider>(), message);
 	}
 
 	static void Until(Func<bool> done, float seconds = 20f)
 	{
 		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
 			EngineHost.RunFrame(1f / 30f);
+		if (!done()) Console.WriteLine(string.Join("\n", Debug.Lines.TakeLast(20)) + string.Join("\n", EngineHost.Exceptions.Take(3)));
 		Assert.True(done());
 	}
 
@@ -102,12 +104,18 @@ public class ExploreTests : EngineTest
 		cam.tag = "MainCamera";
 		logic.CameraLogic = cam.gameObject.AddComponent<SimpleCam>();
 		logic.CameraLogic.Target = logic.CameraPivot;
-		logic.DistanceHUD = Make<DistanceMeter>("Meter");
-		logic.DistanceHUD.Dot = Make<Transform>("Dot", logic.DistanceHUD.transform);
-		logic.DistanceHUD.Destination = At<Transform>("Goal", logic.DistanceHUD.transform, 10f);
+		logic.DistanceHUD = Meter();
 		var common = Make<CommonGameLogic>();
 		common.GameDefs = EpisodeManager.instance.Games;
 		common.HUDCanvas = logic.HUDHealth.transform;
+	}
+
+	static DistanceMeter Meter()
+	{
+		var meter = Make<DistanceMeter>("Meter");
+		meter.Dot = Make<Transform>("Dot", meter.transform);
+		meter.Destination = At<Transform>("Goal", meter.transform, 10f);
+		return meter;
 	}
 
 	/// <summary>A level of sections 8 long along z; the next joins 4 past an end.</summary>
@@ -205,5 +213,203 @@ public class ExploreTests : EngineTest
 		Assert.Equal((int)((0.1f + 0.55f * 0.6f + 0.3f) * 5000f), score.PerformanceScore);
 		Assert.Equal(1, score.EnergyCollected);
 		Assert.NotNull(Object.FindObjectOfType<ResultsScreenLogic>());
+	}
+
+	static ActionObject Door(string name)
+	{
+		var door = Make<ActionObject>(name);
+		door.gameObject.AddComponent<Animation>();
+		door.ActivateClip = new AnimationClip("Open", 1f);
+		door.DeactivateClip = new AnimationClip("Close", 1f);
+		return door;
+	}
+
+	[Fact]
+	public void PuzzleSwitchAndPadOpenTheDoorAndTheItemIsCollected()
+	{
+		TriggerLogic button = null, pad = null;
+		ActionObject door = null, bridge = null;
+		CollectableItem item = null;
+		Collider player = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			player = Make<BoxCollider>("Player");
+			player.tag = "Player";
+			button = Make<TriggerLogic>("Switch");
+			pad = Make<TriggerLogic>("Pad");
+			pad.TriggerType = TriggerLogic.Type.PressurePad;
+			door = Door("Door");
+			door.IsDisableAtStart = true;
+			bridge = Make<ActionObject>("Bridge");
+			bridge.Type = ActionObject.ActionType.Activity;
+			bridge.IsDisableAtStart = true;
+			var condition = Make<ConditionLogic>();
+			condition.Triggers = new[] { button, pad };
+			condition.Condition = ConditionLogic.ConditionType.OnOff;
+			condition.ActionObjects = new[] { door, bridge };
+			item = Make<CollectableItem>("Item");
+			item.CollectableIndex = 3;
+			item.gameObject.AddComponent<AudioSource>();
+		});
+		EngineHost.RunFrame();
+		Animation doorAnim = door.GetComponent<Animation>();
+		Assert.Equal("Close", doorAnim.LastPlayed.name);
+		Touch(button, player);
+		EngineHost.RunFrame();
+		Assert.False(bridge.gameObject.activeSelf);
+		Touch(pad, player);
+		EngineHost.RunFrame();
+		Assert.Equal("Open", doorAnim.LastPlayed.name);
+		Assert.True(bridge.gameObject.activeSelf);
+		Touch(pad, player, "OnTriggerExit");
+		EngineHost.RunFrame();
+		Assert.Equal("Close", doorAnim.LastPlayed.name);
+		Assert.False(bridge.gameObject.activeSelf);
+
+		Touch(item, player);
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(item == null);
+		PlayerPrefs.Reload();
+		Assert.Equal(4, PlayerPrefs.GetInt("CollectedItems"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Steps: trigger A, B or the overriding O entered (+) or left (-); the door's clips played.
+	[Theory]
+	[InlineData(ConditionLogic.InputType.AllTriggersOn, ConditionLogic.ConditionType.OnOff, "A+ B+ A- A+", "Open Close Open")]
+	[InlineData(ConditionLogic.InputType.AllTriggersOn, ConditionLogic.ConditionType.OneShot, "A+ B+ A- A+", "Open")]
+	[InlineData(ConditionLogic.InputType.AllTriggersOn, ConditionLogic.ConditionType.ToggleOn, "A+ B+ A- A+", "Open Open")]
+	[InlineData(ConditionLogic.InputType.AnyTriggerOn, ConditionLogic.ConditionType.OnOff, "A+ B+ A- B- A+", "Open Close Open")]
+	[InlineData(ConditionLogic.InputType.AnyTriggerOn, ConditionLogic.ConditionType.OnOff, "A+ O+ O-", "Open Close")]
+	public void ConditionModesDriveTheDoor(ConditionLogic.InputType input, ConditionLogic.ConditionType mode, string steps, string plays)
+	{
+		Collider player = null;
+		ActionObject door = null;
+		EngineHost.BuildScene("Puzzle", () =>
+		{
+			player = Make<BoxCollider>("Player");
+			door = Door("Door");
+			var condition = Make<ConditionLogic>();
+			condition.Input = input;
+			condition.Condition = mode;
+			condition.ActionObjects = new[] { door };
+			condition.Triggers = new[] { Make<TriggerLogic>("A"), Make<TriggerLogic>("B") };
+			if (steps.Contains('O'))
+				condition.OverridingTrigger = Make<TriggerLogic>("O");
+		});
+		Animation anim = door.GetComponent<Animation>();
+		var played = new List<string>();
+		EngineHost.RunFrame();
+		foreach (string step in steps.Split(' '))
+		{
+			int count = anim.PlayCount;
+			Touch(GameObject.Find(step.Substring(0, 1)).transform, player, step[1] == '+' ? "OnTriggerEnter" : "OnTriggerExit");
+			EngineHost.RunFrame();
+			if (anim.PlayCount > count)
+				played.Add(anim.LastPlayed.name);
+		}
+		Assert.Equal(plays, string.Join(" ", played));
+	}
+
+	// States (T on, F off): at start, on entering, on leaving, two seconds later.
+	[Theory]
+	[InlineData(TriggerLogic.Type.PressurePad, false, "FTFF")]
+	[InlineData(TriggerLogic.Type.PressurePad, true, "TFTT")]
+	[InlineData(TriggerLogic.Type.Timer, false, "FTTF")]
+	[InlineData(TriggerLogic.Type.Timer, true, "TFFT")]
+	public void TriggerTypesAndInversion(TriggerLogic.Type type, bool inverted, string states)
+	{
+		Collider player = null;
+		TriggerLogic trigger = null;
+		EngineHost.BuildScene("Puzzle", () =>
+		{
+			player = Make<BoxCollider>("Player");
+			trigger = Make<TriggerLogic>();
+			trigger.TriggerType = type;
+			trigger.Inverted = inverted;
+		});
+		string seen = "";
+		foreach (string message in new[] { null, "OnTriggerEnter", "OnTriggerExit", "" })
+		{
+			if (!string.IsNullOrEmpty(message))
+				Touch(trigger, player, message);
+			EngineHost.RunSeconds(message == "" ? 2f : 0.1f);
+			seen += trigger.HasTriggered() ? "T" : "F";
+		}
+		Assert.Equal(states, seen);
+	}
+
+	[Fact]
+	public void EndlessEnvironmentRunsThePlayerOnFasterThroughSectionsToTheEndOfTheMap()
+	{
+		EndlessEnvironment endless = null;
+		EngineHost.BuildScene("Endless", () =>
+		{
+			endless = Make<EndlessEnvironment>();
+			endless.SourceSections = Make<Transform>("Sections");
+			endless.LevelMap = Enumerable.Range(0, 3).Select(i => new EndlessEnvironment.EnvSection { Section = Section(i, endless.SourceSections, -8f), SectionLogicObjects = new ShipEnvironmentLogicObject[0] }).ToArray();
+			endless.Player = Make<Transform>("Player");
+			endless.PlayerSpeed = 4f;
+			endless.SpeedIncrease = 1f;
+			endless.DistanceHUD = Meter();
+		});
+		Func<int, bool> shown = i => endless.LevelMap[i].Section.gameObject.activeSelf;
+		EngineHost.RunFrame();
+		Assert.True(shown(0) && shown(1) && !shown(2));
+		Assert.Equal(-8f, Z(endless.LevelMap[1].Section), 3);
+		Until(() => Z(endless.Player) < -8.5f);
+		Assert.True(!shown(0) && shown(1) && shown(2));
+		Assert.Equal(-16f, Z(endless.LevelMap[2].Section), 3);
+		Assert.True(endless.PlayerSpeed > 5f);
+		Transform dot = endless.DistanceHUD.Dot;
+		Assert.InRange(Z(dot), 3f, 4.5f);
+
+		// Past the end of the map the last section stays and the meter stops at its goal.
+		Until(() => Z(endless.Player) < -30f);
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.True(shown(2));
+		Assert.Equal(10f, Z(dot), 3);
+	}
+
+	[Fact]
+	public void PlanetSpawnsEnemiesWalksAndTurnsCollectsAndKeepsTheBackdropWithTheCamera()
+	{
+		TaldaRiaThirdPersonController player = null;
+		Transform cam = null;
+		PlanetLogic backdrop = null;
+		CollectablePlanetObject crystal = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExplorePlanet, () =>
+		{
+			var planet = Make<PlanetGameLogic>();
+			planet.CharacterDefs = Defs();
+			planet.Spawners = Make<Transform>("Spawners");
+			At<EnemySpawnPoint>("Spawn", planet.Spawners, 20f).WayPoints = new EnemySpawnPoint.WayPoint[0];
+			player = Make<TaldaRiaThirdPersonController>("Player");
+			player.tag = "Player";
+			player.gameObject.AddComponent<BoxCollider>();
+			player.gameObject.AddComponent<PlanetCharacterController>();
+			planet.Player = player.transform;
+			cam = Make<Camera>("Camera", player.transform).transform;
+			cam.tag = "MainCamera";
+			cam.localPosition = new Vector3(0f, 2f, -4f);
+			backdrop = At<PlanetLogic>("Backdrop", null, 100f);
+			crystal = At<CollectablePlanetObject>("Crystal", null, 2f);
+		});
+		EngineHost.RunFrame();
+		Assert.Equal(20f, Z(GameObject.FindWithTag("Enemy").transform), 3);
+		Input.mousePosition = new Vector3(640f, 300f);
+		Input.SetMouseButton(0, true);
+		EngineHost.RunSeconds(1f);
+		Assert.True(Z(player) > 1f);
+		Assert.Equal(0f, player.transform.position.x, 3);
+		Input.mousePosition = new Vector3(900f, 300f);
+		EngineHost.RunSeconds(1f);
+		Assert.True(player.transform.position.x > 0.1f);
+		Assert.InRange(player.transform.eulerAngles.y, 10f, 180f);
+		Assert.Equal(new Vector3(0f, -2f, 104f), backdrop.transform.position - cam.position);
+		Touch(crystal, player);
+		EngineHost.RunFrame();
+		Assert.True(crystal == null);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }
