@@ -321,7 +321,7 @@ public class ShipEnvironmentCreator : MonoBehaviour
 
   private void ApplySection(bool next)
   {
-    if(LevelMapIndex < LevelMap.Length)
+    if(LevelMapIndex < LevelMap.Length - 1)
     {
 			// disable current section
       if(next == true)
