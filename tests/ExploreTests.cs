@@ -215,6 +215,38 @@ public class ExploreTests : EngineTest
 		Assert.NotNull(Object.FindObjectOfType<ResultsScreenLogic>());
 	}
 
+	[Fact]
+	public void HazardsHurtThePlayerPastTheLastSectionUntilHealthAtZeroFails()
+	{
+		ShipEnvironmentCreator level = null;
+		ShipParticleHazard steam = null;
+		GameExitPoint exit = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			level = Level(2);
+			Transform laser = Add<LaserHazard>(level, 1, Logic.Hazards, 4f).transform;
+			laser.localPosition += Vector3.up;
+			laser.Rotate(0f, 180f, 0f);
+			steam = Add<ShipParticleHazard>(level, 1, Logic.Hazards, 6f);
+			steam.HazardType = ShipParticleHazard.Type.Object;
+			steam.Damage = 100f;
+			exit = Add<GameExitPoint>(level, 1, Logic.ExitPoint, 7f);
+		});
+		TaldaRiaThirdPersonController player = ExploreShipLogic.instance.Player;
+		Press();
+		Until(() => Z(player) > 21f);
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.True(level.LevelMap[1].Section.gameObject.activeSelf);
+		Assert.InRange(player.m_Health, 50f, 75f);
+		Touch(steam, player);
+		EngineHost.RunFrames(2);
+		Assert.Equal(0f, player.m_Health);
+		Assert.True(ExploreShipLogic.instance.HasEnded);
+		Assert.NotNull(Object.FindObjectOfType<FailedScreenLogic>());
+		Touch(exit, player);
+		Assert.Null(Object.FindObjectOfType<ResultsScreenLogic>());
+	}
+
 	static ActionObject Door(string name)
 	{
 		var door = Make<ActionObject>(name);
