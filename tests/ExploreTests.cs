@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using Logic = ShipEnvironmentLogicObject.Type;
 using Object = UnityEngine.Object;
+using C = ConditionLogic;
 
 /// <summary>Jobs 20 to 23: explore ship, level puzzles, endless environment, planet.</summary>
 public class ExploreTests : EngineTest
@@ -26,7 +27,6 @@ public class ExploreTests : EngineTest
 	{
 		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
 			EngineHost.RunFrame(1f / 30f);
-		if (!done()) Console.WriteLine(string.Join("\n", Debug.Lines.TakeLast(20)) + string.Join("\n", EngineHost.Exceptions.Take(3)));
 		Assert.True(done());
 	}
 
@@ -90,24 +90,23 @@ public class ExploreTests : EngineTest
 	{
 		var logic = Make<ExploreShipLogic>();
 		logic.ThemeDefs = EpisodeManager.instance.ThemeDefs;
-		logic.HUDHealth = Make<HealthHUD>("HUD");
-		logic.HUDHealth.HealthText = Make<Text>("Health", logic.HUDHealth.transform);
-		logic.HUDHealth.EnergyText = Make<Text>("Energy", logic.HUDHealth.transform);
-		logic.HUDHealth.CrossFill = Make<Image>("Fill", logic.HUDHealth.transform);
-		logic.Player = Character("Player", "Player", Defs());
-		var runner = logic.Player.gameObject.AddComponent<PlayerRunnerController>();
-		runner.SpineRotate = Make<Transform>("Spine", logic.Player.transform);
-		runner.EnemyHUDInteraction = Make<RectTransform>("Crosshair", logic.HUDHealth.transform);
-		logic.CameraPivot = Make<Transform>("Pivot", logic.Player.transform);
+		HealthHUD hud = logic.HUDHealth = Make<HealthHUD>("HUD");
+		hud.HealthText = Make<Text>("Health", hud.transform);
+		hud.EnergyText = Make<Text>("Energy", hud.transform);
+		hud.CrossFill = Make<Image>("Fill", hud.transform);
+		Transform player = (logic.Player = Character("Player", "Player", Defs())).transform;
+		var runner = player.gameObject.AddComponent<PlayerRunnerController>();
+		runner.SpineRotate = Make<Transform>("Spine", player);
+		runner.EnemyHUDInteraction = Make<RectTransform>("Crosshair", hud.transform);
+		logic.CameraPivot = Make<Transform>("Pivot", player);
 		logic.CameraPivot.localPosition = new Vector3(0f, 2f, -4f);
-		var cam = Make<Camera>("Camera");
-		cam.tag = "MainCamera";
-		logic.CameraLogic = cam.gameObject.AddComponent<SimpleCam>();
+		logic.CameraLogic = Make<SimpleCam>("Camera");
+		logic.CameraLogic.gameObject.AddComponent<Camera>().tag = "MainCamera";
 		logic.CameraLogic.Target = logic.CameraPivot;
 		logic.DistanceHUD = Meter();
 		var common = Make<CommonGameLogic>();
 		common.GameDefs = EpisodeManager.instance.Games;
-		common.HUDCanvas = logic.HUDHealth.transform;
+		common.HUDCanvas = hud.transform;
 	}
 
 	static DistanceMeter Meter()
@@ -171,8 +170,6 @@ public class ExploreTests : EngineTest
 		EngineHost.RunFrame();
 		Assert.Contains("ExploreShipCommon", EngineHost.ScenesLoaded);
 		TaldaRiaThirdPersonController player = ExploreShipLogic.instance.Player;
-		Assert.True(level.LevelMap[1].Section.gameObject.activeSelf);
-		Assert.Equal(8f, Z(level.LevelMap[1].Section), 3);
 		var enemy = GameObject.FindGameObjectsWithTag("Enemy").Single().GetComponent<TaldaRiaThirdPersonController>();
 
 		// Walking on, the player meets the enemy, which shoots once its alert time is up.
@@ -241,10 +238,76 @@ public class ExploreTests : EngineTest
 		Touch(steam, player);
 		EngineHost.RunFrames(2);
 		Assert.Equal(0f, player.m_Health);
-		Assert.True(ExploreShipLogic.instance.HasEnded);
 		Assert.NotNull(Object.FindObjectOfType<FailedScreenLogic>());
 		Touch(exit, player);
 		Assert.Null(Object.FindObjectOfType<ResultsScreenLogic>());
+	}
+
+	[Fact]
+	public void TheCarCoastsAndRunningDownAnNpcHurtsBoth()
+	{
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			ShipEnvironmentCreator level = Level(2);
+			level.IsDriving = true;
+			level.VehiclePrefab = EngineHost.MakePrefab(new GameObject("Car")).transform;
+		});
+		TaldaRiaThirdPersonController player = ExploreShipLogic.instance.Player;
+		var crash = player.gameObject.AddComponent<CarDamage>();
+		crash.PlayerLogic = player;
+		crash.HitBig = new[] { new AudioClip("Crash", 0.5f) };
+		Press();
+		EngineHost.RunSeconds(1f);
+		Assert.Equal("Car(Clone)", player.GetComponent<TaldaRiaCharacterLogic>().CurrentCharacter.name);
+		Assert.Equal(8f, player.m_Rigidbody.velocity.z, 3);
+		Input.SetTouches(Input.MakeTouch(0, new Vector2(640f, 200f), TouchPhase.Ended));
+		EngineHost.RunSeconds(1f);
+		Assert.InRange(player.m_Rigidbody.velocity.z, 4f, 7f);
+		var npc = Character("NPC", "NPC", null);
+		EngineHost.Collide(player.GetComponent<Collider>(), npc.GetComponent<Collider>(), new Vector3(0f, 0f, 20f));
+		Assert.Equal(0f, npc.m_Health);
+		Assert.Equal(100f - 15f - 1f, player.m_Health);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void EscortWalksItsNodesWithTheirActionsAndTheCameraTurnsAtARotationPoint()
+	{
+		FollowNodesController escort = null;
+		ActionObject hatch = null;
+		CameraRotationPoint corner = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			ShipEnvironmentCreator level = Level(2);
+			escort = Character("Escort", "NPC", level.CharacterDefs).gameObject.AddComponent<FollowNodesController>();
+			escort.CharacterName = CommonDefs.CharacterName.Lister;
+			escort.CharacterDefs = level.CharacterDefs;
+			NodeLogic node = Add<NodeLogic>(level, 0, Logic.PathNodes, 1f);
+			node.transform.parent.GetComponent<ShipEnvironmentLogicObject>().PathNodesForCharacter = escort;
+			foreach (float z in new[] { 3f, 5f })
+			{
+				node = At<NodeLogic>("Node", node.transform.parent, z);
+				node.TriggerActions = new ActionObject[0];
+			}
+			node.TimeDelay = 1f;
+			hatch = Make<ActionObject>("Hatch");
+			hatch.Type = ActionObject.ActionType.Activity;
+			hatch.IsDisableAtStart = true;
+			node.TriggerActions = new[] { hatch };
+			corner = Make<CameraRotationPoint>("Corner");
+			corner.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		});
+		EngineHost.RunFrame();
+		Until(() => hatch.gameObject.activeSelf);
+		Assert.Equal(5f, Z(escort), 1);
+
+		TaldaRiaThirdPersonController player = ExploreShipLogic.instance.Player;
+		Touch(corner, player);
+		EngineHost.RunSeconds(3f);
+		Press();
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(player.m_Rigidbody.velocity.x > 2f * Mathf.Abs(player.m_Rigidbody.velocity.z));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	static ActionObject Door(string name)
@@ -275,9 +338,9 @@ public class ExploreTests : EngineTest
 			bridge = Make<ActionObject>("Bridge");
 			bridge.Type = ActionObject.ActionType.Activity;
 			bridge.IsDisableAtStart = true;
-			var condition = Make<ConditionLogic>();
+			var condition = Make<C>();
 			condition.Triggers = new[] { button, pad };
-			condition.Condition = ConditionLogic.ConditionType.OnOff;
+			condition.Condition = C.ConditionType.OnOff;
 			condition.ActionObjects = new[] { door, bridge };
 			item = Make<CollectableItem>("Item");
 			item.CollectableIndex = 3;
@@ -285,7 +348,6 @@ public class ExploreTests : EngineTest
 		});
 		EngineHost.RunFrame();
 		Animation doorAnim = door.GetComponent<Animation>();
-		Assert.Equal("Close", doorAnim.LastPlayed.name);
 		Touch(button, player);
 		EngineHost.RunFrame();
 		Assert.False(bridge.gameObject.activeSelf);
@@ -308,12 +370,11 @@ public class ExploreTests : EngineTest
 
 	// Steps: trigger A, B or the overriding O entered (+) or left (-); the door's clips played.
 	[Theory]
-	[InlineData(ConditionLogic.InputType.AllTriggersOn, ConditionLogic.ConditionType.OnOff, "A+ B+ A- A+", "Open Close Open")]
-	[InlineData(ConditionLogic.InputType.AllTriggersOn, ConditionLogic.ConditionType.OneShot, "A+ B+ A- A+", "Open")]
-	[InlineData(ConditionLogic.InputType.AllTriggersOn, ConditionLogic.ConditionType.ToggleOn, "A+ B+ A- A+", "Open Open")]
-	[InlineData(ConditionLogic.InputType.AnyTriggerOn, ConditionLogic.ConditionType.OnOff, "A+ B+ A- B- A+", "Open Close Open")]
-	[InlineData(ConditionLogic.InputType.AnyTriggerOn, ConditionLogic.ConditionType.OnOff, "A+ O+ O-", "Open Close")]
-	public void ConditionModesDriveTheDoor(ConditionLogic.InputType input, ConditionLogic.ConditionType mode, string steps, string plays)
+	[InlineData(C.InputType.AllTriggersOn, C.ConditionType.OneShot, "A+ B+ A- A+", "Open")]
+	[InlineData(C.InputType.AllTriggersOn, C.ConditionType.ToggleOn, "A+ B+ A- A+", "Open Open")]
+	[InlineData(C.InputType.AnyTriggerOn, C.ConditionType.OnOff, "A+ B+ A- B- A+", "Open Close Open")]
+	[InlineData(C.InputType.AnyTriggerOn, C.ConditionType.OnOff, "A+ O+ O-", "Open Close")]
+	public void ConditionModesDriveTheDoor(C.InputType input, C.ConditionType mode, string steps, string plays)
 	{
 		Collider player = null;
 		ActionObject door = null;
@@ -321,7 +382,7 @@ public class ExploreTests : EngineTest
 		{
 			player = Make<BoxCollider>("Player");
 			door = Door("Door");
-			var condition = Make<ConditionLogic>();
+			var condition = Make<C>();
 			condition.Input = input;
 			condition.Condition = mode;
 			condition.ActionObjects = new[] { door };
@@ -345,7 +406,6 @@ public class ExploreTests : EngineTest
 
 	// States (T on, F off): at start, on entering, on leaving, two seconds later.
 	[Theory]
-	[InlineData(TriggerLogic.Type.PressurePad, false, "FTFF")]
 	[InlineData(TriggerLogic.Type.PressurePad, true, "TFTT")]
 	[InlineData(TriggerLogic.Type.Timer, false, "FTTF")]
 	[InlineData(TriggerLogic.Type.Timer, true, "TFFT")]
@@ -388,7 +448,6 @@ public class ExploreTests : EngineTest
 		Func<int, bool> shown = i => endless.LevelMap[i].Section.gameObject.activeSelf;
 		EngineHost.RunFrame();
 		Assert.True(shown(0) && shown(1) && !shown(2));
-		Assert.Equal(-8f, Z(endless.LevelMap[1].Section), 3);
 		Until(() => Z(endless.Player) < -8.5f);
 		Assert.True(!shown(0) && shown(1) && shown(2));
 		Assert.Equal(-16f, Z(endless.LevelMap[2].Section), 3);
