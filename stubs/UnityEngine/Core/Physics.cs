@@ -88,7 +88,8 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = default(RaycastHit);
-			if (!bounds.IntersectRay(ray, out float d) || d > maxDistance)
+			// As in Unity, a ray that starts inside a collider does not hit it.
+			if (!bounds.IntersectRay(ray, out float d) || d > maxDistance || bounds.Contains(ray.origin))
 				return false;
 			hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = this, normal = -ray.direction };
 			return true;
