@@ -40,10 +40,13 @@ public class ExploreTests : EngineTest
 	{
 		var body = Make<TaldaRiaThirdPersonController>(name);
 		body.tag = tag;
-		body.gameObject.AddComponent<BoxCollider>().center = Vector3.up;
+		var box = body.gameObject.AddComponent<BoxCollider>();
+		box.center = Vector3.up;
+		box.size = new Vector3(1f, 2f, 1f);
 		var logic = body.gameObject.AddComponent<TaldaRiaCharacterLogic>();
 		logic.CharacterDefs = defs;
 		logic.CurrentCharacter = Make<Transform>("Model", body.transform);
+		logic.GroundHUD = Make<Transform>("GroundHUD", body.transform);
 		body.gameObject.AddComponent<AudioSource>();
 		var gun = body.gameObject.AddComponent<GunProjectiles>();
 		gun.SourceObj = At<Transform>("Muzzle", body.transform, 0.5f);
@@ -210,6 +213,33 @@ public class ExploreTests : EngineTest
 		Assert.Equal((int)((0.1f + 0.55f * 0.6f + 0.3f) * 5000f), score.PerformanceScore);
 		Assert.Equal(1, score.EnergyCollected);
 		Assert.NotNull(Object.FindObjectOfType<ResultsScreenLogic>());
+	}
+
+	[Fact]
+	public void ASentryShootsAndAStealthGuardOnPatrolSeesThePlayer()
+	{
+		EnemySpawnPoint guard = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			ShipEnvironmentCreator level = Level(2);
+			guard = Add<EnemySpawnPoint>(level, 1, Logic.Spawners, 4f);
+			guard.EnemyType = EnemySpawnPoint.Type.Stealth;
+			guard.transform.Rotate(0f, 180f, 0f);
+			guard.WayPoints = new[] { new EnemySpawnPoint.WayPoint { Node = At<Transform>("Post", guard.transform.parent, 2f), WaitTime = 100f } };
+			var sentry = Add<SentryGunLogic>(level, 0, Logic.Hazards, 5f);
+			sentry.CharDefs = level.CharacterDefs;
+			sentry.FirePoint = sentry.transform;
+			sentry.ProjectilePrefab = level.CharacterDefs.GeneralEnemyPrefab.GetComponent<GunProjectiles>().ProjectilePrefab;
+		});
+		TaldaRiaThirdPersonController player = ExploreShipLogic.instance.Player;
+		Until(() => Object.FindObjectsOfType<GunProjectile>().Any());
+		Touch(Object.FindObjectOfType<GunProjectile>(), player);
+		Assert.Equal(95f, player.m_Health);
+		Assert.InRange(Z(GameObject.FindWithTag("Enemy").transform), 10.5f, 11.5f);
+		Press();
+		Until(() => player.GetComponent<PlayerRunnerController>().EnemyHUDInteraction.gameObject.activeSelf);
+		Assert.InRange(Z(player), 2.5f, 4f);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
