@@ -167,7 +167,7 @@ public class KrytenFileLogic : MonoBehaviour
             if (nodeDef.AccessLevel == (AccessLevel + 1))
             {
                 //show password window
-                PendingPasswordNode = CurrentNode;
+                PendingPasswordNode = nodeDef;
                 DisplayLevelPasswordBox();
             }
             else
