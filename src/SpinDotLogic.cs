@@ -123,6 +123,7 @@ public class SpinDotLogic : MonoBehaviour {
                 GameLogic.SpinnyThingComplete();
                 Anims.Play("SpinnyThingOff");
                 SpinSound.volume = 0f;
+                Finished = true;
             }
         }
     }

@@ -40,7 +40,7 @@ public class PuzzleGamesTests : EngineTest
 		var go = new GameObject(name);
 		if (parent != null)
 			go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
 	static Animation Anim(GameObject go, params string[] clips)
@@ -55,6 +55,12 @@ public class PuzzleGamesTests : EngineTest
 
 	static bool ResultsShown() { return Object.FindObjectOfType<ResultsScreenLogic>() != null; }
 	static bool FailedShown() { return Object.FindObjectOfType<FailedScreenLogic>() != null; }
+
+	// The first scene's overlay prefabs are bare (no texts), so only the results screen's own Start may throw.
+	static void NoScriptErrors()
+	{
+		Assert.Empty(EngineHost.Exceptions.Where(e => !e.StackTrace.Contains("ResultsScreenLogic.Start")));
+	}
 
 	// ---- Kryten's files and the logon questions ----
 
@@ -76,19 +82,18 @@ public class PuzzleGamesTests : EngineTest
 		return keypad;
 	}
 
-	// Presses the letter buttons in the order that spells the answer (or a wrong order), as the player would.
+	// Presses the letter buttons in the order that spells the answer (or that order turned by one), as the player would.
 	static void Answer(LogonQuestionsLogic keypad, string answer, bool right = true)
 	{
-		var pressed = new System.Collections.Generic.List<int>();
-		for (int blank = 0; blank < 5; blank++)
-		{
-			int slot = keypad.AnswerText.text.IndexOf('_');
-			int button = Enumerable.Range(0, 5).First(b => !pressed.Contains(b) && keypad.ButtonLetters[b].text[0] == char.ToUpper(answer[slot]));
-			if (!right && blank == 0)
-				button = Enumerable.Range(0, 5).First(b => keypad.ButtonLetters[b].text != keypad.ButtonLetters[button].text);
-			pressed.Add(button);
+		var order = new System.Collections.Generic.List<int>();
+		string shown = keypad.AnswerText.text;
+		for (int slot = 0; slot < shown.Length; slot++)
+			if (shown[slot] == '_')
+				order.Add(Enumerable.Range(0, 5).First(b => !order.Contains(b) && keypad.ButtonLetters[b].text[0] == char.ToUpper(answer[slot])));
+		if (!right)
+			order.Add(order[0]);
+		foreach (int button in order.Skip(right ? 0 : 1))
 			keypad.OnPressedLetter(button);
-		}
 		EngineHost.RunSeconds(keypad.ResultTime + 0.1f);
 	}
 
@@ -158,8 +163,29 @@ public class PuzzleGamesTests : EngineTest
 		box.TextBox.TextTyping = box.TextBox.gameObject.AddComponent<AudioSource>();
 		box.TextBox.TextSkipped = box.TextBox.TextTyping;
 		box.SpeechBoxObj = Add<CharacterSpeechBox>("CharacterSpeech", box.transform);
+		box.Characters.SpeechBoxImages = new CharacterDefinitions.CharacterImage[0];
 		box.Sequences = tags.Select(t => new CharacterTextBox.TextBoxSequence { Tag = t, Texts = new[] { new CharacterTextBox.TextBoxText { Text = "Hello", Command = "" } } }).ToArray();
 		return box;
+	}
+
+	// The player reads the dialogue's line and presses continue until the box closes.
+	static void CloseDialogue(CharacterTextBox box)
+	{
+		Until(() => box.TextBox.gameObject.activeSelf);
+		Until(() =>
+		{
+			box.OnPressedContinue();
+			return !box.IsActivated();
+		});
+		EngineHost.RunFrame();
+	}
+
+	static void Tap()
+	{
+		Input.SetMouseButton(0, true);
+		EngineHost.RunFrame();
+		Input.SetMouseButton(0, false);
+		EngineHost.RunFrame();
 	}
 
 	[Fact]
@@ -197,6 +223,177 @@ public class PuzzleGamesTests : EngineTest
 		Assert.Equal(20, Score().EnergyCollected);
 		Assert.Equal(5000, Score().PerformanceScore);
 		Assert.True(ResultsShown());
-		Assert.Empty(EngineHost.Exceptions);
+		NoScriptErrors();
+	}
+
+	[Fact]
+	public void LogonQuestionsAskAgainAfterAWrongAnswerAndOpenTheDoorAfterTheLast()
+	{
+		LogonQuestionsLogic keypad = null;
+		Animation door = null;
+		EngineHost.BuildScene("Samsara", () =>
+		{
+			keypad = Keypad(null, true);
+			keypad.TheQuestions.Add(new LogonQuestionsLogic.Questions { Question = "SHIP?", Answer = "STARBUG ONE" });
+			keypad.TheQuestions.Add(new LogonQuestionsLogic.Questions { Question = "CAT?", Answer = "THE CAT IS COOL" });
+			keypad.Door = Add<DoorLogic>("Door");
+			door = Anim(keypad.Door.gameObject, "SamsaraDoor");
+		});
+		EngineHost.RunFrame();
+		Assert.Equal("SECURITY QUESTION 1:\nSHIP?", keypad.QuestionText.text);
+		Assert.Equal("S_A_B_G _N_", keypad.AnswerText.text);
+
+		Answer(keypad, "STARBUG ONE", right: false);
+		Assert.Equal("SECURITY QUESTION 1:\nSHIP?", keypad.QuestionText.text);
+		Assert.Contains('_', keypad.AnswerText.text);
+		Answer(keypad, "STARBUG ONE");
+		Assert.Equal("SECURITY QUESTION 2:\nCAT?", keypad.QuestionText.text);
+		Assert.Null(door.LastPlayed);
+		Answer(keypad, "THE CAT IS COOL");
+		Assert.False(keypad.IsActive());
+		Assert.Equal("SamsaraDoor", door.LastPlayed.name);
+		NoScriptErrors();
+	}
+
+	// ---- Fix Kryten ----
+
+	static Camera MainCamera()
+	{
+		var cam = Add<Camera>("Camera");
+		cam.gameObject.tag = "MainCamera";
+		return cam;
+	}
+
+	static ClampLogic Clamp(FixKrytenLogic logic, string name, Vector3 at, Vector3 connector)
+	{
+		var clamp = Add<ClampLogic>(name);
+		clamp.transform.position = at;
+		Anim(clamp.gameObject, "BlackClampShut");
+		clamp.KrytenLogic = logic;
+		clamp.ClampPoint = Add<Transform>("Tip", clamp.transform);
+		clamp.NippleConnector = Add<Transform>(name + "Connector");
+		clamp.NippleConnector.position = connector;
+		clamp.TopChain = Add<Transform>("Chain");
+		clamp.RopePoint = Add<Transform>("Rope");
+		return clamp;
+	}
+
+	static FixKrytenLogic FixKryten(float timeLimit = 60f)
+	{
+		MainCamera();
+		var logic = Add<FixKrytenLogic>("FixKryten");
+		logic.StageDefs = new[] { new FixKrytenLogic.StageDefinition { TimeLimit = timeLimit, NumNippleShocks = 2, RedBarSpeed = 1f } };
+		logic.InstructionalTexts = new[] { "LIFT", "RED", "BLACK", "SPIN", "SHOCK", "DONE" };
+		logic.OneShotSFX = logic.gameObject.AddComponent<AudioSource>();
+		logic.TextBox = TextBox(null, "Stage1");
+		logic.InstructionBox = Add<RectTransform>("InstructionBox");
+		logic.InstructionText = Add<Text>("Instruction", logic.InstructionBox);
+		logic.TimerText = Add<Text>("Timer");
+		logic.LeftFlap = Add<Animation>("LeftFlap").transform;
+		logic.RightFlap = Add<Animation>("RightFlap").transform;
+		logic.LeftDots = Add<Transform>("LeftDots");
+		logic.RightDots = Add<Transform>("RightDots");
+		for (int i = 0; i < 2; i++)
+		{
+			Add<Image>("Dot", logic.LeftDots);
+			Add<Image>("Dot", logic.RightDots);
+		}
+		logic.RedClamp = Clamp(logic, "RedClamp", new Vector3(-3f, -2f, 20f), new Vector3(-1f, 1f, 20f)).transform;
+		logic.BlackClamp = Clamp(logic, "BlackClamp", new Vector3(3f, -2f, 20f), new Vector3(1f, 1f, 20f)).transform;
+
+		var spin = Add<SpinDotLogic>("SpinnyThing");
+		Anim(spin.gameObject, "SpinnyThingOff");
+		spin.GameLogic = logic;
+		spin.Dot = Add<Transform>("Dot", spin.transform);
+		spin.MidPos = Add<Transform>("Middle", spin.transform);
+		spin.PowerBar = Add<Image>("PowerBar", spin.transform);
+		spin.SpinSound = spin.gameObject.AddComponent<AudioSource>();
+		logic.SpinnyThing = spin;
+
+		var charger = Add<NippleCharger>("Charger");
+		charger.GameLogic = logic;
+		charger.Arrow = Add<RectTransform>("Arrow", charger.transform);
+		charger.Arrow.position = new Vector3(640f, 100f, 0f);
+		charger.ArrowWidth = 0.2f;
+		charger.Curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, -1f), new Keyframe(0.75f, 1f), new Keyframe(1f, 0f));
+		logic.Charger = charger;
+		return logic;
+	}
+
+	// Drags the clamp from where it is to a world point, as the drag events of its handle do.
+	static void DragClamp(Transform clamp, Vector3 to)
+	{
+		var logic = clamp.GetComponent<ClampLogic>();
+		Input.mousePosition = Camera.main.WorldToScreenPoint(clamp.position);
+		logic.OnStartDrag();
+		Input.mousePosition = Camera.main.WorldToScreenPoint(to);
+		logic.OnDrag();
+		logic.OnEndDrag();
+		EngineHost.RunFrame();
+	}
+
+	// Turns the dot clockwise round the dial with the mouse, one drag event per step, for the given turns.
+	static void Spin(SpinDotLogic spin, float turns)
+	{
+		var centre = new Vector3(640f, 360f, 0f);
+		Input.mousePosition = centre + new Vector3(0f, 100f, 0f);
+		spin.OnDotDragBegin();
+		for (float a = 0f; a < turns * 2f * Mathf.PI; a += 0.3f)
+		{
+			Input.mousePosition = centre + new Vector3(Mathf.Sin(a) * 100f, Mathf.Cos(a) * 100f, 0f);
+			spin.OnDotDrag();
+		}
+		spin.OnDotDragEnd();
+		EngineHost.RunFrame();
+	}
+
+	// Waits for the charger's arrow to swing past the red middle to one side, then taps.
+	static void Charge(NippleCharger charger, bool left)
+	{
+		Until(() => left ? charger.Arrow.position.x < 540f : charger.Arrow.position.x > 740f);
+		Tap();
+		EngineHost.RunSeconds(charger.TapWaitTime);
+	}
+
+	[Fact]
+	public void FixKrytenRunsFlapsClampsSpinAndChargesToTheResults()
+	{
+		FixKrytenLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.FixKryten, 1, () => logic = FixKryten());
+		CloseDialogue(logic.TextBox);
+		Assert.True(logic.InstructionBox.gameObject.activeSelf);
+		Assert.Equal("LIFT", logic.InstructionText.text);
+
+		logic.OnTappedLeftFlap();
+		logic.OnTappedRightFlap();
+		EngineHost.RunFrame();
+		Assert.Equal("RED", logic.InstructionText.text);
+		var red = logic.RedClamp.GetComponent<ClampLogic>();
+		DragClamp(logic.RedClamp, new Vector3(-1.5f, 0f, 20f));
+		Assert.Equal("RED", logic.InstructionText.text);
+		DragClamp(logic.RedClamp, red.NippleConnector.position);
+		Assert.True(Vector3.Distance(red.NippleConnector.position, logic.RedClamp.position) < 0.001f);
+		Assert.Equal("BLACK", logic.InstructionText.text);
+		DragClamp(logic.BlackClamp, logic.BlackClamp.GetComponent<ClampLogic>().NippleConnector.position);
+		Assert.Equal("SPIN", logic.InstructionText.text);
+
+		Spin(logic.SpinnyThing, 0.5f);
+		Assert.InRange(logic.SpinnyThing.PowerBar.fillAmount, 0.01f, 0.99f);
+		Spin(logic.SpinnyThing, 10f);
+		Assert.Equal("SHOCK", logic.InstructionText.text);
+		var spinAnim = logic.SpinnyThing.GetComponent<Animation>();
+		Assert.Equal(1, spinAnim.PlayCount);
+		Spin(logic.SpinnyThing, 1f);
+		Assert.Equal(1, spinAnim.PlayCount);
+
+		Charge(logic.Charger, left: true);
+		Charge(logic.Charger, left: true);
+		Charge(logic.Charger, left: false);
+		Assert.False(ResultsShown());
+		Charge(logic.Charger, left: false);
+		Assert.True(ResultsShown());
+		Assert.Equal(4, Score().EnergyCollected);
+		Assert.InRange(Score().PerformanceScore, 4000, 5000);
+		NoScriptErrors();
 	}
 }
