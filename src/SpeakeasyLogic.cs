@@ -343,6 +343,7 @@ public class SpeakeasyLogic : MonoBehaviour {
 	                else
 	                {
 	                    EpisodeManager.instance.ProgressMission();
+	                    HasEnded = true;
 	                }
 	            }
 	        }

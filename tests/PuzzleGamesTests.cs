@@ -396,4 +396,205 @@ public class PuzzleGamesTests : EngineTest
 		Assert.InRange(Score().PerformanceScore, 4000, 5000);
 		NoScriptErrors();
 	}
+
+	// ---- Karma drive ----
+
+	static KarmaLogic Karma()
+	{
+		var logic = Add<KarmaLogic>("KarmaDrive");
+		logic.gameObject.AddComponent<AudioSource>();
+		logic.StageDefs = new[] { new KarmaLogic.KarmaStageDefinition { SequenceLength = 2, NumSequences = 2, SequenceIncrease = 1, NumButtons = 3, IncorrectAnswersAllowed = 2 } };
+		logic.IntroTime = 1f;
+		logic.TextBox = TextBox(null, "Intro", "Intro2");
+		logic.KarmaDriveAnim = Anim(Add<Transform>("Drive").gameObject, "KarmaOpen1", "KarmaStartSequence", "KarmaNewButton", "KarmaEndSequence", "KarmaIncorrect");
+		logic.KarmaHUD = Add<RectTransform>("LEDs");
+		logic.RemainingMistakesText = Add<Text>("Mistakes");
+		logic.PressedButtonGraphic = Add<Animation>("Pressed").transform;
+		logic.ShowButton = Add<Image>("Show");
+		logic.ButtonImages = Enumerable.Range(0, 3).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray();
+		logic.Buttons = Enumerable.Range(0, 3).Select(i => Add<Button>("Button" + i).transform).ToArray();
+		logic.StartSequenceSFX = new AudioClip("Start", 0.2f);
+		logic.ShowItemSFX = new AudioClip("Item", 0.2f);
+		logic.EndSequenceSFX = new AudioClip("End", 0.2f);
+		logic.CorrectSFX = new AudioClip("Correct", 0.2f);
+		logic.IncorrectSFX = new AudioClip("Incorrect", 0.2f);
+		return logic;
+	}
+
+	// Watches the drive show its sequence (a sound with each button lit) until it waits for the player.
+	static System.Collections.Generic.List<int> WatchSequence(KarmaLogic logic)
+	{
+		var sound = logic.GetComponent<AudioSource>();
+		var shown = new System.Collections.Generic.List<int>();
+		int plays = sound.PlayCount;
+		Until(() =>
+		{
+			if (sound.PlayCount != plays && (sound.LastPlayed == logic.ShowItemSFX || sound.LastPlayed == logic.StartSequenceSFX))
+				shown.Add(System.Array.IndexOf(logic.ButtonImages, logic.ShowButton.sprite));
+			plays = sound.PlayCount;
+			return sound.LastPlayed == logic.EndSequenceSFX;
+		});
+		return shown;
+	}
+
+	[Fact]
+	public void KarmaDriveRepeatsGrowingSequencesToTheResults()
+	{
+		KarmaLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.KarmaDrive, 1, () => logic = Karma());
+		var first = WatchSequence(logic);
+		Assert.Equal(2, first.Count);
+		Assert.NotEqual(first[0], first[1]);
+		foreach (int button in first)
+			logic.OnPressedButton(button);
+
+		var second = WatchSequence(logic);
+		Assert.Equal(3, second.Count);
+		logic.OnPressedButton((second[0] + 1) % 3);
+		Assert.Equal("INCORRECT ANSWERS REMAINING: 1", logic.RemainingMistakesText.text);
+		foreach (int button in second)
+			logic.OnPressedButton(button);
+		Assert.True(ResultsShown());
+		Assert.Equal(2, Score().EnergyCollected);
+		Assert.Equal(3250, Score().PerformanceScore);
+		NoScriptErrors();
+	}
+
+	// ---- Speakeasy quiz ----
+
+	static SpeakeasyLogic Speakeasy(SpeakeasyLogic.Type type, int questions = 16)
+	{
+		var data = ScriptableObject.CreateInstance<SpeakeasyQuestions>();
+		for (int i = 0; i < questions; i++)
+			data.Questions.Add(new SpeakeasyQuestions.Question { Text = "Q" + i, Answers = { "RIGHT", "WRONG", "ALSO WRONG" } });
+		data.IntroText.AddRange(new[] { "Welcome", "Answer well" });
+		data.CorrectResponses.Add("Yes");
+		data.IncorrectResponses.Add("No");
+		data.WinResponses.AddRange(new[] { "Won stage one", "Won stage two" });
+		data.LoseResponses.Add("Out!");
+
+		var logic = Add<SpeakeasyLogic>("Speakeasy");
+		logic.GameType = type;
+		logic.Questions = data;
+		logic.NumStages = 2;
+		logic.Anims = Anim(logic.gameObject, "Intro", "AnswersIn", "AnswersOut");
+		logic.AnimIntro = "Intro";
+		logic.AnimAnswersIn = "AnswersIn";
+		logic.AnimAnswersOut = "AnswersOut";
+		logic.ShooshIn = logic.gameObject.AddComponent<AudioSource>();
+		logic.QuestionTrans = Add<RectTransform>("QuestionBox");
+		logic.QuestionText = Add<Text>("Question", logic.QuestionTrans);
+		logic.CorrectRowText = Add<Text>("Row");
+		logic.AnswersTrans = Add<RectTransform>("Answers");
+		logic.Answers = Enumerable.Range(0, 3).Select(i => Add<Text>("Answer" + i, logic.AnswersTrans)).ToArray();
+		if (type == SpeakeasyLogic.Type.CatLogic)
+		{
+			EpisodeManager.instance.Games.GameIntroTextPrefab = EngineHost.MakePrefab(new GameObject("IntroText").AddComponent<RectTransform>().gameObject).transform;
+			Add<CommonGameLogic>("CommonGameLogic").HUDCanvas = Add<RectTransform>("HUD");
+		}
+		return logic;
+	}
+
+	// A click on the screen once the quiz's animation has played out.
+	static void Click(SpeakeasyLogic logic)
+	{
+		Until(() => !logic.Anims.isPlaying);
+		Tap();
+	}
+
+	static void PassIntro(SpeakeasyLogic logic)
+	{
+		Until(() => logic.QuestionText.text == "Welcome");
+		Click(logic);
+		Assert.Equal("Answer well", logic.QuestionText.text);
+		Click(logic);
+		Assert.StartsWith("Q", logic.QuestionText.text);
+	}
+
+	// Presses the answer button showing the right (or a wrong) answer; a click then brings the next question.
+	static void Reply(SpeakeasyLogic logic, bool right, bool next = true)
+	{
+		Until(() => !logic.Anims.isPlaying);
+		logic.PressedAnswer(System.Array.FindIndex(logic.Answers, a => (a.text == "RIGHT") == right));
+		EngineHost.RunFrame();
+		if (next)
+			Click(logic);
+	}
+
+	[Fact]
+	public void SpeakeasyNeedsAnswersInARowAndMovesTheStoryOnOnce()
+	{
+		SpeakeasyLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.Speakeasy, 2, () => logic = Speakeasy(SpeakeasyLogic.Type.Speakeasy));
+		Assert.Equal("CORRECT ANSWERS IN A ROW: 0/5", logic.CorrectRowText.text);
+		PassIntro(logic);
+		Reply(logic, true);
+		Reply(logic, false);
+		Assert.Equal("CORRECT ANSWERS IN A ROW: 0/5", logic.CorrectRowText.text);
+		for (int i = 0; i < 4; i++)
+			Reply(logic, true);
+		Reply(logic, true, next: false);
+		Assert.Equal("Yes", logic.QuestionText.text);
+		Assert.Equal(25, Score().EnergyCollected);
+		Assert.Equal(2250, Score().PerformanceScore);
+
+		Click(logic);
+		Assert.Equal("Won stage one", logic.QuestionText.text);
+		Click(logic);
+		Click(logic);
+		Assert.Equal(1, EpisodeManager.instance.StageIndex);
+		Until(() => EngineHost.ScenesLoaded.Count(n => n == "Puzzle") == 2);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(1, EpisodeManager.instance.StageIndex);
+		Assert.Equal(1, EpisodeManager.instance.SequenceIndex);
+		Assert.Equal("CORRECT ANSWERS IN A ROW: 0/8", Object.FindObjectOfType<SpeakeasyLogic>().CorrectRowText.text);
+		NoScriptErrors();
+	}
+
+	[Fact]
+	public void SpeakeasyLosesOnWrongAnswersInARowAndRestarts()
+	{
+		SpeakeasyLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.Speakeasy, 2, () => logic = Speakeasy(SpeakeasyLogic.Type.Speakeasy));
+		PassIntro(logic);
+		Reply(logic, false);
+		Reply(logic, false);
+		Reply(logic, false, next: false);
+		Click(logic);
+		Assert.Equal("Out!", logic.QuestionText.text);
+		Click(logic);
+		Click(logic);
+		Until(() => EngineHost.ScenesLoaded.Count(n => n == "Puzzle") == 2);
+		EngineHost.RunSeconds(3f);
+		Assert.Equal(2, EngineHost.ScenesLoaded.Count(n => n == "Puzzle"));
+		Assert.Equal(0, EpisodeManager.instance.StageIndex);
+		NoScriptErrors();
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void CatLogicGoesThroughEveryQuestionAndFailsOnWrongAnswersInTotal(bool win)
+	{
+		SpeakeasyLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.CatLogic, 1, () => logic = Speakeasy(SpeakeasyLogic.Type.CatLogic, 3));
+		Assert.Equal("INCORRECT ANSWERS REMAINING: 2", logic.CorrectRowText.text);
+		PassIntro(logic);
+		Assert.Equal("Q0", logic.QuestionText.text);
+		Reply(logic, win);
+		Reply(logic, false, next: win);
+		if (win)
+		{
+			Assert.Equal("INCORRECT ANSWERS REMAINING: 1", logic.CorrectRowText.text);
+			Assert.Equal("Q2", logic.QuestionText.text);
+			Reply(logic, true, next: false);
+			Assert.Equal(3833, Score().PerformanceScore);
+		}
+		EngineHost.RunSeconds(1.9f);
+		Assert.False(ResultsShown() || FailedShown());
+		EngineHost.RunSeconds(0.2f);
+		Assert.Equal(win, ResultsShown());
+		Assert.Equal(!win, FailedShown());
+		NoScriptErrors();
+	}
 }
