@@ -394,8 +394,8 @@ public class StarbugControlsLogic : MonoBehaviour
                     break;
             }
 
-            // Rerolls if the text equals the previous instruction.
-            if (SameAsLastButton(instruction))
+            // Rerolls if the text, with its area filled in as shown, equals the previous instruction.
+            if (area != null && SameAsLastButton(instruction.Replace("%AREA%", area.Title)))
             {
                 hasFoundArea = true;
             }

@@ -597,4 +597,126 @@ public class PuzzleGamesTests : EngineTest
 		Assert.Equal(!win, FailedShown());
 		NoScriptErrors();
 	}
+
+	// ---- Starbug controls ----
+
+	static StarbugControlsLogic.Area Area(string title, StarbugControlsLogic.AreaType type, int buttons)
+	{
+		return new StarbugControlsLogic.Area { Title = title, Type = type, Buttons = Enumerable.Range(0, buttons).Select(i => Add<Button>(title + " " + i)).ToArray() };
+	}
+
+	static StarbugControlsLogic StarbugControls(int instructions = 3, int damage = 10)
+	{
+		var logic = Add<StarbugControlsLogic>("StarbugControls");
+		logic.ThemeDefs = EpisodeManager.instance.ThemeDefs;
+		logic.Stages = Enumerable.Range(0, 4).Select(i => new StarbugControlsLogic.StageDefinition { InstructionsToComplete = instructions, TimePerInstruction = 5f, TimeDecreaseRate = 0.5f }).ToArray();
+		logic.AsteroidHitDamage = damage;
+		logic.TextBox = TextBox(null, "Stage1", "Stage2", "Stage3", "Stage4");
+		logic.InstructionBox = Add<RectTransform>("InstructionBox");
+		logic.InstructionalText = Add<Text>("Instruction", logic.InstructionBox);
+		logic.TimerText = Add<Text>("Timer");
+		logic.NewInstruction = logic.gameObject.AddComponent<AudioSource>();
+		logic.HUDHealth = Add<HealthHUD>("Health");
+		logic.HUDHealth.HealthText = Add<Text>("HealthText", logic.HUDHealth.transform);
+		logic.HUDHealth.EnergyText = Add<Text>("EnergyText", logic.HUDHealth.transform);
+		logic.HUDHealth.CrossFill = Add<Image>("Cross", logic.HUDHealth.transform);
+		logic.ExplosionParticle = Add<Transform>("Explosion");
+		logic.Asteroid = Add<Transform>("Asteroid");
+		logic.AsteroidStart = Add<Transform>("AsteroidStart");
+		logic.AsteroidHit = Add<Transform>("AsteroidHit");
+		logic.CamShake = MainCamera().gameObject.AddComponent<CameraShake>();
+		logic.PressedButton = Add<Animation>("Pressed").transform;
+		logic.Anims = Anim(logic.gameObject, "ZoomInLeft", "ZoomInMiddle", "ZoomInRight", "ZoomOutLeft", "ZoomOutMiddle", "ZoomOutRight");
+		logic.LeftScreenAreas = new[] { Area("console 01", StarbugControlsLogic.AreaType.Array, 2) };
+		logic.MiddleScreenAreas = new[] { Area("console 02", StarbugControlsLogic.AreaType.Array, 2), Area("power", StarbugControlsLogic.AreaType.Bar, 1) };
+		logic.RightScreenAreas = new[] { Area("dots", StarbugControlsLogic.AreaType.Dots, 1) };
+		logic.ArrayInstructions = new[] { "PRESS %NUM% ON %AREA%" };
+		logic.BarInstructions = new[] { "FILL %AREA%" };
+		logic.DotInstructions = new[] { "TAP %AREA%" };
+		logic.NumberTexts = new[] { "ONE", "TWO" };
+		logic.Console2Texts = new[] { "ALPHA", "BETA" };
+		return logic;
+	}
+
+	// Reads the instruction, taps the screen holding its console to zoom in, and presses the button it names (or another).
+	static void FollowInstruction(StarbugControlsLogic logic, bool right = true)
+	{
+		string text = logic.InstructionalText.text;
+		var area = logic.ArrayAreas.Concat(logic.BarAreas).Concat(logic.DotAreas).Single(a => text.EndsWith(a.Title));
+		string[] labels = area.Title == "console 02" ? logic.Console2Texts : logic.NumberTexts;
+		int index = area.Type == StarbugControlsLogic.AreaType.Array ? System.Array.FindIndex(labels, l => text.Contains(" " + l + " ")) : 0;
+		int screen = logic.LeftScreenAreas.Contains(area) ? 0 : logic.MiddleScreenAreas.Contains(area) ? 1 : 2;
+		Until(() => !logic.Anims.isPlaying);
+		Input.mousePosition = new Vector3(200f + screen * 440f, 300f, 0f);
+		Tap();
+		Until(() => !logic.Anims.isPlaying);
+		logic.OnButtonPressed(right ? area.Buttons[index] : logic.ArrayAreas.Concat(logic.BarAreas).Concat(logic.DotAreas).SelectMany(a => a.Buttons).First(b => b != area.Buttons[index]));
+		EngineHost.RunFrame();
+	}
+
+	[Fact]
+	public void StarbugControlsFollowsInstructionsOnTheConsolesToTheResults()
+	{
+		StarbugControlsLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.StarbugControls, 1, () => logic = StarbugControls());
+		Assert.Empty(logic.LeftScreenAreas.Where(logic.ArrayAreas.Contains));
+		CloseDialogue(logic.TextBox);
+		Assert.True(logic.InstructionBox.gameObject.activeSelf);
+		string first = logic.InstructionalText.text;
+		Assert.Contains(first, new[] { "PRESS ALPHA ON console 02", "PRESS BETA ON console 02", "FILL power" });
+
+		FollowInstruction(logic, right: false);
+		Assert.Equal(first, logic.InstructionalText.text);
+		Assert.Equal("0", logic.HUDHealth.EnergyText.text);
+		FollowInstruction(logic);
+		Assert.Equal("1", logic.HUDHealth.EnergyText.text);
+		Assert.NotEqual(first, logic.InstructionalText.text);
+		FollowInstruction(logic);
+		Assert.False(ResultsShown());
+		FollowInstruction(logic);
+		Assert.True(ResultsShown());
+		Assert.Equal(3, Score().EnergyCollected);
+		Assert.Equal(5000, Score().PerformanceScore);
+		NoScriptErrors();
+	}
+
+	[Fact]
+	public void StarbugControlsNeverRepeatsAnInstructionAndLaterStagesAddConsoles()
+	{
+		StarbugControlsLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.StarbugControls, 3, () => logic = StarbugControls(instructions: 12), stage: 2);
+		Assert.Equal(2, logic.ArrayAreas.Count);
+		Assert.Single(logic.DotAreas);
+		CloseDialogue(logic.TextBox);
+		var seen = new System.Collections.Generic.List<string> { logic.InstructionalText.text };
+		for (int i = 0; i < 11; i++)
+		{
+			FollowInstruction(logic);
+			seen.Add(logic.InstructionalText.text);
+		}
+		Assert.All(seen.Zip(seen.Skip(1)), pair => Assert.NotEqual(pair.First, pair.Second));
+		NoScriptErrors();
+	}
+
+	[Fact]
+	public void StarbugControlsAsteroidsHitWhileAnInstructionIsOverdueUntilTheShipIsLost()
+	{
+		StarbugControlsLogic logic = null;
+		StartSubgame(CommonDefs.EpisodeSubGame.StarbugControls, 1, () => logic = StarbugControls(damage: 50));
+		CloseDialogue(logic.TextBox);
+		FollowInstruction(logic);
+		EngineHost.RunSeconds(4.4f);
+		Assert.Equal("100", logic.HUDHealth.HealthText.text);
+		EngineHost.RunSeconds(0.2f);
+		Assert.Equal("0.00", logic.TimerText.text);
+		EngineHost.RunSeconds(1.1f);
+		Assert.Equal("50", logic.HUDHealth.HealthText.text);
+		Assert.True(logic.ExplosionParticle.gameObject.activeSelf);
+		Assert.False(FailedShown());
+		EngineHost.RunSeconds(3f);
+		Assert.Equal("0", logic.HUDHealth.HealthText.text);
+		Assert.True(FailedShown());
+		Assert.False(ResultsShown());
+		NoScriptErrors();
+	}
 }
