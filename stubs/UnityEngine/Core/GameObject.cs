@@ -84,6 +84,8 @@ namespace UnityEngine
 		{
 			if (type == typeof(RectTransform))
 				return ReplaceTransformWithRect(transformValue);
+			if (type == typeof(Transform))
+				return transformValue;
 			foreach (RequireComponent req in type.GetCustomAttributes<RequireComponent>(true))
 			{
 				foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
