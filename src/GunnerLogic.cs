@@ -270,6 +270,7 @@ public class GunnerLogic : MonoBehaviour
 				}
 			}
 
+			CameraShakeObj = shake;
 			TimeObjective = timeObjective;
 
 			// With an on-rails shooter the path moves that object and Starbug is taken from it,

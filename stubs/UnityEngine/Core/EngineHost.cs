@@ -143,10 +143,13 @@ namespace UnityEngine
 				destroyQueue.Remove(d);
 				DestroyNow(d.obj);
 			}
-			var loads = pendingLoads.ToList();
-			pendingLoads.Clear();
-			foreach (var load in loads)
+			// A load asked for while a scene loads (from its Awake) is done too, before that scene's Start.
+			while (pendingLoads.Count > 0)
+			{
+				var load = pendingLoads[0];
+				pendingLoads.RemoveAt(0);
 				DoLoad(load.name, load.mode);
+			}
 			Input.EndFrame();
 		}
 

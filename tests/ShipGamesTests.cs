@@ -1,0 +1,210 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 16 to 19: the gunner, ship scan and free fly, SlipStream and pod remote games.</summary>
+public class ShipGamesTests : EngineTest
+{
+	// The first scene, with one episode whose current sequence is the given subgame (its scene "Stage"), then the
+	// subgame started the way the story starts it.
+	static void PlayStage(CommonDefs.EpisodeSubGame type, int stage, int numStages, Action build)
+	{
+		EngineHost.RegisterScene("Stage", build);
+		EngineHost.BuildScene("Main", () =>
+		{
+			FirstScene.Build();
+			var episodes = UnityEngine.Object.FindObjectOfType<EpisodeManager>();
+			episodes.Games.EpisodeGames[0] = new GameDefinitions.EpisodeGameDefinition { SubGameType = type, GameTitle = "GAME", SceneName = "Stage", NumStages = numStages, StagesAreDifferentScenes = false };
+			episodes.Games.GameIntroTextPrefab = EngineHost.MakePrefab(new GameObject("Intro").AddComponent<RectTransform>().gameObject).transform;
+			episodes.Episodes.Episodes[0].Sequences[1].SubGame = type;
+			episodes.Episodes.Episodes[0].Sequences[1].Content = CommonDefs.EpisodeGameContent.None;
+		});
+		Until(() => SceneManager.GetActiveScene().name == "StartupLogos");
+		EpisodeManager.instance.SequenceIndex = 1;
+		EpisodeManager.instance.StageIndex = stage;
+		EpisodeManager.instance.ContinueGame();
+		Until(() => SceneManager.GetActiveScene().name == "Stage");
+	}
+
+	static void Until(Func<bool> done, float seconds = 10f)
+	{
+		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
+			EngineHost.RunFrame(1f / 30f);
+		Assert.True(done(), string.Join("\n", Debug.Lines.Where(l => !l.Contains("   at ")).Take(40)) + EngineHost.Exceptions.FirstOrDefault());
+	}
+
+	static T Child<T>(Component parent, string name = null) where T : Component
+	{
+		return Make<T>(name, parent.transform);
+	}
+
+	static Transform Prefab(GameObject go)
+	{
+		return EngineHost.MakePrefab(go).transform;
+	}
+
+	static HealthHUD Hud()
+	{
+		var hud = Make<HealthHUD>();
+		hud.HealthText = Child<Text>(hud);
+		hud.CrossFill = Child<Image>(hud);
+		hud.EnergyText = Child<Text>(hud, "Energy");
+		return hud;
+	}
+
+	// A wave object prefab: a trigger box with the given game's object script.
+	static Transform WaveObject<T>(string name) where T : Component
+	{
+		var obj = Make<T>(name);
+		obj.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		return Prefab(obj.gameObject);
+	}
+
+	static Collider Ship(Component parent)
+	{
+		var ship = Child<BoxCollider>(parent, "Starbug");
+		ship.tag = "Player";
+		ship.gameObject.layer = LayerMask.NameToLayer("Player");
+		return ship;
+	}
+
+	static Camera MainCamera(Component parent)
+	{
+		var cam = Child<Camera>(parent, "Main Camera");
+		cam.tag = "MainCamera";
+		return cam;
+	}
+
+	static ExplosionManager Explosions()
+	{
+		var explosions = Make<ExplosionManager>();
+		explosions.ExplosionDefs = ScriptableObject.CreateInstance<ExplosionDefinitions>();
+		explosions.ExplosionDefs.ExplosionParticles = Prefab(Make<ParticleSystem>("Boom").gameObject);
+		return explosions;
+	}
+
+	static void Touch(int id, float x, TouchPhase phase)
+	{
+		Input.SetTouches(Input.MakeTouch(id, new Vector2(x, 360f), phase));
+	}
+
+	// ---- Job 16: the gunner ----
+
+	// "StarbugGunnerCommon": the gunner's logic, waves, HUD, reticles and the on-rails shooter carrying the camera.
+	static void GunnerCommon()
+	{
+		var logic = Make<GunnerLogic>();
+		logic.gameObject.AddComponent<AudioSource>();
+		logic.ThemeDefs = EpisodeManager.instance.ThemeDefs;
+		logic.CameraHeightOffset = 0f;
+		logic.CameraRotation = 0f;
+		logic.Explosion = logic.GetComponent<AudioSource>();
+		logic.ScanLaser = Child<LineRenderer>(logic);
+		logic.ExplosionParticles = Child<ParticleSystem>(logic);
+		logic.HUDHealth = Hud();
+		var gunHud = Make<GunHUD>();
+		gunHud.HealthText = Child<Text>(gunHud);
+		gunHud.GunFill = Child<Image>(gunHud);
+		gunHud.gameObject.SetActive(false);
+		logic.GunHUDs = new[] { gunHud };
+		logic.ScanningHUD = Make<Transform>("ScanningHUD");
+		logic.ScanningText = Child<Text>(logic.ScanningHUD);
+		logic.ScanningFill = Child<Image>(logic.ScanningHUD);
+		logic.ScanningAnims = Child<Animation>(logic.ScanningHUD);
+		var waves = logic.gameObject.AddComponent<WaveManager>();
+		waves.StartDelayTime = 0.5f;
+		waves.WaveWaitTime = 0.5f;
+		waves.AsteroidPrefabs = new[] { WaveObject<GunnerObject>("Asteroid") };
+		waves.EnergyPrefabs = new[] { WaveObject<GunnerObject>("Energy") };
+		waves.HealthPrefab = WaveObject<GunnerObject>("Health");
+		logic.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+		var reticles = Make<ReticleManager>();
+		reticles.NormalReticlePrefab = Prefab(new GameObject("Reticle"));
+		reticles.GunPlacementReticlePrefab = Prefab(new GameObject("GunReticle"));
+		Explosions();
+
+		var shooter = Make<OnRailsShooter>("Rails");
+		MainCamera(shooter);
+		shooter.Starbug = Ship(shooter).transform;
+		shooter.Target = Make<Transform>("Target");
+		shooter.Cursor = Make<Transform>("Cursor");
+		shooter.Cursor.position = new Vector3(640f, 360f, 0f);
+		shooter.WorldTarget = Make<Transform>("WorldTarget");
+		shooter.ShipFiring = Child<ShipProjectiles>(shooter.Starbug);
+		shooter.ShipFiring.InputType = ShipProjectiles.Type.FireButton;
+		shooter.ShipFiring.ProjectilePrefab = Prefab(Make<LaserFire>("Laser").gameObject);
+		logic.OnRailsShooterObj = shooter;
+	}
+
+	// A gunner stage: its definitions, the path along +z the shooter rides and what lies on it.
+	static StarbugGunnerDefinitions GunnerStage(float timeObjective = 0f)
+	{
+		EngineHost.RegisterScene("StarbugGunnerCommon", GunnerCommon);
+		var defs = Make<StarbugGunnerDefinitions>();
+		defs.TimeObjective = timeObjective;
+		defs.SpawnParent = Child<Transform>(defs, "Spawned");
+		defs.CameraPath = Make<Jacovone.PathMagic>("Path");
+		defs.CameraPath.Waypoints = new[] { Vector3.zero, new Vector3(0f, 0f, 1000f) };
+		defs.CameraPath.loop = false;
+		defs.CameraPath.velocity = 1f;
+		defs.CameraShake = Make<CameraShake>();
+		defs.StarbugOffset = Child<Transform>(defs, "StarbugOffset");
+		var wave = new StarbugGunnerDefinitions.GunnerWave { NumElements = 1, SpawnRate = 0.1f, Scale = 1f };
+		defs.GeneralWave = new StarbugGunnerDefinitions.GunnerWave { SpawnRate = 1000f };
+		defs.EasyHazardWaves = defs.EasyEnergyWaves = defs.PickupWaves = new[] { wave };
+		return defs;
+	}
+
+	static Vector3 Ahead(float z)
+	{
+		return GunnerLogic.instance.OnRailsShooterObj.transform.position + new Vector3(0f, 0f, z);
+	}
+
+	static void FireAtCentre()
+	{
+		Touch(1, 1000f, TouchPhase.Began);
+		EngineHost.RunFrame();
+		Touch(1, 1000f, TouchPhase.Ended);
+		EngineHost.RunFrame();
+	}
+
+	[Fact]
+	public void GunnerScansEveryPointOnThePathAndWins()
+	{
+		ScanningPoint point = null;
+		Collider rock = null;
+		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		{
+			GunnerStage();
+			point = Child<ScanningPoint>(Make<ScanningPointManager>(), "ScanPoint");
+			point.gameObject.AddComponent<BoxCollider>();
+			point.transform.position = new Vector3(0f, 0f, 8f);
+			rock = Make<BoxCollider>("Rock");
+			rock.gameObject.AddComponent<GunnerObstacle>();
+		});
+		Until(() => UnityEngine.Object.FindObjectOfType<GunnerObject>() != null, 3f);
+		GunnerObject spawned = UnityEngine.Object.FindObjectOfType<GunnerObject>();
+		Assert.True(spawned.transform.position.z > 25f);
+
+		FireAtCentre();
+		Assert.True(point.IsScanning);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<LaserFire>());
+
+		// A hit on the way cancels that scan; the next one runs to the end.
+		EngineHost.Trigger(rock, GunnerLogic.instance.StarBug.GetComponent<Collider>());
+		Assert.Equal(90, GunnerLogic.instance.GetShipHealth());
+		Assert.True(EngineHost.Exceptions.Count == 0, EngineHost.Exceptions.FirstOrDefault()?.ToString());
+		Assert.False(point.IsScanning);
+		FireAtCentre();
+		EngineHost.RunSeconds(3.1f);
+		Assert.True(point.IsScanned);
+		Assert.Empty(EngineHost.Exceptions);
+		Until(() => GameMaster.instance.IsPaused(), 3f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		// 0.1 + 0.5 * 0.9 health + 0.4 * one of two scans, of 5000.
+		Assert.Equal(3750, ScoreManager.instance.AllStagesScore().PerformanceScore);
+	}
+}
