@@ -76,9 +76,8 @@ public class GunnerObject : MonoBehaviour
 			float f = 1.0f - (FlyTowardsTimer / FlyToTime);
 			this.transform.position = Vector3.Lerp(FlyTowardsStartPos, FlyTowardsTarget.position, f);
 			
-			// f reaches 0 only at the start of the fly, so after the flight the object stays on
-			// its target until touching the ship collects it.
-			if (f <= 0f)
+			// Collected on arrival at the target.
+			if (f >= 1f)
 			{
 				if (Type == WaveManager.WaveType.Energy)
 				{

@@ -207,4 +207,114 @@ public class ShipGamesTests : EngineTest
 		// 0.1 + 0.5 * 0.9 health + 0.4 * one of two scans, of 5000.
 		Assert.Equal(3750, ScoreManager.instance.AllStagesScore().PerformanceScore);
 	}
+
+	static Collider StarbugCollider()
+	{
+		return GunnerLogic.instance.StarBug.GetComponent<Collider>();
+	}
+
+	[Fact]
+	public void GunnerWinsOnceEveryActivatedGunIsDestroyed()
+	{
+		EnemyShipProjectiles gun = null;
+		Collider trigger = null;
+		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		{
+			GunnerStage();
+			gun = Make<EnemyShipProjectiles>("Gun");
+			gun.gameObject.AddComponent<BoxCollider>();
+			gun.transform.position = new Vector3(0f, 0f, 8f);
+			gun.Activated = false;
+			gun.DamageWhenHit = 50;
+			gun.ExplosionPoint = gun.transform;
+			gun.ProjectilePrefab = Prefab(Make<Rigidbody>("GunShot").gameObject);
+			var gunTrigger = Make<GunTriggerLogic>();
+			gunTrigger.GunProjectiles = gun;
+			trigger = gunTrigger.gameObject.AddComponent<BoxCollider>();
+		});
+		EngineHost.RunFrame();
+		Assert.Null(GameObject.Find("GunReticle(Clone)"));
+		EngineHost.Trigger(trigger, StarbugCollider());
+		EngineHost.RunSeconds(2.1f);
+		Assert.NotNull(GameObject.Find("GunReticle(Clone)"));
+		Assert.NotNull(GameObject.Find("GunShot(Clone)"));
+		GunHUD hud = GunnerLogic.instance.GunHUDs[0];
+		Assert.True(hud.gameObject.activeSelf);
+
+		FireAtCentre();
+		Assert.Equal("50", hud.HealthText.text);
+		Assert.False(GameMaster.instance.IsPaused());
+		FireAtCentre();
+		Assert.Equal("0", hud.HealthText.text);
+		EngineHost.RunFrame();
+		Assert.Null(GameObject.Find("GunReticle(Clone)"));
+		Assert.Empty(EngineHost.Exceptions);
+		Until(() => GameMaster.instance.IsPaused(), 3f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+	}
+
+	[Fact]
+	public void GunnerPickupsShotOrTouchedGiveEnergyAndHealthUpToFull()
+	{
+		GunnerObject cell = null;
+		Collider health = null, energy = null, rock = null;
+		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		{
+			GunnerStage();
+			cell = Make<GunnerObject>("Cell");
+			cell.gameObject.AddComponent<BoxCollider>();
+			cell.tag = "Energy";
+			health = Make<BoxCollider>("HealthPickup");
+			health.gameObject.AddComponent<ShipHealthPickup>();
+			energy = Make<BoxCollider>("EnergyPickup");
+			energy.gameObject.AddComponent<ShipEnergyPickup>();
+			rock = Make<BoxCollider>("Rock");
+			rock.gameObject.AddComponent<GunnerObstacle>();
+		});
+		cell.Spawn(GunnerLogic.instance, WaveManager.WaveType.Energy, Ahead(6f), Vector3.zero, 0f, -1f, 1f);
+		EngineHost.RunSeconds(0.6f);
+		FireAtCentre();
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(cell == null);
+		Assert.Equal("1", GunnerLogic.instance.HUDHealth.EnergyText.text);
+		EngineHost.Trigger(energy, StarbugCollider());
+		Assert.Equal("2", GunnerLogic.instance.HUDHealth.EnergyText.text);
+
+		EngineHost.Trigger(health, StarbugCollider());
+		Assert.Equal(100, GunnerLogic.instance.GetShipHealth());
+		Assert.False(health.gameObject.activeSelf);
+		EngineHost.Trigger(rock, StarbugCollider());
+		EngineHost.Trigger(rock, StarbugCollider());
+		health.gameObject.SetActive(true);
+		EngineHost.Trigger(health, StarbugCollider());
+		Assert.Equal(85, GunnerLogic.instance.GetShipHealth());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Theory]
+	[InlineData("exit")]
+	[InlineData("time")]
+	[InlineData("health")]
+	public void GunnerEndsAtTheExitAtTheTimeObjectiveOrWithNoHealth(string end)
+	{
+		Collider exit = null, rock = null;
+		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		{
+			GunnerStage(end == "time" ? 2f : 0f);
+			exit = Make<BoxCollider>("Exit");
+			exit.gameObject.AddComponent<GameExitPoint>();
+			rock = Make<BoxCollider>("Rock");
+			rock.gameObject.AddComponent<GunnerObstacle>();
+		});
+		EngineHost.RunFrame();
+		if (end == "exit")
+			EngineHost.Trigger(exit, StarbugCollider());
+		for (int i = 0; end == "health" && i < 10; i++)
+			EngineHost.Trigger(rock, StarbugCollider());
+		EngineHost.RunSeconds(1f);
+		Assert.False(GameMaster.instance.IsPaused());
+		Until(() => GameMaster.instance.IsPaused(), 3f);
+		Assert.Equal(end == "health", UnityEngine.Object.FindObjectOfType<FailedScreenLogic>() != null);
+		Assert.Equal(end != "health", UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>() != null);
+	}
 }
