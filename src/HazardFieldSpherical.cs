@@ -87,7 +87,7 @@ public class HazardFieldSpherical : MonoBehaviour
 
                 Vector3 APos = CenterObj.position + NewPos;
                 GunnerObject go = t.GetComponent<GunnerObject>();
-                go.Spawn(null, WaveManager.WaveType.Hazard, APos, Vector3.zero, 0, -1.0f, HazardScale);
+                go.Spawn(GunnerLogic.instance, WaveManager.WaveType.Hazard, APos, Vector3.zero, 0, -1.0f, HazardScale);
             }
         }
 

@@ -317,4 +317,30 @@ public class ShipGamesTests : EngineTest
 		Assert.Equal(end == "health", UnityEngine.Object.FindObjectOfType<FailedScreenLogic>() != null);
 		Assert.Equal(end != "health", UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>() != null);
 	}
+
+	[Fact]
+	public void HazardFieldWrapsAndReplacesItsHazardsWhichStillHitTheShip()
+	{
+		HazardFieldSpherical field = null;
+		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		{
+			GunnerStage();
+			field = Make<HazardFieldSpherical>();
+			field.Range = 20f;
+			field.NumHazards = 3;
+			field.CenterObj = Make<Transform>("Centre");
+			field.HazardPrefabs = new[] { WaveObject<GunnerObject>("FieldRock") };
+		});
+		Func<GunnerObject[]> rocks = () => UnityEngine.Object.FindObjectsOfType<GunnerObject>().Where(r => r.name == "FieldRock(Clone)").ToArray();
+		EngineHost.RunFrame();
+		field.CenterObj.position = new Vector3(0f, 0f, 100f);
+		EngineHost.RunFrame();
+		Assert.Equal(3, rocks().Length);
+		Assert.All(rocks(), r => Assert.InRange(r.transform.position.z, 79f, 121f));
+		EngineHost.Trigger(rocks()[0].GetComponent<Collider>(), StarbugCollider());
+		Assert.Equal(90, GunnerLogic.instance.GetShipHealth());
+		EngineHost.RunFrames(2);
+		Assert.Equal(3, rocks().Length);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
