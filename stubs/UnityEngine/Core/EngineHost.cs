@@ -85,7 +85,11 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToList())
+			{
 				go.destroyed = true;
+				foreach (Component c in go.components)
+					c.destroyed = true;
+			}
 			objects.Clear();
 			sceneBuilders.Clear();
 			coroutines.Clear();
