@@ -72,13 +72,13 @@ public class ShipProjectiles : MonoBehaviour {
             pos = CursorPos;
         }
 
+        // FiringTimer counts down; a shot fires when it reaches zero and it is then reloaded
+        // with FireRate seconds.
+        FiringTimer -= Time.deltaTime;
         if (IsFiring) {
             Ray ray = GameCamera.ScreenPointToRay(pos);
             RaycastHit hit;
             bool fire = false;
-            // FiringTimer counts down; a shot fires when it reaches zero and it is then reloaded
-            // with FireRate seconds.
-            FiringTimer -= Time.deltaTime;
             if (FiringTimer <= 0f) {
                 fire = true;
                 FiringTimer = FireRate;

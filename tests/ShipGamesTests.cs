@@ -86,9 +86,18 @@ public class ShipGamesTests : EngineTest
 		return explosions;
 	}
 
-	static void Touch(int id, float x, TouchPhase phase)
+	static void Touch(int id, float x, TouchPhase phase, float y = 360f)
 	{
-		Input.SetTouches(Input.MakeTouch(id, new Vector2(x, 360f), phase));
+		Input.SetTouches(Input.MakeTouch(id, new Vector2(x, y), phase));
+	}
+
+	static void Tap(Vector3 world)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(world);
+		Touch(1, screen.x, TouchPhase.Began, screen.y);
+		EngineHost.RunFrame();
+		Touch(1, screen.x, TouchPhase.Ended, screen.y);
+		EngineHost.RunFrame();
 	}
 
 	// ---- Job 16: the gunner ----
@@ -342,5 +351,70 @@ public class ShipGamesTests : EngineTest
 		EngineHost.RunFrames(2);
 		Assert.Equal(3, rocks().Length);
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// ---- Job 17: ship scan and free fly ----
+
+	[Fact]
+	public void ShipScanScansTappedPointsOneAtATimeAndWinsWhenAllAreScanned()
+	{
+		ScanningPoint[] points = null;
+		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		{
+			var scan = Make<ShipScan>();
+			scan.gameObject.AddComponent<AudioSource>();
+			scan.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+			scan.ThemeDefs = EpisodeManager.instance.ThemeDefs;
+			scan.HUDHealth = Hud();
+			scan.ScanLaser = Child<LineRenderer>(scan);
+			scan.ScanningHUD = Make<Transform>("ScanningHUD");
+			scan.ScanningText = Child<Text>(scan.ScanningHUD);
+			scan.ScanningFill = Child<Image>(scan.ScanningHUD);
+			scan.ScanningAnims = Child<Animation>(scan.ScanningHUD);
+			MainCamera(scan);
+			scan.StarBug = Ship(scan).transform;
+			var guns = Child<ShipProjectiles>(scan.StarBug);
+			guns.ProjectilePrefab = Prefab(Make<LaserFire>("Laser").gameObject);
+			var manager = Make<ScanningPointManager>();
+			points = new[] { Child<ScanningPoint>(manager), Child<ScanningPoint>(manager) };
+			for (int i = 0; i < 2; i++)
+			{
+				points[i].gameObject.AddComponent<BoxCollider>();
+				points[i].transform.position = new Vector3(i * 4f - 2f, 0f, 10f);
+			}
+		});
+		Tap(points[0].transform.position);
+		Tap(points[1].transform.position);
+		Assert.True(points[0].IsScanning);
+		Assert.False(points[1].IsScanning);
+		EngineHost.RunSeconds(3f);
+		Assert.True(points[0].IsScanned);
+		Tap(points[1].transform.position);
+		EngineHost.RunSeconds(3f);
+		Assert.True(points[1].IsScanned);
+		Assert.Empty(EngineHost.Exceptions);
+		Until(() => GameMaster.instance.IsPaused(), 3f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
+	}
+
+	[Fact]
+	public void FreeFlyWinsAtItsTimeObjective()
+	{
+		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		{
+			var fly = Make<FreeFlyLogic>();
+			fly.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+			fly.ThemeDefs = EpisodeManager.instance.ThemeDefs;
+			fly.HUDHealth = Hud();
+			fly.TimeObjective = 2f;
+			MainCamera(fly);
+		});
+		EngineHost.RunSeconds(3f);
+		Assert.False(GameMaster.instance.IsPaused());
+		Assert.Empty(EngineHost.Exceptions);
+		Until(() => GameMaster.instance.IsPaused(), 2f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
 	}
 }
