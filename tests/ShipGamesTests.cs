@@ -417,4 +417,64 @@ public class ShipGamesTests : EngineTest
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
 		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
 	}
+
+	// ---- Job 18: SlipStream ----
+
+	// A SlipStream stage with three stages of waves down a tunnel from z 50 to z 0.
+	static void SlipStreamStage()
+	{
+		var game = Make<SlipStream>();
+		game.gameObject.AddComponent<AudioSource>();
+		game.ThemeDefs = EpisodeManager.instance.ThemeDefs;
+		game.StageDefs = new[] { 3, 3, 3 }.Select(n => new SlipStream.StageDefinition { TimeBetweenWaves = 0.5f, WavesToComplete = n }).ToArray();
+		game.DistanceHUD = Make<DistanceMeter>();
+		game.DistanceHUD.Dot = Child<Transform>(game.DistanceHUD, "Dot");
+		game.DistanceHUD.Destination = Child<Transform>(game.DistanceHUD, "Destination");
+		game.DistanceHUD.Destination.position = new Vector3(90f, 0f, 0f);
+		game.Tutorial = Make<Transform>("Tutorial");
+		game.StarBug = Make<ShipLeftRightControl>("Starbug");
+		game.StarBug.Target = Ship(game.StarBug).transform;
+		game.StartNode = Child<Transform>(game, "Start");
+		game.StartNode.position = new Vector3(0f, 0f, 50f);
+		game.EndNode = Child<Transform>(game, "End");
+		game.HUDHealth = Hud();
+		game.ExplosionParticles = Child<ParticleSystem>(game);
+		game.CameraShakeObj = MainCamera(game).gameObject.AddComponent<CameraShake>();
+		Make<LeftRightButtonControls>();
+		var defs = game.Definitions = Make<SlipStreamDefinitions>();
+		var waves = game.gameObject.AddComponent<WaveManager>();
+		waves.StartDelayTime = 0.5f;
+		waves.StartNode = game.StartNode;
+		waves.EndNode = game.EndNode;
+		waves.SpawnParent = game.transform;
+		waves.SlipStreamDefs = defs;
+		waves.AsteroidPrefabs = new[] { WaveObject<SlipStreamObject>("Rock") };
+		waves.EnergyPrefabs = new[] { WaveObject<SlipStreamObject>("Energy") };
+		waves.DebrisPrefabs = new[] { WaveObject<SlipStreamObject>("Debris") };
+		waves.HealthPrefab = WaveObject<SlipStreamObject>("Health");
+		var wave = new[] { new SlipStreamDefinitions.SlipStreamWave { NumElements = 2, SpawnRate = 0.1f, AngleRange = 90f } };
+		defs.EasyHazardWaves = defs.MediumHazardWaves = defs.EasyDebrisWaves = defs.MediumDebrisWaves = defs.EasyEnergyWaves = defs.PickupWaves = wave;
+	}
+
+	[Fact]
+	public void SlipStreamRunsItsStageWavesDownTheTunnelToTheResults()
+	{
+		PlayStage(CommonDefs.EpisodeSubGame.TimeSurf, 0, 1, SlipStreamStage);
+		Transform ship = SlipStream.instance.StarBug.Target;
+		Vector3 start = ship.position;
+		LeftRightButtonControls.instance.OnPressedLeft();
+		EngineHost.RunSeconds(0.5f);
+		LeftRightButtonControls.instance.OnReleasedLeft();
+		Assert.True(ship.position.x < start.x - 0.5f);
+		Until(() => UnityEngine.Object.FindObjectOfType<SlipStreamObject>() != null, 1f);
+		Transform tunnelObject = UnityEngine.Object.FindObjectOfType<SlipStreamObject>().transform;
+		Assert.Equal(30f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
+		EngineHost.RunFrames(6);
+		Assert.InRange(tunnelObject.localPosition.z, 30f, 48f);
+		Assert.False(GameMaster.instance.IsPaused());
+		Until(() => GameMaster.instance.IsPaused(), 2f);
+		Assert.Equal(90f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
+	}
 }

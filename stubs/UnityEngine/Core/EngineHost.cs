@@ -87,6 +87,7 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToList())
 			{
 				go.destroyed = true;
+				// Scripts' static instances from the last run compare as null, as after a new start.
 				foreach (Component c in go.components)
 					c.destroyed = true;
 			}
@@ -147,7 +148,7 @@ namespace UnityEngine
 				destroyQueue.Remove(d);
 				DestroyNow(d.obj);
 			}
-			// A load asked for while a scene loads (from its Awake) is done too, before that scene's Start.
+			// A scene that loads another in its Awake (an additive common scene) has it loaded before its Start.
 			while (pendingLoads.Count > 0)
 			{
 				var load = pendingLoads[0];

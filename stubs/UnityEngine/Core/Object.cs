@@ -129,6 +129,7 @@ namespace UnityEngine
 				var cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				map[c] = cc;
 				copy.AttachComponent(cc);
+				EngineHost.ComponentAdded(cc);
 			}
 			foreach (Transform child in from.children)
 			{
