@@ -168,8 +168,7 @@ public class SlipStream : MonoBehaviour
         StageDefinition StageDef = StageDefs[StageIndex];
         NumWavesToComplete = StageDef.WavesToComplete;
         WaveMan.WaveWaitTime = StageDef.TimeBetweenWaves;
-        // Difficulty is one-based, stage 0 maps to difficulty 1.
-        WaveMan.DifficultyIndex = StageIndex + 1;
+        WaveMan.DifficultyIndex = StageIndex;
 
         if (StageIndex > 0)
         {

@@ -460,6 +460,7 @@ public class ShipGamesTests : EngineTest
 	public void SlipStreamRunsItsStageWavesDownTheTunnelToTheResults()
 	{
 		PlayStage(CommonDefs.EpisodeSubGame.TimeSurf, 0, 1, SlipStreamStage);
+		Assert.True(SlipStream.instance.Tutorial.gameObject.activeSelf);
 		Transform ship = SlipStream.instance.StarBug.Target;
 		Vector3 start = ship.position;
 		LeftRightButtonControls.instance.OnPressedLeft();
@@ -476,5 +477,48 @@ public class ShipGamesTests : EngineTest
 		Assert.Equal(90f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
 		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
+	}
+
+	[Theory]
+	[InlineData(1)]
+	[InlineData(2)]
+	public void SlipStreamLaterStagesHaveWavesToo(int stage)
+	{
+		PlayStage(CommonDefs.EpisodeSubGame.TimeSurf, stage, stage + 1, SlipStreamStage);
+		EngineHost.RunFrame();
+		Assert.False(SlipStream.instance.Tutorial.gameObject.activeSelf);
+		Until(() => UnityEngine.Object.FindObjectOfType<SlipStreamObject>() != null, 1.5f);
+		Assert.Empty(EngineHost.Exceptions);
+		Until(() => GameMaster.instance.IsPaused(), 3f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+	}
+
+	[Fact]
+	public void SlipStreamPickupsFeedTheShipUpToFullAndTenHitsFail()
+	{
+		PlayStage(CommonDefs.EpisodeSubGame.TimeSurf, 0, 1, SlipStreamStage);
+		EngineHost.RunFrame();
+		Collider ship = SlipStream.instance.StarBug.Target.GetComponent<Collider>();
+		Action<WaveManager.WaveType> touch = type =>
+		{
+			var obj = Make<SlipStreamObject>();
+			obj.Spawn(SlipStream.instance, type, Vector3.zero, Vector3.forward, 1f, 10f, 0f);
+			EngineHost.Trigger(obj.gameObject.AddComponent<BoxCollider>(), ship);
+		};
+		touch(WaveManager.WaveType.Health);
+		touch(WaveManager.WaveType.Energy);
+		Assert.Equal(100, SlipStream.instance.GetHealth());
+		Assert.Equal("1", SlipStream.instance.HUDHealth.EnergyText.text);
+		touch(WaveManager.WaveType.Debris);
+		touch(WaveManager.WaveType.Health);
+		Assert.Equal(95, SlipStream.instance.GetHealth());
+		for (int i = 0; i < 9; i++)
+			touch(WaveManager.WaveType.Hazard);
+		Assert.False(GameMaster.instance.IsPaused());
+		touch(WaveManager.WaveType.Hazard);
+		Assert.Equal(0, SlipStream.instance.GetHealth());
+		Assert.True(GameMaster.instance.IsPaused());
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailedScreenLogic>());
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }
