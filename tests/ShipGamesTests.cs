@@ -521,4 +521,109 @@ public class ShipGamesTests : EngineTest
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailedScreenLogic>());
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// ---- Job 19: pod remote ----
+
+	// A pod stage: the pod driven along +z through a hazard field, with waves ahead of it.
+	static void PodStage(float timeLimit)
+	{
+		var game = Make<PodRemoteLogic>();
+		game.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+		game.StageDefs = new[] { new PodRemoteLogic.StageDefinition { TimeLimit = timeLimit, DistanceToTravel = 20 } };
+		game.ThemeDefs = EpisodeManager.instance.ThemeDefs;
+		game.TextBox = Make<CharacterTextBox>();
+		game.TextBox.TextBox = Child<SpeechBox>(game.TextBox);
+		game.TextBox.SpeechBoxObj = Child<CharacterSpeechBox>(game.TextBox);
+		game.TextBox.Sequences = new CharacterTextBox.TextBoxSequence[0];
+		game.Tutorial = Make<Transform>("Tutorial");
+		game.TimerText = Make<Text>();
+		game.HUDAnims = Make<Animation>();
+		game.DistMeter = Make<DistanceMeter>();
+		game.DistMeter.Dot = Child<Transform>(game.DistMeter, "Dot");
+		game.DistMeter.Destination = Child<Transform>(game.DistMeter, "Destination");
+		game.HUDHealth = Hud();
+		game.CameraShakeObj = MainCamera(game).gameObject.AddComponent<CameraShake>();
+		var damage = game.gameObject.AddComponent<DamageMaterial>();
+		damage.GameDefs = EpisodeManager.instance.Games;
+		var skin = game.gameObject.AddComponent<MeshRenderer>();
+		skin.sharedMaterial = new Material();
+		damage.MaterialObject = skin.transform;
+		Explosions();
+
+		game.Pod = Make<SlideController>("Pod");
+		game.Pod.MaxSpeed = 10f;
+		game.Pod.Accel = 20f;
+		game.Pod.gameObject.AddComponent<Rigidbody>().useGravity = false;
+		game.Pod.gameObject.AddComponent<CapsuleCollider>();
+		game.Pod.tag = "Player";
+		var bumper = game.Pod.gameObject.AddComponent<RigidbodyDamageController>();
+		bumper.PodGameLogic = game;
+		bumper.gameObject.AddComponent<AudioSource>();
+		bumper.HitBig = bumper.HitSmall = new[] { new AudioClip("Hit", 0.2f) };
+
+		var defs = Make<PodWaveDefinitions>();
+		var wave = new PodWaveDefinitions.PodWave { NumElements = 1, SpawnRate = 0.1f, AngleRange = 3f };
+		defs.GeneralWave = new PodWaveDefinitions.PodWave { SpawnRate = 1000f };
+		defs.EasyHazardWaves = defs.EasyEnergyWaves = new[] { wave };
+		var waves = game.gameObject.AddComponent<WaveManager>();
+		waves.StartDelayTime = 1f;
+		waves.PodDefinitions = defs;
+		waves.AsteroidPrefabs = new[] { WaveObject<PodWaveObject>("Rock") };
+		waves.EnergyPrefabs = new[] { WaveObject<PodWaveObject>("Energy") };
+
+		var field = Make<HazardField>();
+		field.NumHazards = 2;
+		field.TopLeft = Child<Transform>(field, "TopLeft");
+		field.TopLeft.position = new Vector3(-5f, 0f, 20f);
+		field.BottomRight = Child<Transform>(field, "BottomRight");
+		field.BottomRight.position = new Vector3(5f, 0f, 10f);
+		field.HazardPrefabs = new[] { WaveObject<HazardFieldObject>("FieldRock") };
+	}
+
+	static void HoldTouch()
+	{
+		Touch(1, 640f, TouchPhase.Began);
+		EngineHost.RunFrame();
+	}
+
+	[Fact]
+	public void PodDrivesItsDistanceThroughHazardsWithinTheTimeLimit()
+	{
+		PlayStage(CommonDefs.EpisodeSubGame.PodRemote, 0, 1, () => PodStage(30f));
+		EngineHost.RunSeconds(2f);
+		Transform pod = PodRemoteLogic.instance.Pod.transform;
+		HoldTouch();
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(pod.position.z > 1f);
+		EngineHost.Collide(pod.GetComponent<Collider>(), Make<BoxCollider>("Rock"), new Vector3(0f, 0f, 10f));
+		Assert.Equal(95f, PodRemoteLogic.instance.Health);
+		HazardFieldObject fieldRock = UnityEngine.Object.FindObjectOfType<HazardFieldObject>();
+		Assert.InRange(fieldRock.transform.position.z, 10f, 20f);
+		EngineHost.Trigger(fieldRock.GetComponent<Collider>(), pod.GetComponent<Collider>());
+		Assert.Equal(85f, PodRemoteLogic.instance.Health);
+		Assert.False(fieldRock.gameObject.activeSelf);
+		Until(() => UnityEngine.Object.FindObjectOfType<PodWaveObject>() != null, 2f);
+		Assert.True(UnityEngine.Object.FindObjectOfType<PodWaveObject>().transform.position.z > pod.position.z);
+		Assert.Empty(EngineHost.Exceptions);
+		Until(() => GameMaster.instance.IsPaused(), 6f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		// 0.1 + 0.5 * 0.85 health + 0.4 for 15 or more seconds left, of 5000.
+		Assert.Equal(4625, ScoreManager.instance.AllStagesScore().PerformanceScore);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void PodFailsWhenTheTimeRunsOutOrItsHealthReachesZero(bool crash)
+	{
+		PlayStage(CommonDefs.EpisodeSubGame.PodRemote, 0, 1, () => PodStage(3f));
+		EngineHost.RunSeconds(2.5f);
+		if (crash)
+			EngineHost.Collide(PodRemoteLogic.instance.Pod.GetComponent<Collider>(), Make<BoxCollider>("Rock"), new Vector3(0f, 0f, 200f));
+		Assert.Equal(crash, GameMaster.instance.IsPaused());
+		Until(() => GameMaster.instance.IsPaused(), 3f);
+		Assert.Equal(crash ? 0f : 100f, PodRemoteLogic.instance.Health);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailedScreenLogic>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
