@@ -4,22 +4,23 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static UnityEngine.Object;
+using Type = WaveManager.WaveType;
 
 /// <summary>Jobs 16 to 19: the gunner, ship scan and free fly, SlipStream and pod remote games.</summary>
 public class ShipGamesTests : EngineTest
 {
-	// The first scene, with one episode whose current sequence is the given subgame (its scene "Stage"), then the
-	// subgame started the way the story starts it.
-	static void PlayStage(CommonDefs.EpisodeSubGame type, int stage, int numStages, Action build)
+	// The first scene, its one episode's current step the given subgame (scene "Stage"), started as the story does.
+	static void PlayStage(Action build, CommonDefs.EpisodeSubGame game = CommonDefs.EpisodeSubGame.Gunner, int stage = 0)
 	{
 		EngineHost.RegisterScene("Stage", build);
 		EngineHost.BuildScene("Main", () =>
 		{
 			FirstScene.Build();
-			var episodes = UnityEngine.Object.FindObjectOfType<EpisodeManager>();
-			episodes.Games.EpisodeGames[0] = new GameDefinitions.EpisodeGameDefinition { SubGameType = type, GameTitle = "GAME", SceneName = "Stage", NumStages = numStages, StagesAreDifferentScenes = false };
+			var episodes = FindObjectOfType<EpisodeManager>();
+			episodes.Games.EpisodeGames[0] = new GameDefinitions.EpisodeGameDefinition { SubGameType = game, SceneName = "Stage", NumStages = stage + 1, StagesAreDifferentScenes = false };
 			episodes.Games.GameIntroTextPrefab = EngineHost.MakePrefab(new GameObject("Intro").AddComponent<RectTransform>().gameObject).transform;
-			episodes.Episodes.Episodes[0].Sequences[1].SubGame = type;
+			episodes.Episodes.Episodes[0].Sequences[1].SubGame = game;
 			episodes.Episodes.Episodes[0].Sequences[1].Content = CommonDefs.EpisodeGameContent.None;
 		});
 		Until(() => SceneManager.GetActiveScene().name == "StartupLogos");
@@ -27,23 +28,42 @@ public class ShipGamesTests : EngineTest
 		EpisodeManager.instance.StageIndex = stage;
 		EpisodeManager.instance.ContinueGame();
 		Until(() => SceneManager.GetActiveScene().name == "Stage");
+		EngineHost.RunFrame();
 	}
 
 	static void Until(Func<bool> done, float seconds = 10f)
 	{
 		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
 			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done(), string.Join("\n", Debug.Lines.Where(l => !l.Contains("   at ")).Take(40)) + EngineHost.Exceptions.FirstOrDefault());
+		Assert.True(done());
 	}
 
-	static T Child<T>(Component parent, string name = null) where T : Component
+	// No script failed; then the game pauses under the overlay T (results or failed) and the stage's score is this.
+	static void EndsWith<T>(int score = -1) where T : Component
 	{
-		return Make<T>(name, parent.transform);
+		Assert.Empty(EngineHost.Exceptions);
+		Until(() => GameMaster.instance.IsPaused(), 4f);
+		Assert.NotNull(FindObjectOfType<T>());
+		if (score >= 0)
+			Assert.Equal(score, ScoreManager.instance.AllStagesScore().PerformanceScore);
 	}
 
-	static Transform Prefab(GameObject go)
+	static T Child<T>(Component parent, string name = null) where T : Component { return Make<T>(name, parent.transform); }
+
+	static T At<T>(T c, float x, float z, float y = 0f) where T : Component
 	{
-		return EngineHost.MakePrefab(go).transform;
+		c.transform.position = new Vector3(x, y, z);
+		return c;
+	}
+
+	static Transform Prefab(Component c) { return EngineHost.MakePrefab(c.gameObject).transform; }
+
+	// A wave object prefab: a trigger box with the game's object script.
+	static Transform WaveObject<T>(string name) where T : Component
+	{
+		var obj = Make<T>(name);
+		obj.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		return Prefab(obj);
 	}
 
 	static HealthHUD Hud()
@@ -51,16 +71,8 @@ public class ShipGamesTests : EngineTest
 		var hud = Make<HealthHUD>();
 		hud.HealthText = Child<Text>(hud);
 		hud.CrossFill = Child<Image>(hud);
-		hud.EnergyText = Child<Text>(hud, "Energy");
+		hud.EnergyText = Child<Text>(hud);
 		return hud;
-	}
-
-	// A wave object prefab: a trigger box with the given game's object script.
-	static Transform WaveObject<T>(string name) where T : Component
-	{
-		var obj = Make<T>(name);
-		obj.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-		return Prefab(obj.gameObject);
 	}
 
 	static Collider Ship(Component parent)
@@ -78,39 +90,65 @@ public class ShipGamesTests : EngineTest
 		return cam;
 	}
 
-	static ExplosionManager Explosions()
+	static CommonGameLogic Common(Component logic)
+	{
+		var common = logic.gameObject.AddComponent<CommonGameLogic>();
+		common.HUDCanvas = Make<Transform>("HUD");
+		return common;
+	}
+
+	static void Explosions()
 	{
 		var explosions = Make<ExplosionManager>();
 		explosions.ExplosionDefs = ScriptableObject.CreateInstance<ExplosionDefinitions>();
-		explosions.ExplosionDefs.ExplosionParticles = Prefab(Make<ParticleSystem>("Boom").gameObject);
-		return explosions;
+		explosions.ExplosionDefs.ExplosionParticles = Prefab(Make<ParticleSystem>("Boom"));
 	}
 
-	static void Touch(int id, float x, TouchPhase phase, float y = 360f)
+	static void Scanning(out Transform hud, out Text text, out Image fill, out Animation anims)
 	{
-		Input.SetTouches(Input.MakeTouch(id, new Vector2(x, y), phase));
+		hud = Make<Transform>("ScanningHUD");
+		text = Child<Text>(hud);
+		fill = Child<Image>(hud);
+		anims = Child<Animation>(hud);
+	}
+
+	static Touch Finger(int id, float x, TouchPhase phase, float y = 360f) { return Input.MakeTouch(id, new Vector2(x, y), phase); }
+
+	// A tap (one frame down, one up) at a screen point, with other fingers held.
+	static void Tap(float x, float y = 360f, params Touch[] held)
+	{
+		Input.SetTouches(held.Append(Finger(9, x, TouchPhase.Began, y)).ToArray());
+		EngineHost.RunFrame();
+		Input.SetTouches(held.Append(Finger(9, x, TouchPhase.Ended, y)).ToArray());
+		EngineHost.RunFrame();
 	}
 
 	static void Tap(Vector3 world)
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(world);
-		Touch(1, screen.x, TouchPhase.Began, screen.y);
-		EngineHost.RunFrame();
-		Touch(1, screen.x, TouchPhase.Ended, screen.y);
-		EngineHost.RunFrame();
+		Tap(screen.x, screen.y);
+	}
+
+	static void Touch(Collider thing) { EngineHost.Trigger(thing, Gunner.StarBug.GetComponent<Collider>()); }
+
+	static Collider Thing<T>(string name) where T : Component
+	{
+		var thing = Make<BoxCollider>(name);
+		thing.gameObject.AddComponent<T>();
+		return thing;
 	}
 
 	// ---- Job 16: the gunner ----
+
+	static GunnerLogic Gunner { get { return GunnerLogic.instance; } }
 
 	// "StarbugGunnerCommon": the gunner's logic, waves, HUD, reticles and the on-rails shooter carrying the camera.
 	static void GunnerCommon()
 	{
 		var logic = Make<GunnerLogic>();
-		logic.gameObject.AddComponent<AudioSource>();
+		logic.Explosion = logic.gameObject.AddComponent<AudioSource>();
 		logic.ThemeDefs = EpisodeManager.instance.ThemeDefs;
-		logic.CameraHeightOffset = 0f;
-		logic.CameraRotation = 0f;
-		logic.Explosion = logic.GetComponent<AudioSource>();
+		logic.CameraHeightOffset = logic.CameraRotation = 0f;
 		logic.ScanLaser = Child<LineRenderer>(logic);
 		logic.ExplosionParticles = Child<ParticleSystem>(logic);
 		logic.HUDHealth = Hud();
@@ -119,184 +157,163 @@ public class ShipGamesTests : EngineTest
 		gunHud.GunFill = Child<Image>(gunHud);
 		gunHud.gameObject.SetActive(false);
 		logic.GunHUDs = new[] { gunHud };
-		logic.ScanningHUD = Make<Transform>("ScanningHUD");
-		logic.ScanningText = Child<Text>(logic.ScanningHUD);
-		logic.ScanningFill = Child<Image>(logic.ScanningHUD);
-		logic.ScanningAnims = Child<Animation>(logic.ScanningHUD);
+		Scanning(out logic.ScanningHUD, out logic.ScanningText, out logic.ScanningFill, out logic.ScanningAnims);
 		var waves = logic.gameObject.AddComponent<WaveManager>();
-		waves.StartDelayTime = 0.5f;
-		waves.WaveWaitTime = 0.5f;
-		waves.AsteroidPrefabs = new[] { WaveObject<GunnerObject>("Asteroid") };
-		waves.EnergyPrefabs = new[] { WaveObject<GunnerObject>("Energy") };
-		waves.HealthPrefab = WaveObject<GunnerObject>("Health");
-		logic.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+		waves.StartDelayTime = waves.WaveWaitTime = 0.5f;
+		waves.AsteroidPrefabs = waves.EnergyPrefabs = new[] { waves.HealthPrefab = WaveObject<GunnerObject>("Rock") };
+		Common(logic);
 		var reticles = Make<ReticleManager>();
-		reticles.NormalReticlePrefab = Prefab(new GameObject("Reticle"));
-		reticles.GunPlacementReticlePrefab = Prefab(new GameObject("GunReticle"));
+		reticles.NormalReticlePrefab = Prefab(Make<Transform>("Reticle"));
+		reticles.GunPlacementReticlePrefab = Prefab(Make<Transform>("GunReticle"));
 		Explosions();
 
-		var shooter = Make<OnRailsShooter>("Rails");
+		var shooter = logic.OnRailsShooterObj = Make<OnRailsShooter>("Rails");
 		MainCamera(shooter);
 		shooter.Starbug = Ship(shooter).transform;
 		shooter.Target = Make<Transform>("Target");
-		shooter.Cursor = Make<Transform>("Cursor");
-		shooter.Cursor.position = new Vector3(640f, 360f, 0f);
+		shooter.Cursor = At(Make<Transform>("Cursor"), 640f, 0f, 360f);
 		shooter.WorldTarget = Make<Transform>("WorldTarget");
 		shooter.ShipFiring = Child<ShipProjectiles>(shooter.Starbug);
 		shooter.ShipFiring.InputType = ShipProjectiles.Type.FireButton;
-		shooter.ShipFiring.ProjectilePrefab = Prefab(Make<LaserFire>("Laser").gameObject);
-		logic.OnRailsShooterObj = shooter;
+		shooter.ShipFiring.ProjectilePrefab = Prefab(Make<LaserFire>("Laser"));
 	}
 
-	// A gunner stage: its definitions, the path along +z the shooter rides and what lies on it.
-	static StarbugGunnerDefinitions GunnerStage(float timeObjective = 0f)
+	// A gunner stage: its definitions and the path along +z that the shooter rides.
+	static void GunnerStage(float timeObjective = 0f)
 	{
 		EngineHost.RegisterScene("StarbugGunnerCommon", GunnerCommon);
 		var defs = Make<StarbugGunnerDefinitions>();
 		defs.TimeObjective = timeObjective;
-		defs.SpawnParent = Child<Transform>(defs, "Spawned");
+		defs.SpawnParent = Child<Transform>(defs);
 		defs.CameraPath = Make<Jacovone.PathMagic>("Path");
 		defs.CameraPath.Waypoints = new[] { Vector3.zero, new Vector3(0f, 0f, 1000f) };
 		defs.CameraPath.loop = false;
-		defs.CameraPath.velocity = 1f;
 		defs.CameraShake = Make<CameraShake>();
-		defs.StarbugOffset = Child<Transform>(defs, "StarbugOffset");
-		var wave = new StarbugGunnerDefinitions.GunnerWave { NumElements = 1, SpawnRate = 0.1f, Scale = 1f };
+		defs.StarbugOffset = Child<Transform>(defs);
 		defs.GeneralWave = new StarbugGunnerDefinitions.GunnerWave { SpawnRate = 1000f };
-		defs.EasyHazardWaves = defs.EasyEnergyWaves = defs.PickupWaves = new[] { wave };
-		return defs;
+		defs.EasyHazardWaves = defs.EasyEnergyWaves = defs.PickupWaves = new[] { new StarbugGunnerDefinitions.GunnerWave { NumElements = 1, Scale = 1f } };
 	}
 
-	static Vector3 Ahead(float z)
-	{
-		return GunnerLogic.instance.OnRailsShooterObj.transform.position + new Vector3(0f, 0f, z);
-	}
+	static Vector3 Ahead(float z) { return Gunner.OnRailsShooterObj.transform.position + new Vector3(0f, 0f, z); }
 
-	static void FireAtCentre()
-	{
-		Touch(1, 1000f, TouchPhase.Began);
-		EngineHost.RunFrame();
-		Touch(1, 1000f, TouchPhase.Ended);
-		EngineHost.RunFrame();
-	}
+	static void Fire(params Touch[] held) { Tap(1000f, 360f, held); }
 
 	[Fact]
 	public void GunnerScansEveryPointOnThePathAndWins()
 	{
 		ScanningPoint point = null;
 		Collider rock = null;
-		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		PlayStage(() =>
 		{
 			GunnerStage();
-			point = Child<ScanningPoint>(Make<ScanningPointManager>(), "ScanPoint");
+			point = At(Child<ScanningPoint>(Make<ScanningPointManager>()), 0f, 8f);
 			point.gameObject.AddComponent<BoxCollider>();
-			point.transform.position = new Vector3(0f, 0f, 8f);
-			rock = Make<BoxCollider>("Rock");
-			rock.gameObject.AddComponent<GunnerObstacle>();
+			rock = Thing<GunnerObstacle>("Rock");
 		});
-		Until(() => UnityEngine.Object.FindObjectOfType<GunnerObject>() != null, 3f);
-		GunnerObject spawned = UnityEngine.Object.FindObjectOfType<GunnerObject>();
-		Assert.True(spawned.transform.position.z > 25f);
-
-		FireAtCentre();
+		Until(() => FindObjectOfType<GunnerObject>() != null, 3f);
+		Assert.InRange(FindObjectOfType<GunnerObject>().transform.position.z - Ahead(0f).z, 29f, 31f);
+		Fire();
 		Assert.True(point.IsScanning);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<LaserFire>());
-
+		Assert.NotNull(FindObjectOfType<LaserFire>());
 		// A hit on the way cancels that scan; the next one runs to the end.
-		EngineHost.Trigger(rock, GunnerLogic.instance.StarBug.GetComponent<Collider>());
-		Assert.Equal(90, GunnerLogic.instance.GetShipHealth());
-		Assert.True(EngineHost.Exceptions.Count == 0, EngineHost.Exceptions.FirstOrDefault()?.ToString());
+		Touch(rock);
+		Assert.Equal(90, Gunner.GetShipHealth());
 		Assert.False(point.IsScanning);
-		FireAtCentre();
+		Fire();
 		EngineHost.RunSeconds(3.1f);
 		Assert.True(point.IsScanned);
-		Assert.Empty(EngineHost.Exceptions);
-		Until(() => GameMaster.instance.IsPaused(), 3f);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
 		// 0.1 + 0.5 * 0.9 health + 0.4 * one of two scans, of 5000.
-		Assert.Equal(3750, ScoreManager.instance.AllStagesScore().PerformanceScore);
-	}
-
-	static Collider StarbugCollider()
-	{
-		return GunnerLogic.instance.StarBug.GetComponent<Collider>();
+		EndsWith<ResultsScreenLogic>(3750);
 	}
 
 	[Fact]
-	public void GunnerWinsOnceEveryActivatedGunIsDestroyed()
+	public void GunnerAimsAtAndDestroysEveryActivatedGunToWin()
 	{
 		EnemyShipProjectiles gun = null;
 		Collider trigger = null;
-		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		PlayStage(() =>
 		{
 			GunnerStage();
-			gun = Make<EnemyShipProjectiles>("Gun");
+			gun = At(Make<EnemyShipProjectiles>("Gun"), 1.5f, 12f);
 			gun.gameObject.AddComponent<BoxCollider>();
-			gun.transform.position = new Vector3(0f, 0f, 8f);
 			gun.Activated = false;
 			gun.DamageWhenHit = 50;
 			gun.ExplosionPoint = gun.transform;
-			gun.ProjectilePrefab = Prefab(Make<Rigidbody>("GunShot").gameObject);
+			gun.ProjectilePrefab = Prefab(Make<Rigidbody>("GunShot"));
 			var gunTrigger = Make<GunTriggerLogic>();
 			gunTrigger.GunProjectiles = gun;
 			trigger = gunTrigger.gameObject.AddComponent<BoxCollider>();
 		});
-		EngineHost.RunFrame();
 		Assert.Null(GameObject.Find("GunReticle(Clone)"));
-		EngineHost.Trigger(trigger, StarbugCollider());
+		Touch(trigger);
 		EngineHost.RunSeconds(2.1f);
 		Assert.NotNull(GameObject.Find("GunReticle(Clone)"));
 		Assert.NotNull(GameObject.Find("GunShot(Clone)"));
-		GunHUD hud = GunnerLogic.instance.GunHUDs[0];
+		GunHUD hud = Gunner.GunHUDs[0];
 		Assert.True(hud.gameObject.activeSelf);
 
-		FireAtCentre();
-		Assert.Equal("50", hud.HealthText.text);
-		Assert.False(GameMaster.instance.IsPaused());
-		FireAtCentre();
-		Assert.Equal("0", hud.HealthText.text);
+		// Aim by dragging on the left half: the cursor moves from the centre by half the drag.
+		float aim = 300f + 2f * (Camera.main.WorldToScreenPoint(gun.transform.position).x - 640f);
+		Input.SetTouches(Finger(1, 300f, TouchPhase.Began));
 		EngineHost.RunFrame();
+		Input.SetTouches(Finger(1, aim, TouchPhase.Moved));
+		EngineHost.RunSeconds(1f);
+		Fire(Finger(1, aim, TouchPhase.Stationary));
+		Assert.Equal("50", hud.HealthText.text);
+		Fire(Finger(1, aim, TouchPhase.Stationary));
+		Assert.Equal("0", hud.HealthText.text);
 		Assert.Null(GameObject.Find("GunReticle(Clone)"));
-		Assert.Empty(EngineHost.Exceptions);
-		Until(() => GameMaster.instance.IsPaused(), 3f);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		EndsWith<ResultsScreenLogic>();
 	}
 
 	[Fact]
-	public void GunnerPickupsShotOrTouchedGiveEnergyAndHealthUpToFull()
+	public void GunnerPickupsAndFieldHazardsChangeEnergyAndHealth()
 	{
 		GunnerObject cell = null;
 		Collider health = null, energy = null, rock = null;
-		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		HazardFieldSpherical field = null;
+		PlayStage(() =>
 		{
 			GunnerStage();
 			cell = Make<GunnerObject>("Cell");
 			cell.gameObject.AddComponent<BoxCollider>();
 			cell.tag = "Energy";
-			health = Make<BoxCollider>("HealthPickup");
-			health.gameObject.AddComponent<ShipHealthPickup>();
-			energy = Make<BoxCollider>("EnergyPickup");
-			energy.gameObject.AddComponent<ShipEnergyPickup>();
-			rock = Make<BoxCollider>("Rock");
-			rock.gameObject.AddComponent<GunnerObstacle>();
+			health = Thing<ShipHealthPickup>("HealthPickup");
+			energy = Thing<ShipEnergyPickup>("EnergyPickup");
+			rock = Thing<GunnerObstacle>("Rock");
+			field = Make<HazardFieldSpherical>();
+			field.Range = 20f;
+			field.NumHazards = 3;
+			field.CenterObj = Make<Transform>("Centre");
+			field.HazardPrefabs = new[] { WaveObject<GunnerObject>("FieldRock") };
 		});
-		cell.Spawn(GunnerLogic.instance, WaveManager.WaveType.Energy, Ahead(6f), Vector3.zero, 0f, -1f, 1f);
+		// A shot energy cell flies to the ship and is collected there.
+		cell.Spawn(Gunner, Type.Energy, Ahead(6f), Vector3.zero, 0f, -1f, 1f);
 		EngineHost.RunSeconds(0.6f);
-		FireAtCentre();
+		Fire();
 		EngineHost.RunSeconds(0.6f);
 		Assert.True(cell == null);
-		Assert.Equal("1", GunnerLogic.instance.HUDHealth.EnergyText.text);
-		EngineHost.Trigger(energy, StarbugCollider());
-		Assert.Equal("2", GunnerLogic.instance.HUDHealth.EnergyText.text);
-
-		EngineHost.Trigger(health, StarbugCollider());
-		Assert.Equal(100, GunnerLogic.instance.GetShipHealth());
+		Assert.Equal("1", Gunner.HUDHealth.EnergyText.text);
+		Touch(energy);
+		Assert.Equal("2", Gunner.HUDHealth.EnergyText.text);
+		// Health pickups add up to full health only.
+		Touch(health);
+		Assert.Equal(100, Gunner.GetShipHealth());
 		Assert.False(health.gameObject.activeSelf);
-		EngineHost.Trigger(rock, StarbugCollider());
-		EngineHost.Trigger(rock, StarbugCollider());
+		Touch(rock);
 		health.gameObject.SetActive(true);
-		EngineHost.Trigger(health, StarbugCollider());
-		Assert.Equal(85, GunnerLogic.instance.GetShipHealth());
+		Touch(health);
+		Assert.Equal(95, Gunner.GetShipHealth());
+
+		// The field wraps its hazards around a moved centre and replaces a destroyed one; a wrapped one still hits.
+		Func<GunnerObject[]> rocks = () => FindObjectsOfType<GunnerObject>().Where(r => r.name == "FieldRock(Clone)").ToArray();
+		At(field.CenterObj, 0f, 100f);
+		EngineHost.RunFrame();
+		Assert.All(rocks(), r => Assert.InRange(r.transform.position.z, 79f, 121f));
+		Touch(rocks()[0].GetComponent<Collider>());
+		Assert.Equal(85, Gunner.GetShipHealth());
+		EngineHost.RunFrames(2);
+		Assert.Equal(3, rocks().Length);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -307,50 +324,22 @@ public class ShipGamesTests : EngineTest
 	public void GunnerEndsAtTheExitAtTheTimeObjectiveOrWithNoHealth(string end)
 	{
 		Collider exit = null, rock = null;
-		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		PlayStage(() =>
 		{
 			GunnerStage(end == "time" ? 2f : 0f);
-			exit = Make<BoxCollider>("Exit");
-			exit.gameObject.AddComponent<GameExitPoint>();
-			rock = Make<BoxCollider>("Rock");
-			rock.gameObject.AddComponent<GunnerObstacle>();
+			exit = Thing<GameExitPoint>("Exit");
+			rock = Thing<GunnerObstacle>("Rock");
 		});
-		EngineHost.RunFrame();
 		if (end == "exit")
-			EngineHost.Trigger(exit, StarbugCollider());
+			Touch(exit);
 		for (int i = 0; end == "health" && i < 10; i++)
-			EngineHost.Trigger(rock, StarbugCollider());
+			Touch(rock);
 		EngineHost.RunSeconds(1f);
 		Assert.False(GameMaster.instance.IsPaused());
-		Until(() => GameMaster.instance.IsPaused(), 3f);
-		Assert.Equal(end == "health", UnityEngine.Object.FindObjectOfType<FailedScreenLogic>() != null);
-		Assert.Equal(end != "health", UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>() != null);
-	}
-
-	[Fact]
-	public void HazardFieldWrapsAndReplacesItsHazardsWhichStillHitTheShip()
-	{
-		HazardFieldSpherical field = null;
-		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
-		{
-			GunnerStage();
-			field = Make<HazardFieldSpherical>();
-			field.Range = 20f;
-			field.NumHazards = 3;
-			field.CenterObj = Make<Transform>("Centre");
-			field.HazardPrefabs = new[] { WaveObject<GunnerObject>("FieldRock") };
-		});
-		Func<GunnerObject[]> rocks = () => UnityEngine.Object.FindObjectsOfType<GunnerObject>().Where(r => r.name == "FieldRock(Clone)").ToArray();
-		EngineHost.RunFrame();
-		field.CenterObj.position = new Vector3(0f, 0f, 100f);
-		EngineHost.RunFrame();
-		Assert.Equal(3, rocks().Length);
-		Assert.All(rocks(), r => Assert.InRange(r.transform.position.z, 79f, 121f));
-		EngineHost.Trigger(rocks()[0].GetComponent<Collider>(), StarbugCollider());
-		Assert.Equal(90, GunnerLogic.instance.GetShipHealth());
-		EngineHost.RunFrames(2);
-		Assert.Equal(3, rocks().Length);
-		Assert.Empty(EngineHost.Exceptions);
+		if (end == "health")
+			EndsWith<FailedScreenLogic>();
+		else
+			EndsWith<ResultsScreenLogic>();
 	}
 
 	// ---- Job 17: ship scan and free fly ----
@@ -359,29 +348,22 @@ public class ShipGamesTests : EngineTest
 	public void ShipScanScansTappedPointsOneAtATimeAndWinsWhenAllAreScanned()
 	{
 		ScanningPoint[] points = null;
-		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		PlayStage(() =>
 		{
 			var scan = Make<ShipScan>();
 			scan.gameObject.AddComponent<AudioSource>();
-			scan.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+			Common(scan);
 			scan.ThemeDefs = EpisodeManager.instance.ThemeDefs;
 			scan.HUDHealth = Hud();
 			scan.ScanLaser = Child<LineRenderer>(scan);
-			scan.ScanningHUD = Make<Transform>("ScanningHUD");
-			scan.ScanningText = Child<Text>(scan.ScanningHUD);
-			scan.ScanningFill = Child<Image>(scan.ScanningHUD);
-			scan.ScanningAnims = Child<Animation>(scan.ScanningHUD);
+			Scanning(out scan.ScanningHUD, out scan.ScanningText, out scan.ScanningFill, out scan.ScanningAnims);
 			MainCamera(scan);
 			scan.StarBug = Ship(scan).transform;
-			var guns = Child<ShipProjectiles>(scan.StarBug);
-			guns.ProjectilePrefab = Prefab(Make<LaserFire>("Laser").gameObject);
+			Child<ShipProjectiles>(scan.StarBug).ProjectilePrefab = Prefab(Make<LaserFire>("Laser"));
 			var manager = Make<ScanningPointManager>();
 			points = new[] { Child<ScanningPoint>(manager), Child<ScanningPoint>(manager) };
 			for (int i = 0; i < 2; i++)
-			{
-				points[i].gameObject.AddComponent<BoxCollider>();
-				points[i].transform.position = new Vector3(i * 4f - 2f, 0f, 10f);
-			}
+				At(points[i], i * 4f - 2f, 10f).gameObject.AddComponent<BoxCollider>();
 		});
 		Tap(points[0].transform.position);
 		Tap(points[1].transform.position);
@@ -392,19 +374,16 @@ public class ShipGamesTests : EngineTest
 		Tap(points[1].transform.position);
 		EngineHost.RunSeconds(3f);
 		Assert.True(points[1].IsScanned);
-		Assert.Empty(EngineHost.Exceptions);
-		Until(() => GameMaster.instance.IsPaused(), 3f);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
-		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
+		EndsWith<ResultsScreenLogic>(5000);
 	}
 
 	[Fact]
 	public void FreeFlyWinsAtItsTimeObjective()
 	{
-		PlayStage(CommonDefs.EpisodeSubGame.Gunner, 0, 1, () =>
+		PlayStage(() =>
 		{
 			var fly = Make<FreeFlyLogic>();
-			fly.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+			Common(fly);
 			fly.ThemeDefs = EpisodeManager.instance.ThemeDefs;
 			fly.HUDHealth = Hud();
 			fly.TimeObjective = 2f;
@@ -412,31 +391,26 @@ public class ShipGamesTests : EngineTest
 		});
 		EngineHost.RunSeconds(3f);
 		Assert.False(GameMaster.instance.IsPaused());
-		Assert.Empty(EngineHost.Exceptions);
-		Until(() => GameMaster.instance.IsPaused(), 2f);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
-		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
+		EndsWith<ResultsScreenLogic>(5000);
 	}
 
 	// ---- Job 18: SlipStream ----
 
-	// A SlipStream stage with three stages of waves down a tunnel from z 50 to z 0.
+	// A SlipStream stage with three stages of three waves down a tunnel from z 50 to z 0.
 	static void SlipStreamStage()
 	{
 		var game = Make<SlipStream>();
 		game.gameObject.AddComponent<AudioSource>();
 		game.ThemeDefs = EpisodeManager.instance.ThemeDefs;
-		game.StageDefs = new[] { 3, 3, 3 }.Select(n => new SlipStream.StageDefinition { TimeBetweenWaves = 0.5f, WavesToComplete = n }).ToArray();
+		game.StageDefs = new[] { 0, 1, 2 }.Select(i => new SlipStream.StageDefinition { TimeBetweenWaves = 0.5f, WavesToComplete = 3 }).ToArray();
 		game.DistanceHUD = Make<DistanceMeter>();
-		game.DistanceHUD.Dot = Child<Transform>(game.DistanceHUD, "Dot");
-		game.DistanceHUD.Destination = Child<Transform>(game.DistanceHUD, "Destination");
-		game.DistanceHUD.Destination.position = new Vector3(90f, 0f, 0f);
+		game.DistanceHUD.Dot = Child<Transform>(game.DistanceHUD);
+		game.DistanceHUD.Destination = At(Child<Transform>(game.DistanceHUD), 90f, 0f);
 		game.Tutorial = Make<Transform>("Tutorial");
 		game.StarBug = Make<ShipLeftRightControl>("Starbug");
 		game.StarBug.Target = Ship(game.StarBug).transform;
-		game.StartNode = Child<Transform>(game, "Start");
-		game.StartNode.position = new Vector3(0f, 0f, 50f);
-		game.EndNode = Child<Transform>(game, "End");
+		game.StartNode = At(Child<Transform>(game), 0f, 50f);
+		game.EndNode = Child<Transform>(game);
 		game.HUDHealth = Hud();
 		game.ExplosionParticles = Child<ParticleSystem>(game);
 		game.CameraShakeObj = MainCamera(game).gameObject.AddComponent<CameraShake>();
@@ -448,10 +422,7 @@ public class ShipGamesTests : EngineTest
 		waves.EndNode = game.EndNode;
 		waves.SpawnParent = game.transform;
 		waves.SlipStreamDefs = defs;
-		waves.AsteroidPrefabs = new[] { WaveObject<SlipStreamObject>("Rock") };
-		waves.EnergyPrefabs = new[] { WaveObject<SlipStreamObject>("Energy") };
-		waves.DebrisPrefabs = new[] { WaveObject<SlipStreamObject>("Debris") };
-		waves.HealthPrefab = WaveObject<SlipStreamObject>("Health");
+		waves.AsteroidPrefabs = waves.EnergyPrefabs = waves.DebrisPrefabs = new[] { waves.HealthPrefab = WaveObject<SlipStreamObject>("Rock") };
 		var wave = new[] { new SlipStreamDefinitions.SlipStreamWave { NumElements = 2, SpawnRate = 0.1f, AngleRange = 90f } };
 		defs.EasyHazardWaves = defs.MediumHazardWaves = defs.EasyDebrisWaves = defs.MediumDebrisWaves = defs.EasyEnergyWaves = defs.PickupWaves = wave;
 	}
@@ -459,7 +430,7 @@ public class ShipGamesTests : EngineTest
 	[Fact]
 	public void SlipStreamRunsItsStageWavesDownTheTunnelToTheResults()
 	{
-		PlayStage(CommonDefs.EpisodeSubGame.TimeSurf, 0, 1, SlipStreamStage);
+		PlayStage(SlipStreamStage, CommonDefs.EpisodeSubGame.TimeSurf);
 		Assert.True(SlipStream.instance.Tutorial.gameObject.activeSelf);
 		Transform ship = SlipStream.instance.StarBug.Target;
 		Vector3 start = ship.position;
@@ -467,16 +438,14 @@ public class ShipGamesTests : EngineTest
 		EngineHost.RunSeconds(0.5f);
 		LeftRightButtonControls.instance.OnReleasedLeft();
 		Assert.True(ship.position.x < start.x - 0.5f);
-		Until(() => UnityEngine.Object.FindObjectOfType<SlipStreamObject>() != null, 1f);
-		Transform tunnelObject = UnityEngine.Object.FindObjectOfType<SlipStreamObject>().transform;
+		Until(() => FindObjectOfType<SlipStreamObject>() != null, 1f);
+		Transform tunnelObject = FindObjectOfType<SlipStreamObject>().transform;
 		Assert.Equal(30f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
 		EngineHost.RunFrames(6);
 		Assert.InRange(tunnelObject.localPosition.z, 30f, 48f);
 		Assert.False(GameMaster.instance.IsPaused());
-		Until(() => GameMaster.instance.IsPaused(), 2f);
+		EndsWith<ResultsScreenLogic>(5000);
 		Assert.Equal(90f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
-		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
 	}
 
 	[Theory]
@@ -484,42 +453,36 @@ public class ShipGamesTests : EngineTest
 	[InlineData(2)]
 	public void SlipStreamLaterStagesHaveWavesToo(int stage)
 	{
-		PlayStage(CommonDefs.EpisodeSubGame.TimeSurf, stage, stage + 1, SlipStreamStage);
-		EngineHost.RunFrame();
+		PlayStage(SlipStreamStage, CommonDefs.EpisodeSubGame.TimeSurf, stage);
 		Assert.False(SlipStream.instance.Tutorial.gameObject.activeSelf);
-		Until(() => UnityEngine.Object.FindObjectOfType<SlipStreamObject>() != null, 1.5f);
-		Assert.Empty(EngineHost.Exceptions);
-		Until(() => GameMaster.instance.IsPaused(), 3f);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		Until(() => FindObjectOfType<SlipStreamObject>() != null, 1.5f);
+		EndsWith<ResultsScreenLogic>();
 	}
 
 	[Fact]
 	public void SlipStreamPickupsFeedTheShipUpToFullAndTenHitsFail()
 	{
-		PlayStage(CommonDefs.EpisodeSubGame.TimeSurf, 0, 1, SlipStreamStage);
-		EngineHost.RunFrame();
+		PlayStage(SlipStreamStage, CommonDefs.EpisodeSubGame.TimeSurf);
 		Collider ship = SlipStream.instance.StarBug.Target.GetComponent<Collider>();
-		Action<WaveManager.WaveType> touch = type =>
+		Action<Type> touch = type =>
 		{
 			var obj = Make<SlipStreamObject>();
 			obj.Spawn(SlipStream.instance, type, Vector3.zero, Vector3.forward, 1f, 10f, 0f);
 			EngineHost.Trigger(obj.gameObject.AddComponent<BoxCollider>(), ship);
 		};
-		touch(WaveManager.WaveType.Health);
-		touch(WaveManager.WaveType.Energy);
+		touch(Type.Health);
+		touch(Type.Energy);
 		Assert.Equal(100, SlipStream.instance.GetHealth());
 		Assert.Equal("1", SlipStream.instance.HUDHealth.EnergyText.text);
-		touch(WaveManager.WaveType.Debris);
-		touch(WaveManager.WaveType.Health);
+		touch(Type.Debris);
+		touch(Type.Health);
 		Assert.Equal(95, SlipStream.instance.GetHealth());
 		for (int i = 0; i < 9; i++)
-			touch(WaveManager.WaveType.Hazard);
+			touch(Type.Hazard);
 		Assert.False(GameMaster.instance.IsPaused());
-		touch(WaveManager.WaveType.Hazard);
+		touch(Type.Hazard);
 		Assert.Equal(0, SlipStream.instance.GetHealth());
-		Assert.True(GameMaster.instance.IsPaused());
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailedScreenLogic>());
-		Assert.Empty(EngineHost.Exceptions);
+		EndsWith<FailedScreenLogic>();
 	}
 
 	// ---- Job 19: pod remote ----
@@ -528,7 +491,7 @@ public class ShipGamesTests : EngineTest
 	static void PodStage(float timeLimit)
 	{
 		var game = Make<PodRemoteLogic>();
-		game.gameObject.AddComponent<CommonGameLogic>().HUDCanvas = Make<Transform>("HUD");
+		Common(game);
 		game.StageDefs = new[] { new PodRemoteLogic.StageDefinition { TimeLimit = timeLimit, DistanceToTravel = 20 } };
 		game.ThemeDefs = EpisodeManager.instance.ThemeDefs;
 		game.TextBox = Make<CharacterTextBox>();
@@ -539,76 +502,66 @@ public class ShipGamesTests : EngineTest
 		game.TimerText = Make<Text>();
 		game.HUDAnims = Make<Animation>();
 		game.DistMeter = Make<DistanceMeter>();
-		game.DistMeter.Dot = Child<Transform>(game.DistMeter, "Dot");
-		game.DistMeter.Destination = Child<Transform>(game.DistMeter, "Destination");
+		game.DistMeter.Dot = game.DistMeter.Destination = Child<Transform>(game.DistMeter);
 		game.HUDHealth = Hud();
 		game.CameraShakeObj = MainCamera(game).gameObject.AddComponent<CameraShake>();
 		var damage = game.gameObject.AddComponent<DamageMaterial>();
 		damage.GameDefs = EpisodeManager.instance.Games;
-		var skin = game.gameObject.AddComponent<MeshRenderer>();
-		skin.sharedMaterial = new Material();
-		damage.MaterialObject = skin.transform;
+		damage.MaterialObject = game.transform;
+		game.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
 		Explosions();
 
-		game.Pod = Make<SlideController>("Pod");
-		game.Pod.MaxSpeed = 10f;
-		game.Pod.Accel = 20f;
-		game.Pod.gameObject.AddComponent<Rigidbody>().useGravity = false;
-		game.Pod.gameObject.AddComponent<CapsuleCollider>();
-		game.Pod.tag = "Player";
-		var bumper = game.Pod.gameObject.AddComponent<RigidbodyDamageController>();
+		var pod = game.Pod = Make<SlideController>("Pod");
+		pod.MaxSpeed = 10f;
+		pod.Accel = 20f;
+		pod.gameObject.AddComponent<Rigidbody>().useGravity = false;
+		pod.gameObject.AddComponent<CapsuleCollider>();
+		pod.tag = "Player";
+		var bumper = pod.gameObject.AddComponent<RigidbodyDamageController>();
 		bumper.PodGameLogic = game;
 		bumper.gameObject.AddComponent<AudioSource>();
 		bumper.HitBig = bumper.HitSmall = new[] { new AudioClip("Hit", 0.2f) };
 
 		var defs = Make<PodWaveDefinitions>();
-		var wave = new PodWaveDefinitions.PodWave { NumElements = 1, SpawnRate = 0.1f, AngleRange = 3f };
 		defs.GeneralWave = new PodWaveDefinitions.PodWave { SpawnRate = 1000f };
-		defs.EasyHazardWaves = defs.EasyEnergyWaves = new[] { wave };
+		defs.EasyHazardWaves = defs.EasyEnergyWaves = new[] { new PodWaveDefinitions.PodWave { NumElements = 1, AngleRange = 3f } };
 		var waves = game.gameObject.AddComponent<WaveManager>();
 		waves.StartDelayTime = 1f;
 		waves.PodDefinitions = defs;
-		waves.AsteroidPrefabs = new[] { WaveObject<PodWaveObject>("Rock") };
-		waves.EnergyPrefabs = new[] { WaveObject<PodWaveObject>("Energy") };
+		waves.AsteroidPrefabs = waves.EnergyPrefabs = new[] { WaveObject<PodWaveObject>("Rock") };
 
 		var field = Make<HazardField>();
 		field.NumHazards = 2;
-		field.TopLeft = Child<Transform>(field, "TopLeft");
-		field.TopLeft.position = new Vector3(-5f, 0f, 20f);
-		field.BottomRight = Child<Transform>(field, "BottomRight");
-		field.BottomRight.position = new Vector3(5f, 0f, 10f);
+		field.TopLeft = At(Child<Transform>(field), -5f, 20f);
+		field.BottomRight = At(Child<Transform>(field), 5f, 10f);
 		field.HazardPrefabs = new[] { WaveObject<HazardFieldObject>("FieldRock") };
 	}
 
-	static void HoldTouch()
+	static void Crash(float speed)
 	{
-		Touch(1, 640f, TouchPhase.Began);
-		EngineHost.RunFrame();
+		EngineHost.Collide(PodRemoteLogic.instance.Pod.GetComponent<Collider>(), Make<BoxCollider>("Rock"), new Vector3(0f, 0f, speed));
 	}
 
 	[Fact]
 	public void PodDrivesItsDistanceThroughHazardsWithinTheTimeLimit()
 	{
-		PlayStage(CommonDefs.EpisodeSubGame.PodRemote, 0, 1, () => PodStage(30f));
+		PlayStage(() => PodStage(30f), CommonDefs.EpisodeSubGame.PodRemote);
 		EngineHost.RunSeconds(2f);
 		Transform pod = PodRemoteLogic.instance.Pod.transform;
-		HoldTouch();
+		Input.SetTouches(Finger(1, 640f, TouchPhase.Began));
 		EngineHost.RunSeconds(0.5f);
 		Assert.True(pod.position.z > 1f);
-		EngineHost.Collide(pod.GetComponent<Collider>(), Make<BoxCollider>("Rock"), new Vector3(0f, 0f, 10f));
+		Crash(10f);
 		Assert.Equal(95f, PodRemoteLogic.instance.Health);
-		HazardFieldObject fieldRock = UnityEngine.Object.FindObjectOfType<HazardFieldObject>();
+		HazardFieldObject fieldRock = FindObjectOfType<HazardFieldObject>();
 		Assert.InRange(fieldRock.transform.position.z, 10f, 20f);
 		EngineHost.Trigger(fieldRock.GetComponent<Collider>(), pod.GetComponent<Collider>());
 		Assert.Equal(85f, PodRemoteLogic.instance.Health);
 		Assert.False(fieldRock.gameObject.activeSelf);
-		Until(() => UnityEngine.Object.FindObjectOfType<PodWaveObject>() != null, 2f);
-		Assert.True(UnityEngine.Object.FindObjectOfType<PodWaveObject>().transform.position.z > pod.position.z);
-		Assert.Empty(EngineHost.Exceptions);
-		Until(() => GameMaster.instance.IsPaused(), 6f);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResultsScreenLogic>());
+		Until(() => FindObjectOfType<PodWaveObject>() != null, 2f);
+		Assert.True(FindObjectOfType<PodWaveObject>().transform.position.z > pod.position.z);
 		// 0.1 + 0.5 * 0.85 health + 0.4 for 15 or more seconds left, of 5000.
-		Assert.Equal(4625, ScoreManager.instance.AllStagesScore().PerformanceScore);
+		EndsWith<ResultsScreenLogic>(4625);
 	}
 
 	[Theory]
@@ -616,14 +569,12 @@ public class ShipGamesTests : EngineTest
 	[InlineData(true)]
 	public void PodFailsWhenTheTimeRunsOutOrItsHealthReachesZero(bool crash)
 	{
-		PlayStage(CommonDefs.EpisodeSubGame.PodRemote, 0, 1, () => PodStage(3f));
+		PlayStage(() => PodStage(3f), CommonDefs.EpisodeSubGame.PodRemote);
 		EngineHost.RunSeconds(2.5f);
 		if (crash)
-			EngineHost.Collide(PodRemoteLogic.instance.Pod.GetComponent<Collider>(), Make<BoxCollider>("Rock"), new Vector3(0f, 0f, 200f));
+			Crash(200f);
 		Assert.Equal(crash, GameMaster.instance.IsPaused());
-		Until(() => GameMaster.instance.IsPaused(), 3f);
+		EndsWith<FailedScreenLogic>();
 		Assert.Equal(crash ? 0f : 100f, PodRemoteLogic.instance.Health);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailedScreenLogic>());
-		Assert.Empty(EngineHost.Exceptions);
 	}
 }
