@@ -112,6 +112,16 @@ public class ShipGamesTests : EngineTest
 		anims = Child<Animation>(hud);
 	}
 
+	// A speech box with a silent sequence for each tag.
+	static CharacterTextBox Speech(params string[] tags)
+	{
+		var box = Make<CharacterTextBox>();
+		box.TextBox = Child<SpeechBox>(box);
+		box.SpeechBoxObj = Child<CharacterSpeechBox>(box);
+		box.Sequences = tags.Select(t => new CharacterTextBox.TextBoxSequence { Tag = t, Texts = new[] { new CharacterTextBox.TextBoxText { Text = "", Duration = 9f } } }).ToArray();
+		return box;
+	}
+
 	static Touch Finger(int id, float x, TouchPhase phase, float y = 360f) { return Input.MakeTouch(id, new Vector2(x, y), phase); }
 
 	// A tap (one frame down, one up) at a screen point, with other fingers held.
@@ -152,6 +162,8 @@ public class ShipGamesTests : EngineTest
 		logic.ScanLaser = Child<LineRenderer>(logic);
 		logic.ExplosionParticles = Child<ParticleSystem>(logic);
 		logic.HUDHealth = Hud();
+		logic.SpeechBox = Speech("HitAsteroids1");
+		logic.SpeechRand = 100;
 		var gunHud = Make<GunHUD>();
 		gunHud.HealthText = Child<Text>(gunHud);
 		gunHud.GunFill = Child<Image>(gunHud);
@@ -239,7 +251,8 @@ public class ShipGamesTests : EngineTest
 			gun.Activated = false;
 			gun.DamageWhenHit = 50;
 			gun.ExplosionPoint = gun.transform;
-			gun.ProjectilePrefab = Prefab(Make<Rigidbody>("GunShot"));
+			gun.ProjectilePrefab = Prefab(Thing<GunProjectile>("GunShot"));
+			gun.ProjectilePrefab.gameObject.AddComponent<Rigidbody>();
 			var gunTrigger = Make<GunTriggerLogic>();
 			gunTrigger.GunProjectiles = gun;
 			trigger = gunTrigger.gameObject.AddComponent<BoxCollider>();
@@ -248,7 +261,8 @@ public class ShipGamesTests : EngineTest
 		Touch(trigger);
 		EngineHost.RunSeconds(2.1f);
 		Assert.NotNull(GameObject.Find("GunReticle(Clone)"));
-		Assert.NotNull(GameObject.Find("GunShot(Clone)"));
+		Touch(GameObject.Find("GunShot(Clone)").GetComponent<Collider>());
+		Assert.Equal(90, Gunner.GetShipHealth());
 		GunHUD hud = Gunner.GunHUDs[0];
 		Assert.True(hud.gameObject.activeSelf);
 
@@ -269,15 +283,11 @@ public class ShipGamesTests : EngineTest
 	[Fact]
 	public void GunnerPickupsAndFieldHazardsChangeEnergyAndHealth()
 	{
-		GunnerObject cell = null;
 		Collider health = null, energy = null, rock = null;
 		HazardFieldSpherical field = null;
 		PlayStage(() =>
 		{
 			GunnerStage();
-			cell = Make<GunnerObject>("Cell");
-			cell.gameObject.AddComponent<BoxCollider>();
-			cell.tag = "Energy";
 			health = Thing<ShipHealthPickup>("HealthPickup");
 			energy = Thing<ShipEnergyPickup>("EnergyPickup");
 			rock = Thing<GunnerObstacle>("Rock");
@@ -287,9 +297,23 @@ public class ShipGamesTests : EngineTest
 			field.CenterObj = Make<Transform>("Centre");
 			field.HazardPrefabs = new[] { WaveObject<GunnerObject>("FieldRock") };
 		});
-		// A shot energy cell flies to the ship and is collected there.
-		cell.Spawn(Gunner, Type.Energy, Ahead(6f), Vector3.zero, 0f, -1f, 1f);
-		EngineHost.RunSeconds(0.6f);
+		// A shot asteroid explodes, taking its reticle, and the crew comment; a shot energy cell flies to the ship.
+		Func<Type, GunnerObject> spawn = type =>
+		{
+			var obj = Make<BoxCollider>().gameObject.AddComponent<GunnerObject>();
+			obj.Spawn(Gunner, type, Ahead(6f), Vector3.zero, 0f, -1f, 1f);
+			EngineHost.RunSeconds(0.6f);
+			return obj;
+		};
+		Transform reticles = FindObjectOfType<ReticleManager>().transform;
+		GunnerObject asteroid = spawn(Type.Asteroid);
+		Assert.Equal(4, reticles.childCount);
+		Fire();
+		Assert.True(asteroid == null);
+		Assert.Equal(3, reticles.childCount);
+		Assert.NotNull(GameObject.Find("Boom(Clone)"));
+		Assert.True(Gunner.SpeechBox.IsNonblockingActivated());
+		GunnerObject cell = spawn(Type.Energy);
 		Fire();
 		EngineHost.RunSeconds(0.6f);
 		Assert.True(cell == null);
@@ -494,10 +518,7 @@ public class ShipGamesTests : EngineTest
 		Common(game);
 		game.StageDefs = new[] { new PodRemoteLogic.StageDefinition { TimeLimit = timeLimit, DistanceToTravel = 20 } };
 		game.ThemeDefs = EpisodeManager.instance.ThemeDefs;
-		game.TextBox = Make<CharacterTextBox>();
-		game.TextBox.TextBox = Child<SpeechBox>(game.TextBox);
-		game.TextBox.SpeechBoxObj = Child<CharacterSpeechBox>(game.TextBox);
-		game.TextBox.Sequences = new CharacterTextBox.TextBoxSequence[0];
+		game.TextBox = Speech();
 		game.Tutorial = Make<Transform>("Tutorial");
 		game.TimerText = Make<Text>();
 		game.HUDAnims = Make<Animation>();
