@@ -10,13 +10,6 @@ public class BootTests : EngineTest
 		EngineHost.BuildScene("Main", FirstScene.Build);
 	}
 
-	static void Until(System.Func<bool> done, float seconds = 10f)
-	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	static Color FadeColour()
 	{
 		return (Color)typeof(ScreenFader).GetField("FadeCol", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<ScreenFader>());

@@ -27,6 +27,14 @@ public abstract class EngineTest : IDisposable
 		File.Delete(PlayerPrefs.FilePath);
 	}
 
+	/// <summary>Runs frames until the condition holds, and fails if it does not within the time.</summary>
+	protected static void Until(Func<bool> done, float seconds = 20f)
+	{
+		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
+			EngineHost.RunFrame(1f / 30f);
+		Assert.True(done());
+	}
+
 	/// <summary>A new object with one component, as a scene would hold it.</summary>
 	protected static T Make<T>(string name = null, Transform parent = null) where T : Component
 	{

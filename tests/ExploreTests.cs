@@ -23,13 +23,6 @@ public class ExploreTests : EngineTest
 		EngineHost.Trigger(trigger.GetComponent<Collider>() ?? trigger.gameObject.AddComponent<BoxCollider>(), other.GetComponent<Collider>(), message);
 	}
 
-	static void Until(Func<bool> done, float seconds = 20f)
-	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	static void Press(int finger = 0)
 	{
 		Input.SetTouches(Input.MakeTouch(finger, new Vector2(640f, 200f), TouchPhase.Began));

@@ -118,13 +118,6 @@ public class HelpersTests : EngineTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	static void Until(System.Func<bool> done, float seconds = 10f)
-	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	// Boots the game and goes to the ship screen, whose Kryten tutorial has the given texts.
 	static TutorialKrytenLogic ShipScreen(params TutorialKrytenLogic.TutorialText[] texts)
 	{

@@ -100,13 +100,6 @@ public class ProgressTests : EngineTest
 		return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 	}
 
-	static void Until(System.Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	static T Find<T>() where T : Object
 	{
 		return Object.FindObjectOfType<T>();

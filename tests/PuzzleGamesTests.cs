@@ -29,13 +29,6 @@ public class PuzzleGamesTests : EngineTest
 		EngineHost.RunFrame();
 	}
 
-	static void Until(System.Func<bool> done, float seconds = 10f)
-	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	static void Tap()
 	{
 		Input.SetMouseButton(0, true);

@@ -19,13 +19,6 @@ public class ServicesTests : EngineTest
 		EngineHost.RunFrame();
 	}
 
-	static void Until(Func<bool> done, float seconds = 10f)
-	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	static string ActiveScene() { return SceneManager.GetActiveScene().name; }
 
 	// ---- 12 Social and leaderboards ----

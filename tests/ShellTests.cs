@@ -112,13 +112,6 @@ public class ShellTests : EngineTest
 
 	static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
-	static void Until(System.Func<bool> done, float seconds = 10f)
-	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	static void Load(string scene)
 	{
 		GameMaster.LoadScene(scene);

@@ -31,13 +31,6 @@ public class ShipGamesTests : EngineTest
 		EngineHost.RunFrame();
 	}
 
-	static void Until(Func<bool> done, float seconds = 10f)
-	{
-		for (float t = 0f; t < seconds && !done(); t += 1f / 30f)
-			EngineHost.RunFrame(1f / 30f);
-		Assert.True(done());
-	}
-
 	// No script failed; then the game pauses under the overlay T (results or failed) and the stage's score is this.
 	static void EndsWith<T>(int score = -1) where T : Component
 	{
