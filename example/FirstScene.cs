@@ -16,12 +16,12 @@ public static class FirstScene
 
 		// Everything lives under the GameMaster, which keeps its whole hierarchy across scene loads.
 		var master = new GameObject("GameMaster").AddComponent<GameMaster>();
-		master.TabScreenPrefab = Prefab<TabScreen>("TabScreen");
-		master.TutorialBoxPrefab = Prefab<TutorialBox>("TutorialBox");
-		master.ResultsPrefab = Prefab<ResultsScreenLogic>("Results");
-		master.FailedPrefab = Prefab<FailedScreenLogic>("Failed");
-		master.UpgradeScreenPrefab = Prefab<UpgradeScreenLogic>("UpgradeScreen");
-		master.MessageScreenPrefab = Prefab<MessageScreenLogic>("MessageScreen");
+		master.TabScreenPrefab = Overlay<TabScreen>();
+		master.TutorialBoxPrefab = Overlay<TutorialBox>();
+		master.ResultsPrefab = Overlay<ResultsScreenLogic>();
+		master.FailedPrefab = Overlay<FailedScreenLogic>();
+		master.UpgradeScreenPrefab = Overlay<UpgradeScreenLogic>();
+		master.MessageScreenPrefab = Overlay<MessageScreenLogic>();
 		Transform root = master.transform;
 
 		Child<ScreenFader>(root).FadeTexture = new Texture2D(1, 1);
@@ -61,13 +61,38 @@ public static class FirstScene
 		return go.AddComponent<T>();
 	}
 
-	/// <summary>An inactive prefab: the root with the overlay's logic, kept out of the scene.</summary>
-	static Transform Prefab<T>(string name) where T : Component
+	/// <summary>An inactive overlay prefab: the root with the overlay's logic and its parts, kept out of the scene.</summary>
+	public static Transform Overlay<T>() where T : Component
 	{
-		var go = new GameObject(name);
+		var go = new GameObject(typeof(T).Name);
+		go.AddComponent<RectTransform>();
+		go.AddComponent<AudioSource>();
 		go.SetActive(false);
-		go.AddComponent<T>();
+		Fill(go.AddComponent<T>());
 		return EngineHost.MakePrefab(go).transform;
+	}
+
+	/// <summary>Gives each empty public field of engine type its own child object (arrays get four), as a prefab
+	/// holds them.</summary>
+	public static T Fill<T>(T c) where T : Component
+	{
+		foreach (var f in c.GetType().GetFields())
+		{
+			System.Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			if (f.GetValue(c) != null || !(t.Namespace ?? "").StartsWith("UnityEngine") || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+				continue;
+			var parts = System.Array.CreateInstance(t, f.FieldType.IsArray ? 4 : 1);
+			for (int i = 0; i < parts.Length; i++)
+			{
+				var go = new GameObject(f.Name + i);
+				go.transform.SetParent(c.transform, false);
+				if (t == typeof(Button))
+					go.AddComponent<Image>();
+				parts.SetValue(t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.AddComponent(t), i);
+			}
+			f.SetValue(c, f.FieldType.IsArray ? parts : parts.GetValue(0));
+		}
+		return c;
 	}
 
 	public static EpisodeDefs Episodes()
@@ -89,6 +114,7 @@ public static class FirstScene
 			new GameDefinitions.EpisodeGameDefinition { SubGameType = CommonDefs.EpisodeSubGame.Gunner, SubGameContent = CommonDefs.EpisodeGameContent.ExponoidScout, GameTitle = "SCOUT", SceneName = "Gunner", NumStages = 2 },
 		};
 		games.EpisodeGameStartIndex = new[] { 0 };
+		games.GameIntroTextPrefab = Overlay<IntroTextLogic>();
 		games.Games = new GameDefinitions.GameDefinition[0];
 		return games;
 	}

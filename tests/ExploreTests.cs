@@ -71,7 +71,6 @@ public class ExploreTests : EngineTest
 			game.SceneName = "Level";
 			game.NumStages = 1;
 			game.StagesAreDifferentScenes = false;
-			episodes.Games.GameIntroTextPrefab = EngineHost.MakePrefab(new GameObject("Intro", typeof(RectTransform))).transform;
 		});
 		EngineHost.RegisterScene("Level", level);
 		EngineHost.RegisterScene("ExploreShipCommon", ExploreShipCommon);

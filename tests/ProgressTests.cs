@@ -13,7 +13,7 @@ public class ProgressTests : EngineTest
 	static readonly Sprite Lister = Sprite.Create(new Texture2D(200, 400), new Rect(0, 0, 200, 400), Vector2.zero);
 	static readonly Sprite Kryten = Sprite.Create(new Texture2D(300, 200), new Rect(0, 0, 300, 200), Vector2.zero);
 
-	// The first scene with two episodes (so the store sells one), portraits, full overlays and the scenes the story
+	// The first scene with two episodes (so the store sells one), portraits and the scenes the story
 	// loads. Returns once the startup logos have loaded.
 	static void Boot(System.Action<List<EpisodeDefs.EpisodeSequence>> more = null)
 	{
@@ -26,20 +26,12 @@ public class ProgressTests : EngineTest
 			episodes.Episodes.Episodes.Add(new EpisodeDefs.EpisodeDefinition { EpisodeName = "Two", Sequences = story });
 			episodes.Games.EpisodeGameStartIndex = new[] { 0, 0 };
 			episodes.ThemeDefs.SpaceBoxes = new ThemeDefinitions.SpaceBoxDefinition[3]; // one more than the episodes
-			episodes.Games.GameIntroTextPrefab = Overlay<IntroTextLogic>();
 			episodes.ThemeDefs.Backgrounds = new[] { Where.Starbug, Where.Exponoids, Where.TaldaRia }.Select(place => new ThemeDefinitions.BackgroundDefinition { Name = place, Texture = new Texture2D(1, 1) }).ToArray();
 			episodes.Characters.CharacterImages = new[]
 			{
 				new CharacterDefinitions.CharacterImage { Character = Who.Lister, ImageSources = new[] { Lister } },
 				new CharacterDefinitions.CharacterImage { Character = Who.Kryten, ImageSources = new[] { Kryten } },
 			};
-			var master = Find<GameMaster>();
-			master.ResultsPrefab = Overlay<ResultsScreenLogic>();
-			master.FailedPrefab = Overlay<FailedScreenLogic>();
-			master.UpgradeScreenPrefab = Overlay<UpgradeScreenLogic>();
-			master.MessageScreenPrefab = Overlay<MessageScreenLogic>();
-			master.TutorialBoxPrefab = Overlay<TutorialBox>();
-			master.TabScreenPrefab = Overlay<TabScreen>();
 			EngineHost.RegisterScene("BasicCutscene", () => CutsceneScene(episodes.ThemeDefs));
 			foreach (string game in new[] { "Gunner", "Gunner1", "Gunner2" })
 				EngineHost.RegisterScene(game, () => Make<CommonGameLogic>().HUDCanvas = new GameObject("HUD").transform);
@@ -49,38 +41,6 @@ public class ProgressTests : EngineTest
 		Until(() => Scene() == "StartupLogos");
 	}
 
-	// Gives each empty public field of engine type its own child object (arrays get four), as a prefab holds them.
-	static T Fill<T>(T c) where T : Component
-	{
-		foreach (var f in c.GetType().GetFields())
-		{
-			System.Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-			if (f.GetValue(c) != null || !(t.Namespace ?? "").StartsWith("UnityEngine") || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
-				continue;
-			var parts = System.Array.CreateInstance(t, f.FieldType.IsArray ? 4 : 1);
-			for (int i = 0; i < parts.Length; i++)
-			{
-				var go = new GameObject(f.Name + i);
-				go.transform.SetParent(c.transform, false);
-				if (t == typeof(Button))
-					go.AddComponent<Image>();
-				parts.SetValue(t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.AddComponent(t), i);
-			}
-			f.SetValue(c, f.FieldType.IsArray ? parts : parts.GetValue(0));
-		}
-		return c;
-	}
-
-	static Transform Overlay<T>() where T : Component
-	{
-		var go = new GameObject(typeof(T).Name);
-		go.AddComponent<RectTransform>();
-		go.AddComponent<AudioSource>();
-		go.SetActive(false);
-		Fill(go.AddComponent<T>());
-		return EngineHost.MakePrefab(go).transform;
-	}
-
 	static void CutsceneScene(ThemeDefinitions themes)
 	{
 		var cut = Make<UICutscene>();
@@ -88,9 +48,9 @@ public class ProgressTests : EngineTest
 		face.gameObject.AddComponent<RectTransform>();
 		face.sprite = Sprite.Create(new Texture2D(100, 400), new Rect(0, 0, 100, 400), Vector2.zero);
 		cut.Character = face.gameObject.AddComponent<CutSceneCharacter>();
-		cut.TheSpeechBox = Fill(Make<SpeechBox>(null, cut.transform));
+		cut.TheSpeechBox = FirstScene.Fill(Make<SpeechBox>(null, cut.transform));
 		cut.ThemeDefs = themes;
-		Fill(cut).CutsceneAnims.AddClip(new AnimationClip("Intro", 2f), "Intro");
+		FirstScene.Fill(cut).CutsceneAnims.AddClip(new AnimationClip("Intro", 2f), "Intro");
 		for (int i = 0; i < 4; i++)
 			cut.SpeechBoxNodes[i].position = new Vector3(i, 0f, 0f);
 	}
@@ -195,7 +155,7 @@ public class ProgressTests : EngineTest
 		Boot();
 		ScoreManager scores = ScoreManager.instance;
 		var first = StartSubgame();
-		ScoreHUD hud = Fill(Make<ScoreHUD>());
+		ScoreHUD hud = FirstScene.Fill(Make<ScoreHUD>());
 		EngineHost.RunFrame();
 		scores.SetGameScores(first, 0, 0.8f, 30);
 		Assert.Equal(0, scores.TotalEnergy); // totals wait for the last stage
@@ -220,7 +180,7 @@ public class ProgressTests : EngineTest
 		Assert.Equal((3500, 70, 3850), (all.PerformanceScore, all.EnergyCollected, all.BestScore));
 		Assert.Equal((1, 2, 2), (scores.ShipLevel, scores.NumPlays, scores.NumGames));
 		Assert.True(scores.HasCollectedItem(3) && !scores.HasCollectedItem(2));
-		hud = Fill(Make<ScoreHUD>());
+		hud = FirstScene.Fill(Make<ScoreHUD>());
 		EngineHost.RunFrame();
 		Assert.Equal(("3950", "80", "2"), (hud.MainScoreText.text, hud.EnergyScoreText.text, hud.ShipLevelText.text));
 

@@ -69,8 +69,6 @@ public class PuzzleGamesTests : EngineTest
 	static bool ResultsShown() { return Object.FindObjectOfType<ResultsScreenLogic>() != null; }
 	static bool FailedShown() { return Object.FindObjectOfType<FailedScreenLogic>() != null; }
 
-	// The first scene's results prefab is bare (no texts), so only its own Start may throw.
-	static void NoScriptErrors() { Assert.Empty(EngineHost.Exceptions.Where(e => !e.StackTrace.Contains("ResultsScreenLogic.Start"))); }
 
 	// A dialogue box with a line per tag; CloseDialogue reads it and presses continue until it closes.
 	static CharacterTextBox TextBox(params string[] tags)
@@ -195,7 +193,7 @@ public class PuzzleGamesTests : EngineTest
 		Assert.True(ResultsShown());
 		Assert.Equal(20, Score().EnergyCollected);
 		Assert.Equal(4125, Score().PerformanceScore);
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
@@ -327,7 +325,7 @@ public class PuzzleGamesTests : EngineTest
 		Assert.True(ResultsShown());
 		Assert.Equal(4, Score().EnergyCollected);
 		Assert.InRange(Score().PerformanceScore, 4000, 5000);
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
@@ -341,7 +339,7 @@ public class PuzzleGamesTests : EngineTest
 		Assert.False(FailedShown());
 		EngineHost.RunSeconds(0.3f);
 		Assert.True(FailedShown());
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// ---- 27: Karma drive ----
@@ -392,7 +390,7 @@ public class PuzzleGamesTests : EngineTest
 		Assert.True(ResultsShown());
 		Assert.Equal(2, Score().EnergyCollected);
 		Assert.Equal(3250, Score().PerformanceScore);
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
@@ -407,7 +405,7 @@ public class PuzzleGamesTests : EngineTest
 		logic.OnPressedButton(shown[0]);
 		Assert.True(FailedShown());
 		Assert.Equal(0, Score().PerformanceScore);
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// ---- 28: Speakeasy quiz ----
@@ -430,7 +428,6 @@ public class PuzzleGamesTests : EngineTest
 		logic.Answers = new[] { Make<Text>(), Make<Text>(), Make<Text>() };
 		if (type == SpeakeasyLogic.Type.CatLogic)
 		{
-			EpisodeManager.instance.Games.GameIntroTextPrefab = EngineHost.MakePrefab(Make<RectTransform>().gameObject).transform;
 			Wire(Make<CommonGameLogic>());
 		}
 		return Wire(logic);
@@ -484,7 +481,7 @@ public class PuzzleGamesTests : EngineTest
 		Assert.Equal(1, EpisodeManager.instance.StageIndex);
 		Assert.Equal(1, EpisodeManager.instance.SequenceIndex);
 		Assert.Equal("CORRECT ANSWERS IN A ROW: 0/8", Object.FindObjectOfType<SpeakeasyLogic>().CorrectRowText.text);
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
@@ -501,7 +498,7 @@ public class PuzzleGamesTests : EngineTest
 		Click(logic);
 		Until(() => EngineHost.ScenesLoaded.Count(n => n == "Puzzle") == 2);
 		Assert.Equal(0, EpisodeManager.instance.StageIndex);
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Theory]
@@ -526,7 +523,7 @@ public class PuzzleGamesTests : EngineTest
 		EngineHost.RunSeconds(0.2f);
 		Assert.Equal(win, ResultsShown());
 		Assert.Equal(!win, FailedShown());
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// ---- 29: Starbug controls ----
@@ -596,7 +593,7 @@ public class PuzzleGamesTests : EngineTest
 		Assert.True(ResultsShown());
 		Assert.Equal(12, Score().EnergyCollected);
 		Assert.Equal(5000, Score().PerformanceScore);
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
@@ -617,6 +614,6 @@ public class PuzzleGamesTests : EngineTest
 		EngineHost.RunSeconds(3f);
 		Assert.Equal("0", logic.HUDHealth.HealthText.text);
 		Assert.True(FailedShown());
-		NoScriptErrors();
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }

@@ -19,7 +19,6 @@ public class ShipGamesTests : EngineTest
 			FirstScene.Build();
 			var episodes = FindObjectOfType<EpisodeManager>();
 			episodes.Games.EpisodeGames[0] = new GameDefinitions.EpisodeGameDefinition { SubGameType = game, SceneName = "Stage", NumStages = stage + 1, StagesAreDifferentScenes = false };
-			episodes.Games.GameIntroTextPrefab = EngineHost.MakePrefab(new GameObject("Intro").AddComponent<RectTransform>().gameObject).transform;
 			episodes.Episodes.Episodes[0].Sequences[1].SubGame = game;
 			episodes.Episodes.Episodes[0].Sequences[1].Content = CommonDefs.EpisodeGameContent.None;
 		});
@@ -31,12 +30,12 @@ public class ShipGamesTests : EngineTest
 		EngineHost.RunFrame();
 	}
 
-	// No script failed; then the game pauses under the overlay T (results or failed) and the stage's score is this.
+	// The game pauses under the overlay T (results or failed), no script failed, and the stage's score is this.
 	static void EndsWith<T>(int score = -1) where T : Component
 	{
-		Assert.Empty(EngineHost.Exceptions);
 		Until(() => GameMaster.instance.IsPaused(), 4f);
 		Assert.NotNull(FindObjectOfType<T>());
+		Assert.Empty(EngineHost.Exceptions);
 		if (score >= 0)
 			Assert.Equal(score, ScoreManager.instance.AllStagesScore().PerformanceScore);
 	}
