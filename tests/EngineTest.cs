@@ -35,6 +35,27 @@ public abstract class EngineTest : IDisposable
 		Assert.True(done());
 	}
 
+	/// <summary>Boots the first scene with a subgame of this type as its story's second step, and plays the story on
+	/// to it: the game's own fader loads the subgame's scene, which the builder makes. Returns after its first frame.</summary>
+	protected static void PlaySubgame(CommonDefs.EpisodeSubGame type, string scene, Action build, int stages = 1, int stage = 0)
+	{
+		EngineHost.BuildScene("Main", () =>
+		{
+			FirstScene.Build();
+			var episodes = UnityEngine.Object.FindObjectOfType<EpisodeManager>();
+			episodes.Games.EpisodeGames = new[] { new GameDefinitions.EpisodeGameDefinition { SubGameType = type, SceneName = scene, NumStages = stages, StagesAreDifferentScenes = false } };
+			episodes.Episodes.Episodes[0].Sequences[1].SubGame = type;
+			episodes.Episodes.Episodes[0].Sequences[1].Content = CommonDefs.EpisodeGameContent.None;
+		});
+		EngineHost.RegisterScene(scene, build);
+		Until(() => EngineHost.ScenesLoaded.Contains("StartupLogos"));
+		EpisodeManager.instance.SequenceIndex = 1;
+		EpisodeManager.instance.StageIndex = stage;
+		EpisodeManager.instance.ContinueGame();
+		Until(() => EngineHost.ScenesLoaded.Contains(scene));
+		EngineHost.RunFrame();
+	}
+
 	/// <summary>A new object with one component, as a scene would hold it.</summary>
 	protected static T Make<T>(string name = null, Transform parent = null) where T : Component
 	{

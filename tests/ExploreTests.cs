@@ -61,23 +61,8 @@ public class ExploreTests : EngineTest
 	/// <summary>Boots the first scene and plays its subgame as the given type, in the scene "Level".</summary>
 	static void StartSubGame(CommonDefs.EpisodeSubGame type, Action level)
 	{
-		EngineHost.BuildScene("Main", () =>
-		{
-			FirstScene.Build();
-			EpisodeManager episodes = Object.FindObjectOfType<EpisodeManager>();
-			episodes.Episodes.Episodes[0].Sequences[1].SubGame = type;
-			GameDefinitions.EpisodeGameDefinition game = episodes.Games.EpisodeGames[0];
-			game.SubGameType = type;
-			game.SceneName = "Level";
-			game.NumStages = 1;
-			game.StagesAreDifferentScenes = false;
-		});
-		EngineHost.RegisterScene("Level", level);
 		EngineHost.RegisterScene("ExploreShipCommon", ExploreShipCommon);
-		Until(() => EngineHost.ScenesLoaded.Contains("StartupLogos"));
-		EpisodeManager.instance.SequenceIndex = 1;
-		EpisodeManager.instance.ContinueGame();
-		Until(() => EngineHost.ScenesLoaded.Contains("Level"));
+		PlaySubgame(type, "Level", level);
 	}
 
 	/// <summary>The explore levels' shared scene: the level logic with the player, camera and HUD.</summary>

@@ -13,20 +13,7 @@ public class PuzzleGamesTests : EngineTest
 	// Boots the first scene with the subgame as the episode's second sequence, and the story starts it.
 	static void StartSubgame(CommonDefs.EpisodeSubGame type, int stages, System.Action build, int stage = 0)
 	{
-		EngineHost.BuildScene("Main", () =>
-		{
-			FirstScene.Build();
-			var episodes = Object.FindObjectOfType<EpisodeManager>();
-			episodes.Games.EpisodeGames = new[] { new GameDefinitions.EpisodeGameDefinition { SubGameType = type, SceneName = "Puzzle", NumStages = stages, StagesAreDifferentScenes = false } };
-			episodes.Episodes.Episodes[0].Sequences[1] = new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.SubGame, SubGame = type };
-		});
-		EngineHost.RegisterScene("Puzzle", build);
-		Until(() => EngineHost.ScenesLoaded.Contains("StartupLogos"));
-		EpisodeManager.instance.SequenceIndex = 1;
-		EpisodeManager.instance.StageIndex = stage;
-		EpisodeManager.instance.ContinueGame();
-		Until(() => EngineHost.ScenesLoaded.Contains("Puzzle"));
-		EngineHost.RunFrame();
+		PlaySubgame(type, "Puzzle", build, stages, stage);
 	}
 
 	static void Tap()

@@ -28,10 +28,6 @@ public class ShellTests : EngineTest
 			em.Games.EpisodeGameStartIndex = new[] { 0, 1 };
 			em.ThemeDefs.SpaceBoxes = new ThemeDefinitions.SpaceBoxDefinition[3];
 			var master = Object.FindObjectOfType<GameMaster>();
-			var msg = Prefab<MessageScreenLogic>("MessageScreen");
-			msg.Message = Make<Text>("Message", msg.transform);
-			msg.UpdateVO = msg.gameObject.AddComponent<AudioSource>();
-			master.MessageScreenPrefab = msg.transform;
 			master.TabScreenPrefab = TabPrefab(em.Games).transform;
 			EngineHost.RegisterScene("ShipScreen", () => ShipScreen(em.ThemeDefs));
 		});

@@ -13,21 +13,7 @@ public class ShipGamesTests : EngineTest
 	// The first scene, its one episode's current step the given subgame (scene "Stage"), started as the story does.
 	static void PlayStage(Action build, CommonDefs.EpisodeSubGame game = CommonDefs.EpisodeSubGame.Gunner, int stage = 0)
 	{
-		EngineHost.RegisterScene("Stage", build);
-		EngineHost.BuildScene("Main", () =>
-		{
-			FirstScene.Build();
-			var episodes = FindObjectOfType<EpisodeManager>();
-			episodes.Games.EpisodeGames[0] = new GameDefinitions.EpisodeGameDefinition { SubGameType = game, SceneName = "Stage", NumStages = stage + 1, StagesAreDifferentScenes = false };
-			episodes.Episodes.Episodes[0].Sequences[1].SubGame = game;
-			episodes.Episodes.Episodes[0].Sequences[1].Content = CommonDefs.EpisodeGameContent.None;
-		});
-		Until(() => SceneManager.GetActiveScene().name == "StartupLogos");
-		EpisodeManager.instance.SequenceIndex = 1;
-		EpisodeManager.instance.StageIndex = stage;
-		EpisodeManager.instance.ContinueGame();
-		Until(() => SceneManager.GetActiveScene().name == "Stage");
-		EngineHost.RunFrame();
+		PlaySubgame(game, "Stage", build, stage + 1, stage);
 	}
 
 	// The game pauses under the overlay T (results or failed), no script failed, and the stage's score is this.
