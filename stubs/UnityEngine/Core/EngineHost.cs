@@ -135,6 +135,7 @@ namespace UnityEngine
 			Time.time += scaled;
 			Time.timeSinceLevelLoad += scaled;
 
+			// Every pending Start runs before any Update, as in the engine.
 			ForEachLive(c => { });
 			ForEachLive(c => CallMessage(c, "Update", null));
 			RunInvokes();
