@@ -182,8 +182,12 @@ public class TabScreen : MonoBehaviour {
 		{
 			GamesScroller.gameObject.SetActive(true);
 			
-			// The episode manager is told of the selection only for unlocked episodes.
-			EpisodeManager.instance.SelectEpisode(index);
+			// The episode manager is told of the selection only for unlocked episodes other than the
+			// current one, so showing the current episode keeps the game's place.
+			if(index != EpisodeManager.instance.EpisodeIndex)
+			{
+				EpisodeManager.instance.SelectEpisode(index);
+			}
 			UnlockEpisode.SetActive(false);
 			
 			EpisodeManager.instance.EpisodeIndex = index;

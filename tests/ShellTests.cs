@@ -11,12 +11,13 @@ public class ShellTests : EngineTest
 
 	// The first scene with a second episode (two single-scene games) and an animated sequence ending the first,
 	// a message screen and a tab screen with their parts, and a ship screen.
-	static void Boot()
+	static void Boot(int stages = 2)
 	{
 		EngineHost.BuildScene("Main", () =>
 		{
 			FirstScene.Build();
 			var em = Object.FindObjectOfType<EpisodeManager>();
+			em.Games.EpisodeGames[0].NumStages = stages;
 			em.Episodes.Episodes[0].Sequences.Add(new EpisodeDefs.EpisodeSequence { Type = EpisodeDefs.SequenceType.AnimatedSequence, AnimatedSequenceSceneName = "Outro" });
 			var games = new System.Collections.Generic.List<EpisodeDefs.EpisodeSequence>();
 			foreach (var content in new[] { CommonDefs.EpisodeGameContent.RimmerHostage, CommonDefs.EpisodeGameContent.SurfToTwentica })
@@ -292,6 +293,25 @@ public class ShellTests : EngineTest
 		tab.OnPressedProgress();
 		Assert.Equal((1, false), (EM.SequenceIndex, GameMaster.instance.IsPaused()));
 		Until(() => Scene() == "Gunner1");
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TabScreenOpenedMidStageKeepsTheStage()
+	{
+		Boot(3);
+		EM.ContinueGame();
+		Until(() => Scene() == "BasicCutscene");
+		Progress("Gunner1");
+		Progress("Gunner2");
+		GameMaster.instance.ToggleTabScreen();
+		EngineHost.RunFrame();
+		Tab().OnPressedExit();
+		EngineHost.RunFrame();
+		SM.SetGameScores(EM.GetCurrentSubGame(), EM.StageIndex, 0.6f, 3);
+		GameMaster.instance.ShowResultsScreen();
+		Until(() => Scene() == "Gunner3");
+		Assert.Equal(1000, SM.GameScores.Single(s => s.Stage == 1).PerformanceScore);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
