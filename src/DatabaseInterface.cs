@@ -145,7 +145,7 @@ public class DatabaseInterface : MonoBehaviour {
 			if(setSplit.Length>1)
 			{
 				int val = int.Parse(setSplit[1]);	
-				ScoreManager.instance.TotalScore = val;
+				ScoreManager.instance.AddPoints(val - (int)ScoreManager.instance.TotalScore);
 				ScoreManager.instance.SaveGameData();
 				PendingChange = true;
 				Debug.Log("DB: Setting score "+val);
@@ -202,7 +202,7 @@ public class DatabaseInterface : MonoBehaviour {
 			if(setSplit.Length>1)
 			{
 				int val = int.Parse(setSplit[1]);	
-				ScoreManager.instance.TotalEnergy = val;
+				ScoreManager.instance.AddEnergy(val - ScoreManager.instance.TotalEnergy);
 				ScoreManager.instance.SaveGameData();
 				PendingChange = true;
 				Debug.Log("DB: Setting energy "+val);

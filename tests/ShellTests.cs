@@ -142,17 +142,17 @@ public class ShellTests : EngineTest
 		Assert.Equal((7, "Hello", true, true), (db.PlayerID, db.DBMessage, db.PendingMessage, db.PendingChange));
 		Assert.Equal((100f, 60, 1), (SM.TotalScore, SM.TotalEnergy, SM.ShipLevel));
 		Assert.Equal(new[] { 2, 1 }, EM.EpisodeGamesUnlockedOverride);
-		LogOn("gromp=500,finog=7,wrent1=1");
+		LogOn("gromp=500,predac=10,finog=7,wrent1=1");
 		q = GameServerStandIn.LastQuery;
 		Assert.Equal(("7", "100", "60"), (q["playerID"], q["score"], q["energy"]));
-		Assert.Equal((500f, 7, 2), (SM.TotalScore, SM.TotalEnergy, EM.EpisodeGamesUnlockedOverride[0]));
+		Assert.Equal((510f, 7, 0, 2), (SM.TotalScore, SM.TotalEnergy, SM.ShipLevel, EM.EpisodeGamesUnlockedOverride[0]));
 		Assert.Empty(EngineHost.Exceptions);
 
 		// A new run reads back what the replies changed.
 		PlayerPrefs.Reload();
 		EngineHost.Reset();
 		Boot();
-		Assert.Equal((7, 100, 2, 1), (SM.TotalEnergy, SM.AdditionalScore, EM.EpisodeGamesUnlockedOverride[0], EM.EpisodeGamesUnlockedOverride[1]));
+		Assert.Equal((7, 510f, 2, 1), (SM.TotalEnergy, SM.TotalScore, EM.EpisodeGamesUnlockedOverride[0], EM.EpisodeGamesUnlockedOverride[1]));
 	}
 
 	[Theory]
