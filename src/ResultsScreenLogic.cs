@@ -73,7 +73,7 @@ public class ResultsScreenLogic : MonoBehaviour {
 			
 			// Only the amount above the previous best is added, so a score that does not beat it
 			// adds nothing and hides its label.
-			PointsToAdd = CurrentScores.CurrentScore - CurrentScores.PreviousBestScore;			
+			PointsToAdd = Mathf.Max(0, CurrentScores.CurrentScore - CurrentScores.PreviousBestScore);			
 			if(PointsToAdd > 0)
 			{
 				SmegPoints.text = "+" + 0;

@@ -242,6 +242,20 @@ public class ProgressTests : EngineTest
 	}
 
 	[Fact]
+	public void ResultsOfAReplayBelowTheBestShowTheRealTotalAndAddNothing()
+	{
+		Boot();
+		var game = StartSubgame();
+		ScoreManager.instance.SetGameScores(game, 1, 1f, 0);
+		ScoreManager.instance.SetGameScores(game, 1, 0.5f, 0);
+		EpisodeManager.instance.StageIndex = 1;
+		GameMaster.instance.ShowResultsScreen();
+		EngineHost.RunSeconds(4f);
+		var results = Find<ResultsScreenLogic>();
+		Assert.Equal(("1250", "2500", "2500", false), (results.TotalScore.text, results.BestScore.text, results.TotalSmegPoints.text, results.SmegPoints.gameObject.activeSelf));
+	}
+
+	[Fact]
 	public void FailedTriesTheSameGameAgainOrExitsToTheShip()
 	{
 		Boot();
