@@ -139,7 +139,11 @@ public class TutorialKrytenLogic : MonoBehaviour
 			return false;
 		}
 
-		// Has no bounds check: calling again after the last entry indexes past the array.
+		// After the last entry there is nothing more to show.
+		if (TutorialStage >= TutTexts.Length)
+		{
+			return false;
+		}
 		TutorialText cur = TutTexts[TutorialStage];
 
 		if (CurrentHighlight != null)

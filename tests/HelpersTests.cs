@@ -169,6 +169,8 @@ public class HelpersTests : EngineTest
 		Assert.Equal("Press play.", tutorial.TextBox.TheText.text);
 		Assert.Equal("Dave", GameServerStandIn.LastQuery["typeName"]);
 		Assert.False(tutorial.SkipButton.gameObject.activeSelf);
+		tutorial.OnPressedContinue(); // past the last line: the box stays, nothing more is read
+		Assert.Equal("Press play.", tutorial.TextBox.TheText.text);
 		PlayerPrefs.Reload();
 		Assert.Equal(1, PlayerPrefs.GetInt("CompletedTutorial"));
 		Assert.Empty(EngineHost.Exceptions);
