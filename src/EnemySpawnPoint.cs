@@ -31,6 +31,7 @@ public class EnemySpawnPoint : MonoBehaviour
 	private bool isFiring;
 
 	private bool Spawned;
+	private bool Killed;
 	private bool Activated;
 	private bool ReachedWayPoint;
 	private bool HasWaypoints;
@@ -112,6 +113,7 @@ public class EnemySpawnPoint : MonoBehaviour
 		CharacterRigid = Character.GetComponent<Rigidbody>();
 
 		Spawned = true;
+		Killed = false;
 		Activated = false;
 		CharacterRigid.velocity = Vector3.zero;
 
@@ -335,6 +337,15 @@ public class EnemySpawnPoint : MonoBehaviour
 
 				}
 
+			}
+			// An attacker's death counts once toward the kill ratio, as its spawn did.
+			else if(!Killed && EnemyType == Type.Attacker)
+			{
+				Killed = true;
+				if(ExploreShipLogic.instance)
+				{
+					ExploreShipLogic.instance.RegisterEnemyKilled();
+				}
 			}
 		}
 	}

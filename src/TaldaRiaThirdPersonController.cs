@@ -105,12 +105,6 @@ public class TaldaRiaThirdPersonController : MonoBehaviour
 			m_Health = 0.0f;
 			FiringBazookoid(false);
 			m_Rigidbody.velocity = Vector3.zero;
-
-			// An enemy's death counts toward the explore-ship kill score.
-			if (CompareTag("Enemy") && ExploreShipLogic.instance)
-			{
-				ExploreShipLogic.instance.RegisterEnemyKilled();
-			}
 		}
 	}
 

@@ -193,6 +193,28 @@ public class ExploreTests : EngineTest
 	}
 
 	[Fact]
+	public void OnlyKillsOfTheAttackersCountedAsSpawnedCountTowardTheScore()
+	{
+		GameExitPoint exit = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			ShipEnvironmentCreator level = Level(2);
+			foreach (EnemySpawnPoint.Type type in new[] { EnemySpawnPoint.Type.Attacker, EnemySpawnPoint.Type.Stealth })
+			{
+				var spawn = Add<EnemySpawnPoint>(level, 1, Logic.Spawners, 6f);
+				spawn.EnemyType = type;
+				spawn.WayPoints = new EnemySpawnPoint.WayPoint[0];
+			}
+			exit = Add<GameExitPoint>(level, 1, Logic.ExitPoint, 7f);
+		});
+		foreach (GameObject enemy in GameObject.FindGameObjectsWithTag("Enemy"))
+			enemy.GetComponent<TaldaRiaThirdPersonController>().HitCharacter(Vector3.zero, 100f);
+		EngineHost.RunFrames(2);
+		Touch(exit, ExploreShipLogic.instance.Player);
+		Assert.Equal(5000, ScoreManager.instance.AllStagesScore().PerformanceScore);
+	}
+
+	[Fact]
 	public void ASentryShootsAndAStealthGuardOnPatrolSeesThePlayer()
 	{
 		EnemySpawnPoint guard = null;
