@@ -50,6 +50,13 @@ public class SlipStreamObject : MonoBehaviour {
         EndPos = start + dir * dist;
         transform.localPosition = StartPos;
         Delta = 0;
+
+        // An object with an aim point draws the tunnel camera toward the ship as it comes near.
+        CamFollow = FindObjectOfType<SlipStreamCamFollow>();
+        if (CamAim != null && CamFollow != null)
+        {
+            CamFollow.Target = CamAim;
+        }
     }
 	
 	// Update is called once per frame

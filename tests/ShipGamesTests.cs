@@ -450,6 +450,27 @@ public class ShipGamesTests : EngineTest
 		Assert.Equal(90f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
 	}
 
+	[Fact]
+	public void SlipStreamCameraDrawsTowardTheShipWhileAnObjectWithACamAimComesNear()
+	{
+		SlipStreamCamFollow follow = null;
+		PlayStage(() =>
+		{
+			SlipStreamStage();
+			follow = At(Make<SlipStreamCamFollow>("CameraRig"), 3f, -5f);
+			follow.Starbug = FindObjectOfType<ShipLeftRightControl>().Target;
+		}, CommonDefs.EpisodeSubGame.TimeSurf);
+		var obj = Make<SlipStreamObject>("Beacon");
+		obj.CamAim = Child<Transform>(obj, "Aim");
+		obj.Spawn(SlipStream.instance, Type.Energy, new Vector3(0f, 0f, 6f), new Vector3(0f, 0f, -4f), 1f, 10f, 0f);
+		EngineHost.RunSeconds(0.9f);
+		float drawn = follow.transform.position.x;
+		Assert.True(drawn < 2f);
+		Until(() => obj == null, 1f);
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(follow.transform.position.x > drawn + 0.1f);
+	}
+
 	[Theory]
 	[InlineData(1)]
 	[InlineData(2)]
