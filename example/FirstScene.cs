@@ -35,7 +35,7 @@ public static class FirstScene
 		Child<ScoreManager>(root).GameDefs = episodes.Games;
 		Child<DatabaseInterface>(root);
 		Child<SocialHandler>(root);
-		Child<Leaderboards>(root);
+		Child<Leaderboards>(root).LeaderboardID = "TotalScore";
 		Child<Purchaser>(root);
 		var audio = Child<UIAudioManager>(root);
 		audio.SFXSoft = new AudioClip("Soft", 0.2f);

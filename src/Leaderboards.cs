@@ -5,6 +5,8 @@ using UnityEngine.SocialPlatforms.GameCenter;
 public class Leaderboards : MonoBehaviour {
 	public string LocalUserName = string.Empty;
 	public string GCID = string.Empty;
+	// The platform board that SubmitScore reports the total score to; the scene sets it.
+	public string LeaderboardID = string.Empty;
 	/// <summary>
 	/// Set in Awake; the last instance to wake replaces any earlier one.
 	/// </summary>
@@ -16,6 +18,11 @@ public class Leaderboards : MonoBehaviour {
 
 	public void SubmitScore(int score) {
 		long submit = score;
+		Social.ReportScore(submit, LeaderboardID, HandleScore);
+	}
+
+	void HandleScore(bool success) {
+		Debug.Log ("Handled Score " + success);
 	}
 
 	public void CompletedAchievement(string name) {

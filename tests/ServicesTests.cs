@@ -53,6 +53,17 @@ public class ServicesTests : EngineTest
 	}
 
 	[Fact]
+	public void AGamesSavedScoresReachTheBoard()
+	{
+		Boot();
+		GameDefinitions.EpisodeGameDefinition game = EpisodeManager.instance.Games.EpisodeGames[0];
+		ScoreManager.instance.SetGameScores(game, 0, 0.8f, 0);
+		ScoreManager.instance.SetGameScores(game, 1, 0.6f, 0);
+		Assert.Equal(3500L, UnityEngine.Social.ReportedScores[Leaderboards.instance.LeaderboardID]);
+		Assert.Contains("Handled Score True", Debug.Lines);
+	}
+
+	[Fact]
 	public void WithoutAccountsLoginIsCancelledAndSavedNamesComeBackNextRun()
 	{
 		UnityEngine.Social.SetLocalUser("Ann", "G:7");

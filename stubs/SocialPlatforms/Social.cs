@@ -1,6 +1,8 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms, GameCenter): a plain local
 // platform. Authentication succeeds as the local user the host sets with Social.SetLocalUser; no UI is drawn.
+// Scores reported by the authenticated user are kept per board.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.SocialPlatforms
 {
@@ -62,6 +64,9 @@ namespace UnityEngine
 		// Stand-in only: how many times the leaderboard UI was asked for.
 		public static int LeaderboardUIShown { get; private set; }
 
+		// Stand-in only: the last score reported on each board (board id to score).
+		public static readonly Dictionary<string, long> ReportedScores = new Dictionary<string, long>();
+
 		public static ILocalUser localUser { get { return user; } }
 
 		// Stand-in only: the name and id the local user has once authenticated.
@@ -76,6 +81,20 @@ namespace UnityEngine
 		{
 			user = new LocalUser();
 			LeaderboardUIShown = 0;
+			ReportedScores.Clear();
+		}
+
+		// Only the authenticated local user's scores are kept; otherwise the report fails.
+		public static void ReportScore(long score, string board, Action<bool> callback)
+		{
+			if (user.authenticated)
+			{
+				ReportedScores[board] = score;
+			}
+			if (callback != null)
+			{
+				callback(user.authenticated);
+			}
 		}
 
 		// The local platform has no achievements defined, so none are ever reported.
