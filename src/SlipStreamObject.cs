@@ -52,10 +52,13 @@ public class SlipStreamObject : MonoBehaviour {
         Delta = 0;
 
         // An object with an aim point draws the tunnel camera toward the ship as it comes near.
-        CamFollow = FindObjectOfType<SlipStreamCamFollow>();
-        if (CamAim != null && CamFollow != null)
+        if (CamAim != null)
         {
-            CamFollow.Target = CamAim;
+            CamFollow = FindObjectOfType<SlipStreamCamFollow>();
+            if (CamFollow != null)
+            {
+                CamFollow.Target = CamAim;
+            }
         }
     }
 	
