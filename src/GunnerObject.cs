@@ -36,8 +36,8 @@ public class GunnerObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Objects can be spawned again after being deactivated, so the reticle is registered only on
-	/// the first spawn of an asteroid.
+	/// Objects can be spawned again, alive or after being killed and deactivated, so an asteroid's
+	/// reticle is registered only on its first spawn after it was made or killed.
 	/// </summary>
 	public void Spawn(GunnerLogic gameLogic, WaveManager.WaveType type, Vector3 start, Vector3 direction, float speed, float timeOut, float scale)
 	{
@@ -196,6 +196,7 @@ public class GunnerObject : MonoBehaviour
 			{
 				ReticleManager.instance.UnregisterReticle(ReticleHandle);
 			}
+			Spawned = false;
 		}
 		
 		// When an EndlessEnvironment exists the object is deactivated instead of destroyed.

@@ -27,8 +27,7 @@ public class PlanetCharacterController : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		// Stays zero unless the mouse is held or a touch moved this frame, so a still finger
-		// steers as if far left of its start.
+		// Stays zero unless the mouse is held or a finger is down this frame.
 		Vector2 TouchPos = Vector2.zero;
 		if(Input.GetMouseButton(0))
 		{
@@ -55,12 +54,12 @@ public class PlanetCharacterController : MonoBehaviour
 				ScreenPressed = true;
 			}
 
-			if(Input.GetTouch(i).phase == TouchPhase.Ended)
+			if(Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled)
 			{
 				ScreenPressed = false;
 			}
 
-			if(Input.GetTouch(i).phase == TouchPhase.Moved)
+			if(Input.GetTouch(i).phase != TouchPhase.Ended)
 			{
 				TouchPos = Input.GetTouch(i).position;
 			}

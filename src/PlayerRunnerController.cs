@@ -324,7 +324,7 @@ public class PlayerRunnerController : MonoBehaviour
 
 				if (lTouch.fingerId == FingerID)
 				{
-					if (lTouch.phase == TouchPhase.Ended)
+					if (lTouch.phase == TouchPhase.Ended || lTouch.phase == TouchPhase.Canceled)
 					{
 						ScreenPressed = false;
 					}

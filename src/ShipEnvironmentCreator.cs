@@ -228,7 +228,7 @@ public class ShipEnvironmentCreator : MonoBehaviour
     PrevPlayerPos = Player.transform.position;
 
     // HACK: this is just to work out how far the player is through this level section
-    ShipEnvironmentObject lastSect = LevelMap[0].Section;
+    ShipEnvironmentObject lastSect = LevelMap[LevelMapIndex].Section;
     AimDirection = lastSect.EndConnection.transform.forward;
     CurrentEndConnection = lastSect.EndConnection;
     Vector3 start = (PrevPlayerPos - lastSect.StartConnection.transform.position);
@@ -321,7 +321,7 @@ public class ShipEnvironmentCreator : MonoBehaviour
 
   private void ApplySection(bool next)
   {
-    if(LevelMapIndex < LevelMap.Length - 1)
+    if(LevelMapIndex < LevelMap.Length - 1 || next == false)
     {
 			// disable current section
       if(next == true)
@@ -364,16 +364,20 @@ public class ShipEnvironmentCreator : MonoBehaviour
       else
       {
         // -1 deactivating
-        if(LevelMapIndex-1 >= 0 && LevelMapIndex+1 < LevelMap.Length-1)
+        if(LevelMapIndex-1 >= 0)
         {
-          EnvSection section2 = LevelMap[LevelMapIndex+1];
-          section2.Section.DeactivateSection();
-          foreach(ShipEnvironmentLogicObject logicObj in section2.SectionLogicObjects)
+          // The last section has no section attached after it to hide.
+          if(LevelMapIndex+1 < LevelMap.Length)
           {
-            logicObj.DeactivateSection();
-            logicObj.gameObject.SetActive(false);
+            EnvSection section2 = LevelMap[LevelMapIndex+1];
+            section2.Section.DeactivateSection();
+            foreach(ShipEnvironmentLogicObject logicObj in section2.SectionLogicObjects)
+            {
+              logicObj.DeactivateSection();
+              logicObj.gameObject.SetActive(false);
+            }
+            section2.Section.gameObject.SetActive(false);
           }
-          section2.Section.gameObject.SetActive(false);
           
           EnvSection section = LevelMap[LevelMapIndex-1];
           EnvSection section3 = LevelMap[LevelMapIndex];

@@ -108,7 +108,7 @@ public class ShipEnvironmentLogicObject : MonoBehaviour {
             if (LogicType == Type.Hazards) {
                 gameObject.SetActive(true);
             }
-            if (LogicType == Type.Mesh) {
+            if (LogicType == Type.Mesh || LogicType == Type.Physics) {
                 gameObject.SetActive (true);
             }
             IsActivated = true;

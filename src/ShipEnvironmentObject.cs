@@ -47,9 +47,9 @@ public class ShipEnvironmentObject : MonoBehaviour {
             shift = StartConnection.position - section.EndConnection.position;
         } else {
             transform.rotation = section.StartConnection.rotation;
-            // When attaching before a section, the turn between this piece's own end and start is
-            // undone, so its EndConnection meets the other StartConnection.
-            float diff = Vector3.Angle (EndConnection.forward, StartConnection.forward);
+            // When attaching before a section, the turn between this piece's own start and end is
+            // undone, left or right, so its EndConnection meets the other StartConnection.
+            float diff = Vector3.SignedAngle (StartConnection.forward, EndConnection.forward, Vector3.up);
             transform.Rotate (new Vector3 (0f, -diff, 0f));
             transform.position = section.StartConnection.position;
             shift = EndConnection.position - section.StartConnection.position;

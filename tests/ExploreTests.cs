@@ -193,6 +193,32 @@ public class ExploreTests : EngineTest
 	}
 
 	[Fact]
+	public void WalkingBackFromTheLastSectionsBringsEachPreviousSectionBackInItsPlace()
+	{
+		ShipEnvironmentCreator level = null;
+		Rigidbody crate = null;
+		StartSubGame(CommonDefs.EpisodeSubGame.ExploreShip, () =>
+		{
+			level = Level(3);
+			level.LevelMap[0].Section.EndConnection.Rotate(0f, -90f, 0f);
+			crate = Add<Rigidbody>(level, 0, Logic.Physics, 2f);
+		});
+		// The first section turns left, so the later ones run along -x at z 8; each step is one frame at a point.
+		Transform player = ExploreShipLogic.instance.Player.transform;
+		Func<int, bool> shown = i => level.LevelMap[i].Section.gameObject.activeSelf;
+		foreach (float x in new[] { -5f, -13f, -9f, -1f })
+		{
+			player.position = new Vector3(x, 0f, 8f);
+			EngineHost.RunFrames(2);
+		}
+		Assert.True(shown(0) && shown(1) && !shown(2));
+		Assert.Equal(Vector3.zero, level.LevelMap[0].Section.transform.position);
+		Assert.Equal(0f, level.LevelMap[0].Section.transform.eulerAngles.y, 3);
+		Assert.True(crate.gameObject.activeInHierarchy);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void OnlyKillsOfTheAttackersCountedAsSpawnedCountTowardTheScore()
 	{
 		GameExitPoint exit = null;
@@ -464,8 +490,12 @@ public class ExploreTests : EngineTest
 	public void EndlessEnvironmentRunsThePlayerOnFasterThroughSectionsToTheEndOfTheMap()
 	{
 		EndlessEnvironment endless = null;
+		ReticleManager reticles = null;
 		EngineHost.BuildScene("Endless", () =>
 		{
+			reticles = Make<ReticleManager>();
+			reticles.NormalReticlePrefab = EngineHost.MakePrefab(new GameObject("Reticle")).transform;
+			Make<Camera>().tag = "MainCamera";
 			endless = Make<EndlessEnvironment>();
 			endless.SourceSections = Make<Transform>("Sections");
 			endless.LevelMap = Enumerable.Range(0, 3).Select(i => new EndlessEnvironment.EnvSection { Section = Section(i, endless.SourceSections, -8f), SectionLogicObjects = new ShipEnvironmentLogicObject[0] }).ToArray();
@@ -489,6 +519,15 @@ public class ExploreTests : EngineTest
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.True(shown(2));
 		Assert.Equal(10f, Z(dot), 3);
+
+		// An asteroid that times out here is kept to be spawned again, and comes back with its reticle.
+		var rock = Make<GunnerObject>("Rock");
+		rock.Spawn(null, WaveManager.WaveType.Asteroid, Vector3.zero, Vector3.zero, 0f, 0.1f, 1f);
+		EngineHost.RunSeconds(0.2f);
+		Assert.Equal(0, reticles.transform.childCount);
+		rock.gameObject.SetActive(true);
+		rock.Spawn(null, WaveManager.WaveType.Asteroid, Vector3.zero, Vector3.zero, 0f, -1f, 1f);
+		Assert.Equal(1, reticles.transform.childCount);
 	}
 
 	[Fact]
@@ -527,6 +566,12 @@ public class ExploreTests : EngineTest
 		Assert.True(player.transform.position.x > 0.1f);
 		Assert.InRange(player.transform.eulerAngles.y, 10f, 180f);
 		Assert.Equal(new Vector3(0f, -2f, 104f), backdrop.transform.position - cam.position);
+		// A finger held still where it pressed walks straight on.
+		Input.SetMouseButton(0, false);
+		float heading = player.transform.eulerAngles.y;
+		Input.SetTouches(Input.MakeTouch(0, new Vector2(300f, 300f), TouchPhase.Began));
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(heading, player.transform.eulerAngles.y, 1);
 		Touch(crystal, player);
 		EngineHost.RunFrame();
 		Assert.True(crystal == null);

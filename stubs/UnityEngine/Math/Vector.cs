@@ -97,6 +97,12 @@ namespace UnityEngine
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
 		}
 
+		// Positive where 'to' lies clockwise of 'from', seen from the tip of the axis.
+		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
+		{
+			return Dot(axis, Cross(from, to)) < 0f ? -Angle(from, to) : Angle(from, to);
+		}
+
 		public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
 		{
 			float sq = v.sqrMagnitude;
