@@ -108,23 +108,23 @@ public class OnRailsShooter : MonoBehaviour
 
 						FingerID = t.fingerId;
 
-						// Stops scanning further touches this frame once the aiming finger is
+						// Goes on to the other touches this frame once the aiming finger is
 						// found.
-						break;
+						continue;
 					}
 				}
 				else
 				{
-					// Stores the touch index, not fingerId, so the release check below only
-					// matches while the firing touch keeps the same index.
-					FiringFingerID = i;
+					// Stores the fingerId, so the release check below still matches after
+					// other touches end and the firing touch moves to another index.
+					FiringFingerID = t.fingerId;
 					ShipFiring.OnFireButtonDown();
 				}
 			}
 
-			if(i == FiringFingerID)
+			if(Input.GetTouch(i).fingerId == FiringFingerID)
 			{
-				if(Input.GetTouch(i).phase == TouchPhase.Ended)
+				if(Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled)
 				{
 					Touch t = Input.GetTouch(i);
 					if(t.position.x > Screen.width * 0.5f)
@@ -143,7 +143,7 @@ public class OnRailsShooter : MonoBehaviour
 				Touch t = Input.GetTouch(i);
 				if(t.fingerId == FingerID)
 				{
-					if(t.phase == TouchPhase.Ended)
+					if(t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
 					{
 						ScreenPressed = false;
 					}

@@ -91,7 +91,8 @@ public class SlideController : MonoBehaviour {
             }
         }
 
-        // Only the first finger to begin a touch is tracked, by fingerId, until that finger ends.
+        // Only the first finger to begin a touch is tracked, by fingerId, until that finger ends or
+        // the system cancels it.
         if (!ScreenPressed)
         {
             for (int i = 0; i < Input.touchCount; ++i)
@@ -115,7 +116,7 @@ public class SlideController : MonoBehaviour {
                 Touch CheckTouch = Input.GetTouch(i);
                 if (CheckTouch.fingerId == FingerID)
                 {
-                    if (CheckTouch.phase == TouchPhase.Ended)
+                    if (CheckTouch.phase == TouchPhase.Ended || CheckTouch.phase == TouchPhase.Canceled)
                     {
                         ScreenPressed = false;
                     }

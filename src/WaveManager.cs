@@ -268,8 +268,9 @@ public class WaveManager : MonoBehaviour {
         WaveTimer       = 0.0f;
         LastSpawn       = 0.0f;
         NumWaveElements = 0;
-        // Random offset in 0 to RandomStartAmount; SpawnNewObject adds it to the angle in radians.
-        AngleStart      = UnityEngine.Random.value * CurrentWave.RandomStartAmount;
+        // The wave's start angle in degrees, as its AngleRange, plus a random offset in 0 to
+        // RandomStartAmount; SpawnNewObject adds it to the angle in radians.
+        AngleStart      = CurrentWave.AngleStart * Mathf.Deg2Rad + UnityEngine.Random.value * CurrentWave.RandomStartAmount;
         //Hard to calculate the time required since how they're spread over all the lanes, so effectively we come 
         //at a lane, spawn the elements, then move to the next lane
         WaveTime        = CurrentWave.NumElements * CurrentWave.SpawnRate;

@@ -237,7 +237,19 @@ public class ShipGamesTests : EngineTest
 		});
 		Assert.Null(GameObject.Find("GunReticle(Clone)"));
 		Touch(trigger);
-		EngineHost.RunSeconds(2.1f);
+		// Fire held while the aiming finger lifts, so the fire finger becomes the first touch: its release still stops firing.
+		Input.SetTouches(Finger(1, 300f, TouchPhase.Began));
+		EngineHost.RunFrame();
+		Input.SetTouches(Finger(1, 300f, TouchPhase.Stationary), Finger(9, 1000f, TouchPhase.Began));
+		EngineHost.RunFrame();
+		Input.SetTouches(Finger(1, 300f, TouchPhase.Ended), Finger(9, 1000f, TouchPhase.Stationary));
+		EngineHost.RunFrame();
+		Input.SetTouches(Finger(9, 1000f, TouchPhase.Ended));
+		EngineHost.RunFrame();
+		int shots = FindObjectsOfType<LaserFire>().Length;
+		EngineHost.RunSeconds(1.1f);
+		Assert.Equal(shots, FindObjectsOfType<LaserFire>().Length);
+		EngineHost.RunSeconds(0.9f);
 		Assert.NotNull(GameObject.Find("GunReticle(Clone)"));
 		Touch(GameObject.Find("GunShot(Clone)").GetComponent<Collider>());
 		Assert.Equal(90, Gunner.GetShipHealth());
@@ -425,7 +437,7 @@ public class ShipGamesTests : EngineTest
 		waves.SpawnParent = game.transform;
 		waves.SlipStreamDefs = defs;
 		waves.AsteroidPrefabs = waves.EnergyPrefabs = waves.DebrisPrefabs = new[] { waves.HealthPrefab = WaveObject<SlipStreamObject>("Rock") };
-		var wave = new[] { new SlipStreamDefinitions.SlipStreamWave { NumElements = 2, SpawnRate = 0.1f, AngleRange = 90f } };
+		var wave = new[] { new SlipStreamDefinitions.SlipStreamWave { NumElements = 2, SpawnRate = 0.1f, AngleStart = 180f, AngleRange = 90f } };
 		defs.EasyHazardWaves = defs.MediumHazardWaves = defs.EasyDebrisWaves = defs.MediumDebrisWaves = defs.EasyEnergyWaves = defs.PickupWaves = wave;
 	}
 
@@ -445,6 +457,8 @@ public class ShipGamesTests : EngineTest
 		Assert.Equal(30f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
 		EngineHost.RunFrames(6);
 		Assert.InRange(tunnelObject.localPosition.z, 30f, 48f);
+		// The wave sweeps from its start angle: from 180 degrees, on the left of the tunnel.
+		Assert.True(tunnelObject.localPosition.x < 0f);
 		Assert.False(GameMaster.instance.IsPaused());
 		EndsWith<ResultsScreenLogic>(5000);
 		Assert.Equal(90f, SlipStream.instance.DistanceHUD.Dot.position.x, 3);
@@ -590,6 +604,10 @@ public class ShipGamesTests : EngineTest
 	public void PodFailsWhenTheTimeRunsOutOrItsHealthReachesZero(bool crash)
 	{
 		PlayStage(() => PodStage(3f), CommonDefs.EpisodeSubGame.PodRemote);
+		// A touch the system cancels lets go of the pod, which coasts to a stop.
+		Input.SetTouches(Finger(1, 640f, TouchPhase.Began));
+		EngineHost.RunFrame();
+		Input.SetTouches(Finger(1, 640f, TouchPhase.Canceled));
 		EngineHost.RunSeconds(2.5f);
 		if (crash)
 			Crash(200f);
