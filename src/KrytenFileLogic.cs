@@ -178,7 +178,7 @@ public class KrytenFileLogic : MonoBehaviour
                     FileType = "FOLDER";
                 }
 
-                string Msg = "CANNOT UNLOCK " + FileType + ". REQUIRES ACCESS LEVEL " + nodeDef.AccessLevel + ".";
+                string Msg = "CANNOT UNLOCK " + FileType + ". REQUIRES ACCESS LEVEL " + (nodeDef.AccessLevel + 1) + ".";
                 GameMaster.instance.ShowMessageScreen(Msg, MessageScreenLogic.Type.Normal);
             }
 

@@ -41,6 +41,7 @@ public class SpeakeasyLogic : MonoBehaviour {
     private int CurrectAnswerIndex;
     public int CorrectAnswersInARowRequired = 5;
     public int IncorrectAnswersInARowToFail = 3;
+    private int StartIndex;
     private int StartQuestionIndex;
     private int CurrentQuestionIndex;
     private int QuestionIndexStep = 1;
@@ -136,6 +137,11 @@ public class SpeakeasyLogic : MonoBehaviour {
                 CommonGameLogic.instance.ShowFailScreen();
                 HasEnded = true;
             }
+            // A wrong answer to the last question, with wrong answers to spare, still wins.
+            else if (CurrentQuestionIndex >= MaxQuestionCount)
+            {
+                WinConditionMet();
+            }
         }
     }
 
@@ -151,8 +157,8 @@ public class SpeakeasyLogic : MonoBehaviour {
             StartQuestionIndex++;
             if (StartQuestionIndex >= MaxQuestionCount)
             {
-                // Wrapping restarts at the step value rather than at zero.
-                StartQuestionIndex = QuestionIndexStep;
+                // Wrapping restarts the step value past the stage's first question rather than at it.
+                StartQuestionIndex = StartIndex + QuestionIndexStep;
                 Debug.Log("Had to reset the start question index");
             }
             CurrentQuestionIndex = StartQuestionIndex;
@@ -216,7 +222,7 @@ public class SpeakeasyLogic : MonoBehaviour {
         {
             StageIndex = EpisodeManager.instance.StageIndex;
         }
-        int StartIndex = 0;
+        StartIndex = 0;
         if (GameType == Type.Speakeasy)
         {
             if (StageIndex == 0)

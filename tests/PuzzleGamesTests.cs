@@ -161,7 +161,7 @@ public class PuzzleGamesTests : EngineTest
 		Assert.Equal("C:", logic.Path.text);
 
 		Press(logic, "Vault");
-		Assert.Equal("CANNOT UNLOCK FOLDER. REQUIRES ACCESS LEVEL 3.", Object.FindObjectOfType<MessageScreenLogic>().Message.text);
+		Assert.Equal("CANNOT UNLOCK FOLDER. REQUIRES ACCESS LEVEL 4.", Object.FindObjectOfType<MessageScreenLogic>().Message.text);
 		Press(logic, "Secret");
 		Answer(keypad, "starbug one", right: false);
 		Assert.False(keypad.IsActive());
@@ -498,11 +498,12 @@ public class PuzzleGamesTests : EngineTest
 		PassIntro(logic);
 		Assert.Equal("Q0", logic.QuestionText.text);
 		Reply(logic, win);
-		Reply(logic, false, next: win);
+		Reply(logic, win, next: win);
 		if (win)
 		{
+			// The last question answered wrongly, with a wrong answer to spare, still wins.
+			Reply(logic, false, next: false);
 			Assert.Equal("INCORRECT ANSWERS REMAINING: 1", logic.CorrectRowText.text);
-			Reply(logic, true, next: false);
 			Assert.Equal(3833, Score().PerformanceScore);
 		}
 		EngineHost.RunSeconds(1.9f);
