@@ -81,7 +81,8 @@ public class TutorialKrytenLogic : MonoBehaviour
 		if (ShowKeyboard && Keyboard != null)
 		{
 			InputText = Keyboard.text;
-			if (Keyboard.done)
+			// A cancelled keyboard also reports done; only the cancel branch below takes it.
+			if (Keyboard.done && !Keyboard.wasCanceled)
 			{
 				ShowKeyboard = false;
 				// Progressing before ShowKeyboard is cleared would return early without advancing.

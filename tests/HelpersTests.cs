@@ -145,8 +145,10 @@ public class HelpersTests : EngineTest
 		return tutorial;
 	}
 
-	[Fact]
-	public void KrytenTutorialStepsThroughItsTextsOnTheShipScreenAsksTheNameAndSavesThatItIsDone()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void KrytenTutorialStepsThroughItsTextsOnTheShipScreenAsksTheNameAndSavesThatItIsDone(bool cancel)
 	{
 		var wave = new AnimationClip("Wave", 1f);
 		TutorialKrytenLogic tutorial = ShipScreen(new TutorialKrytenLogic.TutorialText { Text = "Welcome aboard, sir.", Anim = wave, Audio = new AudioClip("Hello", 1f) },
@@ -164,10 +166,12 @@ public class HelpersTests : EngineTest
 		Assert.Equal("Your name, sir?", tutorial.TextBox.TheText.text);
 		Assert.False(PlayerPrefs.HasKey("CompletedTutorial"));
 		TouchScreenKeyboard.LastOpened.text = "Dave";
+		// The device reports a cancelled keyboard as done too; a cancelled name is not taken.
 		TouchScreenKeyboard.LastOpened.done = true;
+		TouchScreenKeyboard.LastOpened.wasCanceled = cancel;
 		EngineHost.RunSeconds(1f);
 		Assert.Equal("Press play.", tutorial.TextBox.TheText.text);
-		Assert.Equal("Dave", GameServerStandIn.LastQuery["typeName"]);
+		Assert.Equal(cancel ? null : "Dave", GameServerStandIn.LastQuery?["typeName"]);
 		Assert.False(tutorial.SkipButton.gameObject.activeSelf);
 		tutorial.OnPressedContinue(); // past the last line: the box stays, nothing more is read
 		Assert.Equal("Press play.", tutorial.TextBox.TheText.text);
