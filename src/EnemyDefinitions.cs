@@ -11,5 +11,5 @@ public class EnemyDefinitions : MonoBehaviour
 		public CommonDefs.EnemyType Type;
 		public CommonDefs.EnemyCategory Category;
 	}
-	public EnemyDefinitions[] EnemyDefs;
+	public SubgameDefinition[] EnemyDefs;
 }

@@ -147,7 +147,10 @@ public class KarmaLogic : MonoBehaviour
         {
             Debug.Log("All Sequences Completed");
             WinConditionMet();
-            GameMaster.instance.ShowResultsScreen();
+            if (GameMaster.instance)
+            {
+                GameMaster.instance.ShowResultsScreen();
+            }
             HasEnded = true;
         }
     }

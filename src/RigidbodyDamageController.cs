@@ -39,11 +39,11 @@ public class RigidbodyDamageController : MonoBehaviour
                 OneShots.volume = 1f;
                 OneShots.clip = Explode;
                 OneShots.Play();
+                // The hit sounds below share the source, so they would cut the explosion.
+                return;
             }
         }
 
-        // The explosion clip may be replaced by the hit sound set below when the impact is also
-        // above 3, since both share one source.
         OneShots.volume = 0.3f;
         // Impacts of 3 or less play no sound; above 9 count as big.
         if (collision.relativeVelocity.magnitude > 9f)

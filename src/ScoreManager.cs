@@ -237,8 +237,7 @@ public class ScoreManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Does not call PlayerPrefs.Save itself; SetGameScores calls SaveScores first, and that call
-    /// saves.
+    /// Does not call PlayerPrefs.Save itself; SetGameScores saves after calling it.
     /// </summary>
     public void SaveGameData()
     {
@@ -539,6 +538,7 @@ public class ScoreManager : MonoBehaviour
         }
         SaveScores(game, Stage, gameStageScore);
         SaveGameData();
+        PlayerPrefs.Save();
         DatabaseInterface.instance.LogOn();
     }
 

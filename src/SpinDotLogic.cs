@@ -98,9 +98,8 @@ public class SpinDotLogic : MonoBehaviour {
             // clamps it in range
             if (SpinValue > TwoPi)
             {
-                // A single subtraction only keeps SpinValue within 0 to 2π if one step adds less
-                // than 2π.
-                SpinValue -= TwoPi;
+                // The remainder keeps SpinValue within 0 to 2π however far one step goes.
+                SpinValue %= TwoPi;
             }
             
             // update actual target transform

@@ -417,6 +417,8 @@ public class TabScreen : MonoBehaviour {
 			{
 				FacebookPic.sprite = FacebookPicDefault;
 				FacebookText.text = "FACEBOOK LOGIN";
+				// The next login fetches the picture again.
+				HasProfilePic = false;
 			}
 			FBLoggedIn = fbIn;
 		}
