@@ -569,7 +569,7 @@ public class ExploreTests : EngineTest
 		// A finger held still where it pressed walks straight on.
 		Input.SetMouseButton(0, false);
 		float heading = player.transform.eulerAngles.y;
-		Input.SetTouches(Input.MakeTouch(0, new Vector2(300f, 300f), TouchPhase.Began));
+		Press();
 		EngineHost.RunSeconds(1f);
 		Assert.Equal(heading, player.transform.eulerAngles.y, 1);
 		Touch(crystal, player);
