@@ -47,7 +47,7 @@ public class EnemyShipProjectiles : MonoBehaviour
 					// Aim point is jittered by up to RandomAccuracy units in any direction.
 					Vector3 errorForce = Random.insideUnitSphere * RandomAccuracy;
 					this.transform.LookAt(Target.position + errorForce);
-					Transform proj = Instantiate(ProjectilePrefab, this.transform.position, this.transform.rotation) as Transform;
+					Transform proj = Instantiate(ProjectilePrefab, this.transform.position, this.transform.rotation);
 					proj.localScale = new Vector3(ProjectileScale, ProjectileScale, ProjectileScale);
 					Rigidbody rb = proj.GetComponent<Rigidbody>();
 					rb.AddForce(this.transform.forward * Speed);

@@ -12,7 +12,7 @@ public class ExplosionManager : MonoBehaviour {
 	/// </summary>
 	public void DoExplosion(Transform obj)
 	{
-		Transform particleInst = Instantiate (ExplosionDefs.ExplosionParticles) as Transform;
+		Transform particleInst = Instantiate (ExplosionDefs.ExplosionParticles);
 
 		particleInst.position = obj.position;
 

@@ -342,7 +342,7 @@ public class FixKrytenLogic : MonoBehaviour
 		score += 0.3f;
 
 		// Ranges from 0.3 to 1.0: 30 of 60 seconds left gives 0.3 + 0.35 = 0.65.
-		score += ((float)Timer / (float)TimeLimit) * 0.7f;
+		score += (Timer / TimeLimit) * 0.7f;
 
 		return score;
 	}

@@ -150,7 +150,7 @@ public class GameMaster : MonoBehaviour
 			// Pausing sets timeScale to 0; the tutorial resumes at once with PauseGame(false)
 			// after opening the panel.
 			PauseGame(true);
-			TabScreen = Instantiate(TabScreenPrefab) as Transform;
+			TabScreen = Instantiate(TabScreenPrefab);
 			TabScreen.gameObject.SetActive(true);
 			TheTabScreenObj = TabScreen.GetComponent<TabScreen>();
 		}
@@ -184,7 +184,7 @@ public class GameMaster : MonoBehaviour
 			if ((EpisodeManager.instance.StageIndex+1) >= def.NumStages)
 			{
 				PauseGame(true);
-				Results = Instantiate(ResultsPrefab) as Transform;
+				Results = Instantiate(ResultsPrefab);
 				Results.gameObject.SetActive(true);
 			}
 			else
@@ -209,7 +209,7 @@ public class GameMaster : MonoBehaviour
 	{
 		if (UpgradeScreen==null)
 		{
-			UpgradeScreen = Instantiate(UpgradeScreenPrefab) as Transform;
+			UpgradeScreen = Instantiate(UpgradeScreenPrefab);
 			UpgradeScreen.gameObject.SetActive(true);
 		}
 	}
@@ -219,7 +219,7 @@ public class GameMaster : MonoBehaviour
 	{
 		if (MessageScreen==null)
 		{
-			MessageScreen = Instantiate(MessageScreenPrefab) as Transform;
+			MessageScreen = Instantiate(MessageScreenPrefab);
 			MessageScreenLogic logic = MessageScreen.GetComponent<MessageScreenLogic>();
 			logic.SetScreen(message, type);
 			MessageScreen.gameObject.SetActive(true);
@@ -247,7 +247,7 @@ public class GameMaster : MonoBehaviour
 		if (FailedScreen==null)
 		{
 			PauseGame(true);
-			FailedScreen = Instantiate(FailedPrefab) as Transform;
+			FailedScreen = Instantiate(FailedPrefab);
 			FailedScreen.gameObject.SetActive(true);
 		}
 	}
@@ -292,7 +292,7 @@ public class GameMaster : MonoBehaviour
 	{
 		if (Tutorial == null)
 		{
-			Tutorial = Instantiate(TutorialBoxPrefab) as Transform;
+			Tutorial = Instantiate(TutorialBoxPrefab);
 			Tutorial.gameObject.SetActive(true);
 			TutorialBox tut = Tutorial.GetComponent<TutorialBox>();
 			if (tut)

@@ -44,7 +44,7 @@ public class GunProjectiles : MonoBehaviour
 			OneShotSFX.clip = ShootSFX[Random.Range(0, ShootSFX.Length)];
 			OneShotSFX.Play();
 
-			Transform clone = Instantiate(ProjectilePrefab, SourceObj.position, SourceObj.rotation) as Transform;
+			Transform clone = Instantiate(ProjectilePrefab, SourceObj.position, SourceObj.rotation);
 			GunProjectile proj = clone.GetComponent<GunProjectile>();
 			// Overrides the damage set on the prefab with this gun's value.
 			proj.DamageAmount = this.DamageAmount;

@@ -241,7 +241,7 @@ public class KrytenFileLogic : MonoBehaviour
             // Every folder except the root gets a back entry first.
             if (CurrentNode != FileDefs.Nodes[0])
             {
-                Transform NewButton = Instantiate(FilePrefab, WindowParent) as Transform;
+                Transform NewButton = Instantiate(FilePrefab, WindowParent);
                 KrytenFileButton BackButton = NewButton.GetComponent<KrytenFileButton>();
                 BackButton.SetNode(BackNode, this, false);
                 CurrenButtons.Add(BackButton);
@@ -254,7 +254,7 @@ public class KrytenFileLogic : MonoBehaviour
                 // straight away.
                 KrytensFilesDefinitions.NodeDef CurrentNodeDef = FileDefs.GetNode(nodeReference);
 
-                Transform NewButton = Instantiate(FilePrefab, WindowParent) as Transform;
+                Transform NewButton = Instantiate(FilePrefab, WindowParent);
                 KrytenFileButton CurrentButton = NewButton.GetComponent<KrytenFileButton>();
 
                 bool isLocked = false;

@@ -45,7 +45,7 @@ public class ReticleManager : MonoBehaviour
 		Reticle reticle = new Reticle();
 		reticle.Handle = NextHandle++;
 		reticle.Target = target;
-		reticle.Marker = Instantiate(prefab, transform) as Transform;
+		reticle.Marker = Instantiate(prefab, transform);
 		// Shown by LateUpdate once the target is known to be on screen.
 		reticle.Marker.gameObject.SetActive(false);
 		Reticles.Add(reticle);

@@ -77,7 +77,7 @@ public class SentryGunLogic : MonoBehaviour
                     {
                         // Shoot projectile
 
-                        Transform bullet = Instantiate(ProjectilePrefab, FirePoint.position, FirePoint.rotation) as Transform;
+                        Transform bullet = Instantiate(ProjectilePrefab, FirePoint.position, FirePoint.rotation);
                         Rigidbody rigidbody = bullet.GetComponent<Rigidbody>();
                         rigidbody.AddForce(transform.forward * Speed);
                     }

@@ -77,7 +77,7 @@ public class ShipEnvironmentLogicObject : MonoBehaviour {
             return;
         }
         // Find all the resettable objects and reset them
-        ActionObject[] actions = transform.GetComponentsInChildren<ActionObject>(true) as ActionObject[];
+        ActionObject[] actions = transform.GetComponentsInChildren<ActionObject>(true);
         foreach (ActionObject a in actions) {
             a.Reset ();
         }
@@ -90,7 +90,7 @@ public class ShipEnvironmentLogicObject : MonoBehaviour {
                 SetupPhysicsLists ();
             }
             int count = 0;
-            Rigidbody[] bodies = transform.GetComponentsInChildren<Rigidbody>(true) as Rigidbody[];
+            Rigidbody[] bodies = transform.GetComponentsInChildren<Rigidbody>(true);
             foreach(Rigidbody r in bodies)
             {
                 Transform t = r.transform;
@@ -118,28 +118,28 @@ public class ShipEnvironmentLogicObject : MonoBehaviour {
         gameObject.SetActive(true);
 
         if (LogicType == Type.Spawners) {
-            var esp = transform.GetComponentsInChildren<EnemySpawnPoint>(true) as EnemySpawnPoint[];
+            var esp = transform.GetComponentsInChildren<EnemySpawnPoint>(true);
             foreach(EnemySpawnPoint sp in esp)
             {
                 sp.Spawn (CharacterDefs, player);
             }
         }
         if (LogicType == Type.Energy) {
-            var es = transform.GetComponentsInChildren<ShipEnergyPickup>(true) as ShipEnergyPickup[];
+            var es = transform.GetComponentsInChildren<ShipEnergyPickup>(true);
             foreach(ShipEnergyPickup sp in es)
             {
                 sp.gameObject.SetActive (true);
             }
         }
         if (LogicType == Type.Health) {
-            var es = transform.GetComponentsInChildren<ShipHealthPickup>(true) as ShipHealthPickup[];
+            var es = transform.GetComponentsInChildren<ShipHealthPickup>(true);
             foreach(ShipHealthPickup sp in es)
             {
                 sp.gameObject.SetActive (true);
             }
         }
         if (LogicType == Type.Hazards) {
-            var es = transform.GetComponentsInChildren<GunnerObject>(true) as GunnerObject[];
+            var es = transform.GetComponentsInChildren<GunnerObject>(true);
             foreach(GunnerObject sp in es)
             {
                 sp.gameObject.SetActive (true);
@@ -148,7 +148,7 @@ public class ShipEnvironmentLogicObject : MonoBehaviour {
         if (LogicType == Type.PathNodes) {
             // PathNodesForCharacter
             bool theFirstNode = true;
-            var es = transform.GetComponentsInChildren<NodeLogic>(true) as NodeLogic[];
+            var es = transform.GetComponentsInChildren<NodeLogic>(true);
             foreach(NodeLogic nl in es)
             {
                 if (theFirstNode) {
@@ -171,7 +171,7 @@ public class ShipEnvironmentLogicObject : MonoBehaviour {
     /// </summary>
     private void SetupPhysicsLists () {
         if (LogicType == Type.Physics) {
-            Rigidbody[] bodies = transform.GetComponentsInChildren<Rigidbody>(true) as Rigidbody[];
+            Rigidbody[] bodies = transform.GetComponentsInChildren<Rigidbody>(true);
             foreach(Rigidbody r in bodies)
             {
                 Transform t = r.transform;

@@ -43,7 +43,7 @@ public class ShipProjectiles : MonoBehaviour {
     }
 
     void Update () {
-        if ((bool)GameMaster.instance && GameMaster.instance.IsPaused()) return;
+        if (GameMaster.instance && GameMaster.instance.IsPaused()) return;
 
         Vector2 pos = new Vector2 (0f, 0f);
         if (InputType == Type.TouchScreenPos) {
@@ -108,9 +108,9 @@ public class ShipProjectiles : MonoBehaviour {
 
                 if (fire) {
                     // Spawn the projectile
-                    Transform ts = Object.Instantiate (ProjectilePrefab) as Transform;
+                    Transform ts = Object.Instantiate (ProjectilePrefab);
                     LaserFire lf = ts.GetComponent<LaserFire> ();
-                    if ((bool)lf) {
+                    if (lf) {
                         lf.Fire (transform.position, TargetPos);
                     }
                 }

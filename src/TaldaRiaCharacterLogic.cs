@@ -69,7 +69,7 @@ public class TaldaRiaCharacterLogic : MonoBehaviour
         // here.
         var pos = CurrentCharacter.position;
         var rot = CurrentCharacter.rotation;
-        CurrentCharacter = Instantiate(prefab,transform) as Transform;
+        CurrentCharacter = Instantiate(prefab,transform);
         CurrentCharacter.transform.position = pos;
         CurrentCharacter.transform.rotation = rot;
         // This turns the new model half a turn about Y, away from the old model's heading.
@@ -91,7 +91,7 @@ public class TaldaRiaCharacterLogic : MonoBehaviour
         var pt=CharacterDefs.GetChracterPrefab(TaldaRiaCharacter);
 
 
-        CurrentCharacter = Instantiate(pt, transform) as Transform;
+        CurrentCharacter = Instantiate(pt, transform);
         var newAni=CurrentCharacter.transform.GetComponent<Animator>();
         var avatar = newAni.avatar;
         // The new model borrows the root Animator by handing over its avatar. Its own Animator is

@@ -47,7 +47,7 @@ public class TutorialLogic : MonoBehaviour
 		// A box already shown is never shown again; Finished stops the start countdown afterwards.
 		if (Tutorial == null)
 		{
-			Tutorial = Instantiate(TutorialBoxPrefab) as Transform;
+			Tutorial = Instantiate(TutorialBoxPrefab);
 			Tutorial.gameObject.SetActive(true);
 			TutorialBox tut = Tutorial.GetComponent<TutorialBox>();
 			if (tut)

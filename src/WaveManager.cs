@@ -361,7 +361,7 @@ public class WaveManager : MonoBehaviour {
             newObj = DebrisPrefabs[i];
         }
 
-        Transform NewItem = (Transform)Instantiate(newObj);
+        Transform NewItem = Instantiate(newObj);
         NewItem.SetParent(SpawnParent);
 
         float Rotation    = wave.Rotation;
