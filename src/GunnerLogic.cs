@@ -218,8 +218,7 @@ public class GunnerLogic : MonoBehaviour
 			}
 
 			// Fill shows elapsed over total scan time; e.g. 1.5 left of 2.0 gives 0.25.
-			float f = 1.0f - (ScanTimer / CurrentScanTime);
-			ScanningFill.fillAmount = f;
+			ScanningFill.fillAmount = 1.0f - (ScanTimer / CurrentScanTime);
 		}
 
 		CheckForWinCondition();

@@ -10,8 +10,7 @@ public static class HelperFunctions {
 
 	public static AudioSource CreateAudioSource(GameObject gameObj, MixerGroup group) {
 		// The mixer group argument is ignored.
-		AudioSource audioSource  = (AudioSource)gameObj.AddComponent<AudioSource>();
-		return audioSource;
+		return gameObj.AddComponent<AudioSource>();
 	}
 
 	public static void PlayRandomSound(AudioSource audioSource, AudioClip[] clipArray) {

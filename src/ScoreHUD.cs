@@ -30,8 +30,7 @@ public class ScoreHUD : MonoBehaviour {
             EnergyFill.fillAmount = score.GetNextShipLevelProgress();
             EnergyScoreText.text = score.TotalEnergy.ToString();
             // ShipLevel is shown counting from one.
-            int feedbackmode = (int)(score.ShipLevel + 1);
-            ShipLevelText.text = feedbackmode.ToString();
+            ShipLevelText.text = (score.ShipLevel + 1).ToString();
         }
     }
 

@@ -619,8 +619,7 @@ public class ScoreManager : MonoBehaviour
         ShipLevel = CalcShipLevel(TotalEnergy);
         // Each level adds PercentageIncreasePerLevel; at level 3 the bonus is 0.3, and the
         // multiplier becomes 1.3.
-        float BonusLevel = ShipLevel * PercentageIncreasePerLevel;
-        return BonusLevel;
+        return ShipLevel * PercentageIncreasePerLevel;
     }
 
     public void AddPoints(int AddPoints)
