@@ -13,7 +13,7 @@ public class DistanceMeter : MonoBehaviour {
 	/// Start and end points are captured on first call, so the dot's position at that moment
 	/// becomes the zero point.
 	/// </summary>
-	public void SetProgress(float dist)
+	public void SetProgress(float progress)
 	{
 		if(!DotsInitialised)
 		{
@@ -21,8 +21,8 @@ public class DistanceMeter : MonoBehaviour {
 		}
 		
 		// Progress outside 0..1 is pinned to the ends of the track.
-		dist = Mathf.Clamp(dist, 0,1);
-		Dot.position = Vector3.Lerp(StartPos, EndPos, dist);
+		progress = Mathf.Clamp(progress, 0,1);
+		Dot.position = Vector3.Lerp(StartPos, EndPos, progress);
 	}
 	
 	void InitialiseDots()

@@ -34,16 +34,16 @@ public class FollowNodesController : MonoBehaviour
 
 	private PlayerRunnerController PlayerRunner;
 
-	public void AddNode(NodeLogic pos)
+	public void AddNode(NodeLogic node)
 	{
 		// Duplicate nodes are ignored so a route never visits the same node twice.
-		if(WayPointNodes.IndexOf (pos) >= 0)
+		if(WayPointNodes.IndexOf (node) >= 0)
 		{
 			Debug.Log ("Node already in the way point list");
 			return;
 		}
 		
-		WayPointNodes.Add (pos);
+		WayPointNodes.Add (node);
 	}
 
 	void Start()
@@ -74,13 +74,13 @@ public class FollowNodesController : MonoBehaviour
 
 	void Update()
 	{
-		// Points from the player toward the character, the opposite of what the name suggests.
-		Vector3 dirtoPlayer = Character.transform.position - Player.transform.position;
+		// Points from the player toward the character.
+		Vector3 dirFromPlayer = Character.transform.position - Player.transform.position;
 		Vector3 dirPlayerisFacing = PlayerController.GetAimDirection();
 
-		float dist = dirtoPlayer.magnitude;
+		float dist = dirFromPlayer.magnitude;
 
-		dirtoPlayer.y = dirPlayerisFacing.y = 0.0f;
+		dirFromPlayer.y = dirPlayerisFacing.y = 0.0f;
 
 		if(WaitTimer > 0.0f)
 		{
@@ -150,7 +150,7 @@ public class FollowNodesController : MonoBehaviour
 			}
 			else if(ConstraintType == FollowConstraint.FollowThePlayer)
 			{
-				float val = Vector3.Dot (dirPlayerisFacing.normalized, dirtoPlayer.normalized);
+				float val = Vector3.Dot (dirPlayerisFacing.normalized, dirFromPlayer.normalized);
 
 				Debug.Log ("Follow dot = " + val);
 
@@ -158,8 +158,8 @@ public class FollowNodesController : MonoBehaviour
 				// slows down.
 				if(val < 0.0f)
 				{
-					dirtoPlayer.x *= dirPlayerisFacing.x;
-					dirtoPlayer.z *= dirPlayerisFacing.z;
+					dirFromPlayer.x *= dirPlayerisFacing.x;
+					dirFromPlayer.z *= dirPlayerisFacing.z;
 
 					// Adjust the speed based on player distance
 					if(dist >= TetherDistance)

@@ -95,8 +95,8 @@ public class GunnerObject : MonoBehaviour
 
 		if (Spawned)
 		{
-			float newMass = Speed * Time.deltaTime;
-			transform.position += Velocity * newMass;
+			float step = Speed * Time.deltaTime;
+			transform.position += Velocity * step;
 			
 			if (Type == WaveManager.WaveType.Asteroid)
 			{

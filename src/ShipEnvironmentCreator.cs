@@ -215,8 +215,8 @@ public class ShipEnvironmentCreator : MonoBehaviour
     }
     else if(PlayerCharacter != CommonDefs.CharacterName.None)
     {
-      TaldaRiaCharacterLogic gun = Player.GetComponent<TaldaRiaCharacterLogic>();
-      gun.SetCharacter(PlayerCharacter);
+      TaldaRiaCharacterLogic charLogic = Player.GetComponent<TaldaRiaCharacterLogic>();
+      charLogic.SetCharacter(PlayerCharacter);
     }
 
     if(UseEyeball)

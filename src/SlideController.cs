@@ -99,12 +99,12 @@ public class SlideController : MonoBehaviour {
             {
                 if (Input.GetTouch(i).phase == TouchPhase.Began)
                 {
-                    Touch TouchPos = Input.GetTouch(i);
-                    StartPressedPos = TouchPos.position;
-                    this.TouchPos = TouchPos.position;
+                    Touch touch = Input.GetTouch(i);
+                    StartPressedPos = touch.position;
+                    this.TouchPos = touch.position;
                     LastPos = this.TouchPos;
                     ScreenPressed = true;
-                    FingerID = TouchPos.fingerId;
+                    FingerID = touch.fingerId;
                     break;
                 }
             }

@@ -36,13 +36,13 @@ public class SlipStreamCamFollow : MonoBehaviour {
             {
                 // Pull strength grows as the target nears: at half of MaxDist the smoothing is
                 // halved.
-                float delta = 1.0f - (Delta / MaxDist);
+                float pull = 1.0f - (Delta / MaxDist);
 
                 TargetPos = Starbug.transform.position;
                 // Keeps the camera's own depth so only its sideways and vertical position follow
                 // the ship.
                 TargetPos.z = transform.position.z;
-                transform.position = Vector3.Lerp(transform.position, TargetPos, Time.deltaTime * (Smooth * delta));
+                transform.position = Vector3.Lerp(transform.position, TargetPos, Time.deltaTime * (Smooth * pull));
                 GotTarget = true;
             }
         }

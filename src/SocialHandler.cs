@@ -252,13 +252,13 @@ public class SocialHandler : MonoBehaviour
 		email+= "PlayerID:"+ DatabaseInterface.instance.PlayerID+"\n\n";
 
 		email +="Please enter more information about the problem below:\n\n";
-		string subj = @"support@zalravel.co.uk";
+		string address = @"support@zalravel.co.uk";
 
 		string title =MyEscapeURL( "TaldaRia XI - Issue Report");
 
 		string body = MyEscapeURL(email);
 
-		Application.OpenURL("mailto:" + subj + "?subject=" + title + "&body=" + body);
+		Application.OpenURL("mailto:" + address + "?subject=" + title + "&body=" + body);
 	}
 
 	public int GetPlatformNumber()

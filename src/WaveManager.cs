@@ -140,12 +140,12 @@ public class WaveManager : MonoBehaviour {
 	public void StartNewWave() {
         // The int overload gives 0 to 99; for example "> 66" picks 33 of 100 rolls for a hazard
         // wave.
-        int WaveType = UnityEngine.Random.Range(0, 100);
+        int roll = UnityEngine.Random.Range(0, 100);
         if(SlipStreamGameLogic) {
             //Adjust probabilities based on the difficulty
             if(DifficultyIndex == 0) {
                 //Mainly energy with the odd enemy
-                if(WaveType > 50) {
+                if(roll > 50) {
                     CurrentWave = SlipStreamDefs.GetEasyHazardWave();
                     Type = WaveManager.WaveType.Hazard;
                 }
@@ -165,10 +165,10 @@ public class WaveManager : MonoBehaviour {
                 }
             } else if(DifficultyIndex == 1) { 
                 //More enemies and obstacles, still enough energy
-                if(WaveType > 66) {
+                if(roll > 66) {
                     CurrentWave = SlipStreamDefs.GetMediumHazardWave();
                     Type = WaveManager.WaveType.Hazard;
-                } else if(WaveType > 33) {
+                } else if(roll > 33) {
                     CurrentWave = SlipStreamDefs.GetEasyDebrisWave();
                     Type = WaveManager.WaveType.Debris;
                 } else if(DoSlipStreamHealthWave()) {
@@ -185,12 +185,12 @@ public class WaveManager : MonoBehaviour {
             } else if(DifficultyIndex == 2) 
             { 
                 //Mission complete, max obstacles and enemies, low energy?
-                if(WaveType > 66) 
+                if(roll > 66) 
                 {
                     CurrentWave = SlipStreamDefs.GetMediumHazardWave();
                     Type = WaveManager.WaveType.Hazard;
                 } 
-                else if(WaveType > 33) 
+                else if(roll > 33) 
                 {
                     CurrentWave = SlipStreamDefs.GetMediumDebrisWave();
                     Type = WaveManager.WaveType.Debris;
@@ -211,7 +211,7 @@ public class WaveManager : MonoBehaviour {
                 }
             }
         } else if(GunnerGameLogic) {
-            if(WaveType > 30) {
+            if(roll > 30) {
                 CurrentWave = GunnerDefinitions.GetEasyHazardWave();
                 Type = WaveManager.WaveType.Hazard;
             } else {
@@ -247,7 +247,7 @@ public class WaveManager : MonoBehaviour {
         }
         else if(PodGameLogic) {
             if(DifficultyIndex == 0) {
-                if(WaveType > 50) {
+                if(roll > 50) {
                     CurrentWave = PodDefinitions.GetEasyHazardWave();
                     Type = WaveManager.WaveType.Hazard;
                 } else {
@@ -256,7 +256,7 @@ public class WaveManager : MonoBehaviour {
                 }
             }
             else {
-                if(WaveType > 40) {
+                if(roll > 40) {
                     CurrentWave = PodDefinitions.GetMediumHazardWave();
                     Type = WaveManager.WaveType.Hazard;
                 } else {
@@ -418,7 +418,7 @@ public class WaveManager : MonoBehaviour {
 			Vector3 dir = (worldpos-toPoint).normalized;
             gunnerObject.Spawn(GunnerGameLogic, type, toPoint, dir, GunnerDefinitions.ObjectSpeed, GunnerDefinitions.TimeOut,wave.Scale);
         } else if(PodGameLogic) {
-            PodWaveObject gunnerObject = NewItem.GetComponent<PodWaveObject>();
+            PodWaveObject podObject = NewItem.GetComponent<PodWaveObject>();
             Vector3 toPoint;
 
             //Calculate where the X position for the object should be
@@ -465,7 +465,7 @@ public class WaveManager : MonoBehaviour {
                 executeVelocity = new Vector3(useVelocity, 0, localWave.ZVelocity);
             }
             //Work out the world pos of the object
-            gunnerObject.Spawn(type, worldpos, executeVelocity, PodDefinitions.TimeOut,useScale);
+            podObject.Spawn(type, worldpos, executeVelocity, PodDefinitions.TimeOut,useScale);
         }
     }
 }
