@@ -231,7 +231,7 @@ public class FreeFlyLogic : MonoBehaviour
 	{
 		float score = 0.0f;
 		score += 0.1f; // complete story
-		float v = (float)ShipHealth / 100.0f;
+		float v = (float)ShipHealth / kShipHealthFull;
 		score += v * 0.9f; // health
 
 		return score;

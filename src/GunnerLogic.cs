@@ -499,7 +499,7 @@ public class GunnerLogic : MonoBehaviour
 
 		score += 0.1f; // complete story
 
-		float v = (float)ShipHealth / 100.0f;
+		float v = (float)ShipHealth / kShipHealthFull;
 		score += (v * 0.5f); // health
 
 		// With no scan attempts, the full scan share is awarded.

@@ -339,7 +339,7 @@ public class ShipScan : MonoBehaviour
         Score += 0.1f;
 
         // 50% of the score is the health left after stage is complete
-        Score += ((float)ShipHealth / 100.0f) * 0.5f;
+        Score += ((float)ShipHealth / kShipHealthFull) * 0.5f;
 
         // 40% of the score is how many scans were successful
         if (TotalScans > 0)
