@@ -347,7 +347,7 @@ public class KarmaLogic : MonoBehaviour
         Score += 0.3f;
 
         // 70% for the incorrect answers remaining
-        Score += (((float)IncorrectAnswersRemaining / (float)CurrentDef.IncorrectAnswersAllowed) * 0.7f); ;
+        Score += (((float)IncorrectAnswersRemaining / (float)CurrentDef.IncorrectAnswersAllowed) * 0.7f);
 
         return Score;
     }

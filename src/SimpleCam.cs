@@ -19,7 +19,7 @@ public class SimpleCam : MonoBehaviour {
     }
 
     void FixedUpdate () {
-        transform.position = Vector3.Slerp(transform.position, Target.position, Time.deltaTime * Smooth); ;
+        transform.position = Vector3.Slerp(transform.position, Target.position, Time.deltaTime * Smooth);
         transform.rotation = Quaternion.Lerp(transform.rotation, TargetRotation, Time.deltaTime * RotationSmooth);
     }
 }

@@ -163,7 +163,7 @@ public class SlipStream : MonoBehaviour
         if (EpisodeManager.instance)
         {
             // The episode's stage overrides the inspector value; it must index into StageDefs.
-            StageIndex = EpisodeManager.instance.StageIndex; ;
+            StageIndex = EpisodeManager.instance.StageIndex;
         }
         StageDefinition StageDef = StageDefs[StageIndex];
         NumWavesToComplete = StageDef.WavesToComplete;
