@@ -1,2 +1,0 @@
-// Stand-in for the "Stores" namespace that src/ScoreHUD.cs imports; nothing from it is used.
-namespace Stores { }
